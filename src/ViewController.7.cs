@@ -1,0 +1,670 @@
+using System;
+using System.Collections.Generic;
+
+using AppKit;
+using Foundation;
+using System.IO;
+
+using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Mapi;
+using System.Text;
+
+
+namespace MacMBoxExport
+{
+	public partial class ViewController : NSViewController
+	{
+		public override void PrepareForSegue(NSStoryboardSegue segue, NSObject sender)
+		{
+			base.PrepareForSegue(segue, sender);
+
+			//set the View Controller property of the DestinationController
+			switch (segue.Identifier)
+			{
+				case ("LicModalSegue")://to handle Activate button click
+
+					ActivateLicDlg ActLicDlg = (ActivateLicDlg)segue.DestinationController;
+					ActLicDlg.HideActButton += (s, e) =>
+					{
+						// Runs when the licence dialog reports activation: the tier is re-read
+						// from the config file and the title and export options are set to match
+						// it.
+						this.ActLic.Hidden = true;
+						//Re-read the config file and set the flag and Re-Set the product title
+						strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
+						if (strProductType == "2")
+						{
+							ActLic.Enabled = false;
+							ActLic.Hidden = true;
+							SetWindowTitle(Constants.STANDARD_PRODUCTNAME);
+
+							Tab4PopupExportType1.Hidden = true;
+							Tab4PopupExportType.Hidden = false;
+
+							//remove the options other than "Export to PST"
+							try
+							{
+								// Standard tier keeps only the PST export; the catch lets removal
+								// go on quietly when items are absent, but an exception skips the
+								// remaining removals.
+								this.Tab4PopupExportType.RemoveItem("Office365");
+								this.Tab4PopupExportType.RemoveItem("IMAP");
+
+								this.Tab4PopupExportType.RemoveItem("PDF");
+								this.Tab4PopupExportType.RemoveItem("DOC");
+								this.Tab4PopupExportType.RemoveItem("DOCX");
+								this.Tab4PopupExportType.RemoveItem("TXT");
+							}
+							catch { }
+
+							//Select the first option
+							this.Tab4PopupExportType.SelectItem(0);
+							this.Tab4ExportOptionDesc.StringValue = "It exports messages as .pst file.";
+						}
+						else if (strProductType == "3")
+						{
+							ActLic.Enabled = false;
+							ActLic.Hidden = true;
+							SetWindowTitle(Constants.PRO_PRODUCTNAME);
+						}
+						else
+						{
+							ActLic.Enabled = true;
+							ActLic.Hidden = false;
+							SetWindowTitle(Constants.PRODUCTNAMEDEMO);
+						}
+					};
+					ActLicDlg.Presentor = this;
+					break;
+				case ("AbtModalSegue"):
+					AboutUsDlg AbtLicDlg = (AboutUsDlg)segue.DestinationController;
+					AbtLicDlg.Presentor = this;
+					break;
+			}
+
+		}
+
+		/// <summary>
+		/// Builds one CSV row fragment for a message: delivery time, subject, body, sender, To, Cc,
+		/// each quoted and followed by a comma, so the fragment always ends in a trailing comma.
+		/// Each field has its own try so a failing property yields an empty quoted field ("",) and
+		/// the column count stays fixed at six.
+		/// </summary>
+		string GetEmailCSVString(MapiMessage mapiMessageItem)
+		{
+			string strCSVData = string.Empty;
+			try
+			{
+				char chrDblQuote = '\"';
+				char chrComma = ',';
+
+				#region Message Info
+				try
+				{
+					DateTime deliverytime = mapiMessageItem.DeliveryTime;
+					strCSVData += chrDblQuote + deliverytime.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Subject + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				// Only the body doubles embedded quotes; subject, sender, To and Cc are written as
+				// they are, so a quote inside them shifts the CSV columns.
+				try
+				{
+					string strBody = mapiMessageItem.Body;
+					strBody = strBody.Replace("\"", "\"\"");
+					strCSVData += chrDblQuote + strBody + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.SenderEmailAddress + chrDblQuote + chrComma;
+				}
+				catch
+				{
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+				}
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.DisplayTo + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.DisplayCc + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+				#endregion
+
+			}
+			catch
+			{
+			}
+			return strCSVData;
+		}
+
+		/// <summary>
+		/// Builds a contact row whose column positions are fixed by the bare commas between the
+		/// filled fields; every catch writes exactly as many empty fields as its try would have
+		/// written, so a missing NameInfo or address still leaves later columns in place. Adding or
+		/// removing a comma anywhere moves every following column.
+		/// </summary>
+		string GetCSVString(MapiContact mapiMessageItem)
+		{
+			string strCSVData = string.Empty;
+			try
+			{
+				char chrDblQuote = '\"';
+				char chrComma = ',';
+
+				#region Contact Details
+				#region Contact Name
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.DisplayNamePrefix + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.GivenName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.MiddleName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.Surname + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.Generation + chrDblQuote + chrComma;
+				}
+				catch
+				{
+					// Five empties to match the five name fields above; if the exception hits
+					// partway, the fields already written stay and these five are appended after
+					// them, so a partial failure yields extra columns.
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+				}
+
+				#endregion
+				#region Organization
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.CompanyName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.DepartmentName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.Title + chrDblQuote + chrComma;//Job Title
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+				#endregion
+				#region Business
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.Street + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				// Two blank columns between street and city in the business address block.
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.City + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.StateOrProvince + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.PostalCode + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.Country + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+				#endregion
+				#region Home
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.Street + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.City + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.StateOrProvince + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.PostalCode + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.Country + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+				#endregion
+				#region Other
+				// Eight blank columns with no quotes.
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				#endregion
+				#region Telephone Numbers
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.ElectronicAddresses.BusinessFax.FaxNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.Telephones.BusinessTelephoneNumber + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Telephones.HomeTelephoneNumber + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Telephones.MobileTelephoneNumber + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Telephones.OtherTelephoneNumber + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				// An explicit empty quoted field, kept distinct from the bare commas around it.
+				strCSVData += chrDblQuote + "" + chrDblQuote + chrComma;
+				#endregion
+				#region Dates
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Events.WeddingAnniversary.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote + "0-0-00" + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Events.Birthday.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote + "0-0-00" + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				#endregion
+				#region Internet-Email1
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.ElectronicAddresses.Email1.EmailAddress + chrDblQuote + chrComma;
+				}
+				catch
+				{
+					strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma;
+				}
+
+				// Email type is always "SMTP", followed by an empty quoted display-name column.
+				strCSVData += chrDblQuote + "SMTP" + chrDblQuote + chrComma;
+				strCSVData += chrDblQuote + "" + chrDblQuote + chrComma;
+				#endregion
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+
+				try
+				{
+					strCSVData += chrDblQuote.ToString() + mapiMessageItem.PersonalInfo.Gender + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				strCSVData += chrComma;
+				#region Notes
+
+				try
+				{
+					string stNotes = mapiMessageItem.PersonalInfo.Notes;
+					// The marker is stripped only as an exact-case match by Replace, although the
+					// check above ignores case; a lower-case marker passes the check but is left
+					// in place.
+					if (stNotes.IndexOf("NOTE;ENCODING=OTED-PRINTABLE:", StringComparison.OrdinalIgnoreCase) != -1)
+					{
+						stNotes = stNotes.Replace("NOTE;ENCODING=OTED-PRINTABLE:", "");
+					}
+					// Quotes are removed from notes rather than doubled.
+					stNotes = stNotes.Replace("\"", "");
+					// Notes are cut to 32500 characters; e.g. a 40000-character note keeps its
+					// first 32500.
+					if (stNotes.Length > 32500)
+					{
+						stNotes = stNotes.Remove(32500);
+					}
+					strCSVData += chrDblQuote + stNotes + chrDblQuote + chrComma;
+				}
+				catch
+				{ strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				#endregion
+				#endregion
+
+			}
+			catch
+			{
+			}
+			return strCSVData;
+		}
+
+		/// <summary>
+		/// Builds a calendar row: subject, start, end, all-day, reminder ON/OFF, reminder file, two
+		/// blank columns, billing, first category, location, mileage.
+		/// </summary>
+		string GetCalendarCSVString(MapiCalendar mapiMessageItem)
+		{
+			string strCSVData = string.Empty;
+			try
+			{
+				char chrDblQuote = '\"';
+				char chrComma = ',';
+
+				#region Message Info
+				try
+				{
+					strCSVData += chrDblQuote + mapiMessageItem.Subject + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					DateTime datetimestart = Convert.ToDateTime(mapiMessageItem.StartDate);
+					strCSVData += chrDblQuote + datetimestart.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					DateTime datetimeend = Convert.ToDateTime(mapiMessageItem.EndDate);
+					strCSVData += chrDblQuote + datetimeend.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					bool bAllDayEvent = mapiMessageItem.IsAllDay;
+					strCSVData += chrDblQuote + bAllDayEvent.ToString() + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					if (mapiMessageItem.ReminderSet == true) { strCSVData += chrDblQuote + "ON" + chrDblQuote + chrComma; }
+					else { strCSVData += chrDblQuote + "OFF" + chrDblQuote + chrComma; }
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					string stReminder = mapiMessageItem.ReminderFileParameter;
+					strCSVData += chrDblQuote + stReminder + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+
+
+				strCSVData += chrComma;
+
+				strCSVData += chrComma;
+
+				try
+				{
+					string stBilling = mapiMessageItem.Billing;
+					strCSVData += chrDblQuote + stBilling + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					string[] arrayCategory = mapiMessageItem.Categories;
+					// Only the first category is exported; a null or empty array throws and falls
+					// into the empty-field catch.
+					strCSVData += chrDblQuote + arrayCategory[0] + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					string stLocation = mapiMessageItem.Location;
+					strCSVData += chrDblQuote + stLocation + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				try
+				{
+					string stMileage = mapiMessageItem.Mileage;
+					strCSVData += chrDblQuote + stMileage + chrDblQuote + chrComma;
+				}
+				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
+
+				#endregion
+			}
+			catch
+			{
+			}
+			return strCSVData;
+		}
+
+		/// <summary>
+		/// Sets the profile path and flag from ~/Library/Thunderbird/Profiles; when absent, the
+		/// path is the text "Not Found" and Tab1NextFlag is set to 1, while the found branch leaves
+		/// Tab1NextFlag unchanged.
+		/// </summary>
+		public void FindThunderbirdPath()
+		{
+			string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+			folderPath = folderPath + "/Library/Thunderbird/Profiles";
+
+			if (System.IO.Directory.Exists(folderPath))
+			{
+				strThunderBPath = folderPath;
+				ThunderbirdInstallFlag = true;
+			}
+			else
+			{
+				strThunderBPath = "Not Found";
+				ThunderbirdInstallFlag = false;
+				Tab1NextFlag = 1;
+			}
+		}
+
+		/// <summary>
+		/// Treats a file as mbox when "From " or "From:" appears in its first 5000 bytes, or in the
+		/// whole file if it is shorter. Any I/O error returns false.
+		/// </summary>
+		bool CheckSignature(string fileName)
+		{
+			bool fileCheck = false;
+			try
+			{
+				byte[] bdata = null;
+				using (FileStream fileStreamfile = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+				{
+					if (fileStreamfile != null)
+					{
+						using (BinaryReader br = new BinaryReader(fileStreamfile))
+						{
+							long iFileLength = new FileInfo(fileName).Length;
+							// Files of exactly 5000 bytes take the else branch and are read whole,
+							// which gives the same result.
+							if (iFileLength > 5000)
+							{
+								bdata = br.ReadBytes(5000);
+
+								string stversion = System.Text.Encoding.UTF8.GetString(bdata);
+								fileCheck = stversion.Contains("From ");
+								if (fileCheck == false)
+								{
+									fileCheck = stversion.Contains("From:");
+								}
+							}
+							else
+							{
+								// The cast is safe because this branch only runs for lengths up to
+								// 5000.
+								bdata = br.ReadBytes((int)iFileLength);
+
+								string stversion = System.Text.Encoding.UTF8.GetString(bdata);
+								fileCheck = stversion.Contains("From ");
+								if (fileCheck == false)
+								{
+									fileCheck = stversion.Contains("From:");
+								}
+							}
+						}
+						fileStreamfile.Close();
+					}
+				}
+			}
+			catch
+			{
+			}
+
+			return fileCheck;
+		}
+
+		/// <summary>
+		/// Counts messages in the current input file into TotEmailCountList at the virtual index;
+		/// in folder mode each call adds one instead of opening the file.
+		/// </summary>
+		public void GetTotalMailsCount()
+		{
+			int iFileCount1 = iFileCount;
+			int iFileCountVirtual1 = iFileCountVirtual;
+
+			MboxrdStorageReader readerAsp = null;
+			FileStream fReader = null;
+
+			if (folderFlag == 0)
+			{
+				try
+				{
+					fReader = new FileStream(inputListFin[iFileCount1], FileMode.Open, FileAccess.Read);
+					MboxLoadOptions options = new MboxLoadOptions();
+					readerAsp = new MboxrdStorageReader(fReader, options);
+				}
+				catch (System.Exception e4)
+				{
+					string emessage = String.Format("{0} exception caught", e4);
+					Log.WriteErrorLog(" " + emessage + " in GetTotalMailsCount1 func");
+					// On open failure this returns before the cleanup below; a stream opened
+					// before the reader failed stays open until collected.
+					return;
+				}
+
+				int iTotCount = 0;
+				try
+				{
+					iTotCount = readerAsp.GetTotalItemsCount();
+					// On a count failure the list entry keeps its previous value.
+					TotEmailCountList[iFileCountVirtual1] = iTotCount;
+				}
+				catch (System.Exception e3)
+				{
+					string emessage = String.Format("{0} exception caught", e3);
+					Log.WriteErrorLog(" " + emessage + " in VC.GetTotalMailsCount2");
+				}
+
+
+			}
+			else
+			{
+				TotEmailCountList[iFileCountVirtual1] += 1;
+			}
+
+			// The reader is disposed before the stream it reads from is closed.
+			if (readerAsp != null)
+			{
+				readerAsp.Dispose();
+			}
+			if (fReader != null)
+			{
+				fReader.Close();
+			}
+		}
+
+		/// <summary>
+		/// Counts calendars by occurrences of BEGIN:VCALENDAR, ignoring case. The whole file is
+		/// loaded into memory.
+		/// </summary>
+		void GetTotCalendarCount()
+		{
+			byte[] data = File.ReadAllBytes(inputListFin[iFileCount]);
+			string documentTest = System.Text.Encoding.UTF8.GetString(data);
+
+			#region Find total no of 'BEGIN:VCALENDAR'
+			int removeCount = 0;
+			int iFileIndex = iFileCount;
+			int indexOfBeginVcnard = documentTest.IndexOf("BEGIN:VCALENDAR", 0, StringComparison.OrdinalIgnoreCase);
+			while (indexOfBeginVcnard != -1)
+			{
+				removeCount++;
+				// Search resumes 15 characters on, the length of the marker, so matches do not
+				// overlap; e.g. markers at 0 and 200 give a count of 2.
+				indexOfBeginVcnard = documentTest.IndexOf("BEGIN:VCALENDAR", indexOfBeginVcnard + 15, StringComparison.OrdinalIgnoreCase);
+			}
+			TotCalendarCountList[iFileIndex] = removeCount;
+			#endregion
+		}
+
+		/// <summary>
+		/// Returns an HTML page with the image as the body background; the path is inserted as is
+		/// inside single quotes, so a path containing a quote breaks the attribute.
+		/// </summary>
+		public string ImagePathToHtml(string imagePath)
+		{
+			string s = @"
+                            <HTML>
+                                <style>
+                                body {
+                                    background-position: top;
+	                                background-repeat: no-repeat;
+	                                background-size: contain;
+                                }
+                                </style>
+                                <body background='" + imagePath + @"'></body>
+                            </HTML>";
+
+			return s;
+		}
+	}
+}
