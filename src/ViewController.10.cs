@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using AppKit;
 using Aspose.Email;
+using LinkedResource = Aspose.Email.LinkedResource;
 using Aspose.Email.Clients.Imap;
 using Microsoft.Graph.Models;
 

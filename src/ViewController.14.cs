@@ -323,9 +323,9 @@ namespace MacMBoxExport
                 }
                 else if (StopButton.Title == "Show Report")
                 {
-                    // The report file lives under the user's Personal folder. Process.Start hands
+                    // The report file lives in the Desktop log folder. Process.Start hands
                     // the path to the system to open.
-                    Process.Start(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "/TalsaTix/TBConverter/SavingLog.txt");
+                    Process.Start(new ProcessStartInfo(Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "/TalsaTix/TBConverter/SavingLog.txt") { UseShellExecute = true });
                 }         
             }
             catch (Exception e)
@@ -343,7 +343,7 @@ namespace MacMBoxExport
             {
                 // The support address is opened through the system handler. Failures are only
                 // logged.
-                Process.Start(Constants.SUPPORTURL);
+                Process.Start(new ProcessStartInfo(Constants.SUPPORTURL) { UseShellExecute = true });
             }
             catch (Exception e)
             {

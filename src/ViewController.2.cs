@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using AppKit;
 using Foundation;
-using UniformTypeIdentifiers;
 using System.Threading;
 
 namespace MacMBoxExport {

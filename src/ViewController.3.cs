@@ -488,7 +488,7 @@ namespace MacMBoxExport
                 {
                     try
                     {
-                        System.Diagnostics.Process.Start(path);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
                     }
                     catch (System.Exception Ex)
                     {
@@ -501,7 +501,7 @@ namespace MacMBoxExport
                 // other types open the destination folder.
                 if (iExportType != 12 && iExportType != 11 && iExportType != 10 && iExportType != 9 && iExportType != 8)
                 {
-                    System.Diagnostics.Process.Start(strDestFilePathForDisplay);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
                 }
             }
             catch (System.Exception Ex)
@@ -556,7 +556,7 @@ namespace MacMBoxExport
                     path = path + @"/TalsaTix/TBConverter/SavingLog.txt";
                     try
                     {
-                        System.Diagnostics.Process.Start(path);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
                     }
                     catch (System.Exception Ex)
                     {
@@ -566,7 +566,7 @@ namespace MacMBoxExport
                 }
                 if (iExportType != 12 && iExportType != 11 && iExportType != 10 && iExportType != 9 && iExportType != 8)
                 {
-                    System.Diagnostics.Process.Start(strDestFilePathForDisplay);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strDestFilePathForDisplay) { UseShellExecute = true });
                     // A null path becomes an empty string, so the argument is never null.
                     System.Diagnostics.Process.Start("open", "\"" + (strDestFilePathTab3 ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
                 }

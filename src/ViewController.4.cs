@@ -883,7 +883,7 @@ namespace MacMBoxExport
                                 // plain file.
                                 fileCountofImport = fileI + 1;
                             }
-                            ReadFolderStructure(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport);
+                            ReadFolderStructureEWS(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport, "");
                             // Progress grows by one share per source, for example the 3rd of 4
                             // sources gives 75.0.
                             FileProgress = ProgressValue * iFileCountForDispaly;

@@ -960,9 +960,8 @@ namespace MacMBoxExport
                 string strTemp;
                 while ((strTemp = m_streamReader.ReadLine()) != null)
                 {
-                    // Lines here are decrypted with Constants.ENC_DEC_KEY, while writing and
-                    // CheckProductType use Constants.SECURITY_KEY.
-                    string str1 = Security.Decrypt(strTemp, Constants.ENC_DEC_KEY);
+                    // Lines are decrypted with Constants.SECURITY_KEY, the key they are written with.
+                    string str1 = Security.Decrypt(strTemp, Constants.SECURITY_KEY);
                     if (str1.Contains(strDataToRead))
                     {
                         // The value is what follows the first strDataToRead.Length characters. It

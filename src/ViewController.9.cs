@@ -9,12 +9,11 @@ using Microsoft.Graph.Models;
 using Aspose.Email.Mapi;
 using Aspose.Email.Tools;
 using Aspose.Email;
+using LinkedResource = Aspose.Email.LinkedResource;
 using Microsoft.Kiota.Abstractions.Authentication;
 using Address = Aspose.Email.Address;
 using System.Threading.Tasks;
-using Microsoft.Graph.Drives.Item.Items.Item.Workbook.Functions.Message;
 using System.Linq;
-using UserNotifications;
 
 using SD = System.Drawing;
 using ED = Aspose.Email.Tools.Search.ExecutionData;

@@ -24,6 +24,33 @@ namespace MacMBoxExport
             public string col2;
         }
 
+        [Action("NextButtonClick:")]
+        partial void NextButtonClick (NSObject sender);
+
+        partial void PopupExportTypeClick (NSObject sender);
+
+        partial void StopButtonClick (NSObject sender);
+
+        partial void Tab1Email1Radio (NSObject sender);
+
+        partial void Tab1Email2SelectFileClick (NSObject sender);
+
+        partial void Tab1Email2SelectFolderClick (NSObject sender);
+
+        partial void Tab1EmailSelection (NSObject sender);
+
+        partial void Tab1UserSelection (NSObject sender);
+
+        partial void Tab2AddFilesClick (NSObject sender);
+
+        partial void Tab2AddFolderClick (NSObject sender);
+
+        partial void Tab2RemoveAllClick (NSObject sender);
+
+        partial void Tab2RemoveClick (NSObject sender);
+
+        partial void Tab3StopButtonClick (NSObject sender);
+
         void ReleaseDesignerOutlets ()
         {
             if (ActLic != null) {

@@ -3,17 +3,11 @@ using System.IO;
 using AppKit;
 using Foundation;
 using System.Diagnostics;
-using WeltaDor;
 using Microsoft.Kiota.Abstractions.Authentication;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
 using System.Timers;
 using System.Data;
-using Syncfusion.HtmlConverter;
-using Syncfusion.DocIORenderer;
-using Syncfusion.Pdf;
-using Syncfusion.DocIO;
-using Syncfusion.DocIO.DLS;
 using System.Drawing;
 
 namespace MacMBoxExport
@@ -252,7 +246,7 @@ namespace MacMBoxExport
             {
                 // Opens the link through the default handler. A failure is only logged, and the
                 // user sees no alert.
-                System.Diagnostics.Process.Start(Constants.BUYURL);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(Constants.BUYURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -270,7 +264,7 @@ namespace MacMBoxExport
             try
             {
                 // As with the buy link, a failure is only logged and nothing is shown to the user.
-                System.Diagnostics.Process.Start(Constants.HELPURL);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(Constants.HELPURL) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

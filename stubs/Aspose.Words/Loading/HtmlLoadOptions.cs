@@ -1,0 +1,14 @@
+// Replacement for Aspose.Words' load options, written from the app's calls: the encoding the HTML is read with.
+using System.Text;
+
+namespace Aspose.Words.Loading
+{
+    public class LoadOptions
+    {
+        public Encoding Encoding { get; set; }
+    }
+
+    public class HtmlLoadOptions : LoadOptions
+    {
+    }
+}
