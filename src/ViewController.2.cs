@@ -687,11 +687,18 @@ namespace MacMBoxExport {
 						});
 						int flag = 0;
 						FileInfo fileInfoLocal = new FileInfo (file);
-						// A single selected file is checked by name or by signature only. The
-						// Tab1NextFlag csv/ics filter does not apply to it.
+						// A single selected file is checked as the folder files are: by the csv/ics
+						// filter when Tab1NextFlag is 2, else by name or by signature.
 						if (fileInfoLocal.Length > 0) {
 							//Look for specified file types
-							if (file.ToLower ().EndsWith ("mbox", StringComparison.CurrentCultureIgnoreCase) == true ||
+							if (Tab1NextFlag == 2) {
+								if ((file.ToLower ().EndsWith ("csv", StringComparison.CurrentCultureIgnoreCase) == true) ||
+									file.ToLower ().EndsWith ("ics", StringComparison.CurrentCultureIgnoreCase) == true) {
+									flag = 0;
+								} else {
+									flag = 1;
+								}
+							} else if (file.ToLower ().EndsWith ("mbox", StringComparison.CurrentCultureIgnoreCase) == true ||
 							file.ToLower ().EndsWith ("mbx", StringComparison.CurrentCultureIgnoreCase) == true ||
 							file.ToLower ().EndsWith ("mbs") == true ||
 							file.ToLower ().StartsWith ("mbox") == true)//general naming without extension
