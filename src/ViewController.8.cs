@@ -2543,6 +2543,61 @@ namespace MacMBoxExport
 								Log.WriteErrorLog(" " + strErrMsg+" RFS.103");
 							}
 						}
+						else if (iSavingType == 1 || iSavingType == 2 || iSavingType == 3 || iSavingType == 5 || iSavingType == 6)
+						{
+							try
+							{
+								// One file per mail, named by the chosen convention, as in the DOC branch.
+								Aspose.Email.SaveOptions[] saveOptions = { null, Aspose.Email.SaveOptions.DefaultEml, Aspose.Email.SaveOptions.DefaultEmlx, Aspose.Email.SaveOptions.DefaultMsgUnicode, null, Aspose.Email.SaveOptions.DefaultHtml, Aspose.Email.SaveOptions.DefaultMhtml };
+								string[] strExtensions = { "", ".eml", ".emlx", ".msg", "", ".html", ".mht" };
+								if (fileCountInFolder > 0)
+								{
+									iCurrentMsgCount = fileCountInFolder;
+								}
+								string fullName = GetSavingName(appendmsg, aMailMessage, iCurrentMsgCount);
+								string strFiledir = folderPath + "/" + fullName + strExtensions[iSavingType];
+								if (System.IO.File.Exists(strFiledir))//filename already exists
+								{
+									strFiledir = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + strExtensions[iSavingType];
+								}
+								aMailMessage.Save(strFiledir, saveOptions[iSavingType]);
+								iTotMailConverted++;
+								TotConvertedEmailCountList[iCurrentFileNo] = iTotMailConverted;
+								Tab4ItemStatusUpdateStr = "Email - " + aMailMessage.Subject;
+							}
+							catch(Exception ex)
+							{
+								string strErrMsg = string.Format("{0} exception caught", ex);
+								Log.WriteErrorLog(" " + strErrMsg+" RFS.112");
+							}
+						}
+						else if (iSavingType == 4 || iSavingType == 7)
+						{
+							try
+							{
+								// MBOX and CSV write one file per source, named after it, in its export folder.
+								string strFiledir = folderPath + "/" + System.IO.Path.GetFileNameWithoutExtension(strTreePath) + (iSavingType == 4 ? ".mbox" : ".csv");
+								if (iSavingType == 4)
+								{
+									using (Aspose.Email.Storage.Mbox.MboxrdStorageWriter writer = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strFiledir, true))
+									{
+										writer.WriteMessage(aMailMessage);
+									}
+								}
+								else
+								{
+									System.IO.File.AppendAllText(strFiledir, GetCSVStringFromEmail(appendmsg, aMailMessage, folderPath) + "\r\n");
+								}
+								iTotMailConverted++;
+								TotConvertedEmailCountList[iCurrentFileNo] = iTotMailConverted;
+								Tab4ItemStatusUpdateStr = "Email - " + aMailMessage.Subject;
+							}
+							catch(Exception ex)
+							{
+								string strErrMsg = string.Format("{0} exception caught", ex);
+								Log.WriteErrorLog(" " + strErrMsg+" RFS.113");
+							}
+						}
 					}
 					catch(Exception ex)
 					{

@@ -17,6 +17,11 @@ public sealed class AppSession : IDisposable
     public string Desktop => Path.Combine(Home, "Desktop");
     public string LogDir => Path.Combine(Desktop, "TalsaTix", "TBConverter");
 
+    public AppSession()
+    {
+        Directory.CreateDirectory(Desktop);
+    }
+
     static string Meta(string key) => typeof(AppSession).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == key).Value;
 
     /// <summary>Writes a file under the session's home and returns its full path.</summary>
@@ -28,9 +33,7 @@ public sealed class AppSession : IDisposable
         return path;
     }
 
-    public string Run(params string[] commands) => RunFor(180, commands);
-
-    public string RunFor(int seconds, params string[] commands)
+    public string Run(params string[] commands)
     {
         var psi = new ProcessStartInfo("dotnet", Path.Combine(AppDir, "MacMBoxExport.dll"))
         {
@@ -53,7 +56,7 @@ public sealed class AppSession : IDisposable
             process.StandardInput.WriteLine(command);
         }
         process.StandardInput.Close();
-        if (!process.WaitForExit(seconds * 1000))
+        if (!process.WaitForExit(180000))
         {
             process.Kill(true);
             throw new TimeoutException("app did not end:\n" + stdout.Result + stderr.Result);

@@ -46,7 +46,7 @@ public static class Mail
     /// <summary>A profile with Inbox, Sent, Work.sbd/Projects and an empty Trash.</summary>
     public static void Profile(AppSession app)
     {
-        app.File(LocalFolders + "/Inbox", Mbox(Message("Hello Ünïcødé", "plain body"), Message("Html one", null, "<p>Some <b>bold</b> text</p>"), Message("With file", "see attached", attachmentName: "notes.txt")));
+        app.File(LocalFolders + "/Inbox", Mbox(Message("Hello Ünïcødé", "plain body"), Message("Html one", null, "<p>Some <b>bold</b> text</p>", minute: 1), Message("With file", "see attached", attachmentName: "notes.txt", minute: 2)));
         app.File(LocalFolders + "/Sent", Plain("sent", 2));
         app.File(LocalFolders + "/Work.sbd/Projects", Plain("project", 2));
         app.File(LocalFolders + "/Trash", "");
