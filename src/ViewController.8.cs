@@ -1735,7 +1735,7 @@ namespace MacMBoxExport
 								Log.WriteErrorLog(" " + strErrMsg+" RFS.103");
 							}
 						}
-						else if (iSavingType == 15)
+						else if (iSavingType == 15 || iSavingType == 13)
 						{
 							try
 							{
@@ -2049,11 +2049,12 @@ namespace MacMBoxExport
 								strPrintInfoHTML = strPrintInfoHTML + "</body>" + "</html>";
 								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
 								string strDestFilePath = "";
-								strDestFilePath = folderPath + "/" + fullName + ".docx";
+								string strDocExt = iSavingType == 13 ? ".pdf" : ".docx";
+								strDestFilePath = folderPath + "/" + fullName + strDocExt;
 								if (System.IO.File.Exists(strDestFilePath))//filename already exists
 								{
 									strDestFilePath = string.Empty;
-									strDestFilePath = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + ".docx";
+									strDestFilePath = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + strDocExt;
 								}
 								try
 								{
@@ -2063,11 +2064,11 @@ namespace MacMBoxExport
 										string temp8 = "";
 										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
 										strFiledir = temp8;
-										strFiledir += ".docx";
+										strFiledir += strDocExt;
 										n8 = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".docx";
+											strFiledir = temp8 + "_" + n8.ToString() + strDocExt;
 											n8++;
 										}
 									}
@@ -2084,7 +2085,7 @@ namespace MacMBoxExport
 								}
 								else
 								{
-									strDestFilePath = folderPath + "/" + iCurrentMsgCount.ToString() + ".docx";
+									strDestFilePath = folderPath + "/" + iCurrentMsgCount.ToString() + strDocExt;
 								}
 								try
 								{
@@ -2095,8 +2096,12 @@ namespace MacMBoxExport
 									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
 									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
 									// Same pipeline as the DOC branch; only the output format here
-									// is DOCX.
-									doc.Save(strDestFilePath, Aspose.Words.SaveFormat.Docx);
+									// is DOCX, or PDF for type 13, which the demo edition stamps.
+									doc.Save(strDestFilePath, iSavingType == 13 ? Aspose.Words.SaveFormat.Pdf : Aspose.Words.SaveFormat.Docx);
+									if (iSavingType == 13 && strProductType == "1")
+									{
+										WaterMarkPdf(strDestFilePath);
+									}
 								}
 								catch (Exception ex)
 								{
@@ -2121,10 +2126,14 @@ namespace MacMBoxExport
 									{
 										System.IO.File.Delete(strFiledirN);
 									}
-									string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
-									foreach (string file in files)
+									// A PDF's attachments stay beside it when "PDF attachments" is on.
+									if (iSavingType != 13 || !bTab4PdfAttFlag)
 									{
-										System.IO.File.Delete(file);
+										string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
+										foreach (string file in files)
+										{
+											System.IO.File.Delete(file);
+										}
 									}
 								}
 								catch(Exception ex)
