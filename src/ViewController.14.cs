@@ -255,11 +255,11 @@ namespace MacMBoxExport
                 {
                     // In mode 2, every branch disables Tab4PopupNameCon, whatever format is
                     // selected.
-                    if (Tab4PopupExportType.SelectedItem.Title == "PST")
+                    if (Tab4PopupExportType1.SelectedItem.Title == "PST")
                     {
                         Tab4PopupNameCon.Enabled = false;
                     }
-                    else if (Tab4PopupExportType.SelectedItem.Title == "ICS")
+                    else if (Tab4PopupExportType1.SelectedItem.Title == "ICS")
                     {
                         Tab4PopupNameCon.Enabled = false;
                     }
@@ -268,7 +268,7 @@ namespace MacMBoxExport
                         Tab4PopupNameCon.Enabled = false;
                     }
 
-                    if (Tab4PopupExportType.SelectedItem.Title == "PST")
+                    if (Tab4PopupExportType1.SelectedItem.Title == "PST")
                     {
                         Tab4ExportOptionDesc.StringValue = "It exports data as .pst file.";
                     }

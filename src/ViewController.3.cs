@@ -673,7 +673,7 @@ namespace MacMBoxExport
         {
             if (Tab1NextFlag == 2)
             {
-                if (Tab4PopupExportType.SelectedItem.Title == "PST")
+                if (Tab4PopupExportType1.SelectedItem.Title == "PST")
                 {
                     iExportType = 0;
                 }

@@ -861,6 +861,10 @@ namespace MacMBoxExport
 													{
 														strNam = folderPath + "/" + "Contact_" + iCountVcard.ToString() + ".vcf";
 														strFiledirN = folderPath + "/" + "AllContacts" + ".vcf";
+														// The card that ConvertCSVVCF made is written on its own and
+														// added to AllContacts.vcf.
+														System.IO.File.WriteAllText(strNam, strTempMail + "END:VCARD\r\n");
+														System.IO.File.AppendAllText(strFiledirN, strTempMail + "END:VCARD\r\n");
 														// Other modes convert the round-tripped MSG back to
 														// a contact item and hand it to CreateSingleContact.
 														// Nothing is counted if the conversion gives null.

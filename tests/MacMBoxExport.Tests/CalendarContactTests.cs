@@ -1,0 +1,71 @@
+using System.Text.Json;
+
+namespace MacMBoxExport.Tests;
+
+/// <summary>Mode 2: CSV contacts and ICS calendars to PST and to VCF / ICS files.</summary>
+public class CalendarContactTests
+{
+    static string Contacts(int count) =>
+        "First Name,Last Name,E-mail Address,Mobile Phone,Company\n" +
+        string.Concat(Enumerable.Range(0, count).Select(i => $"Anna{i},Smith{i},anna{i}@example.com,+1 555 01{i:00},Acme\n"));
+
+    /// <summary>One VCALENDAR block per event, as the app's calendar reader takes them.</summary>
+    static string Events(int count) => string.Concat(Enumerable.Range(0, count).Select(i =>
+        "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:e" + i + "@example.com\r\nDTSTAMP:20240101T000000Z\r\n" +
+        $"DTSTART:202402{i + 1:00}T100000Z\r\nDTEND:202402{i + 1:00}T110000Z\r\nSUMMARY:Meeting {i}\r\n" +
+        "ATTENDEE;CN=Ben:mailto:ben@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n"));
+
+    static string Export(AppSession app, string type, int contacts, int events)
+    {
+        string csv = app.File("m2/contacts.csv", Contacts(contacts));
+        string ics = app.File("m2/cal.ics", Events(events));
+        return app.Run("click Tab1UserSelectionRadio2", "click NextButton", "choose " + csv + " " + ics, "click Tab2AddFiles",
+            "click NextButton", "wait Tab3WaitMessage2 complete", "click NextButton", "pick Tab4PopupExportType1 " + type,
+            "click NextButton", "wait StopButton Report", "show", "quit");
+    }
+
+    [Fact]
+    public void PstHoldsContactAndCalendarFolders()
+    {
+        using var app = new AppSession();
+        Export(app, "PST", 2, 2);
+        string pst = Directory.GetFiles(ExportTests.OutDir(app), "*.pst").Single();
+        var items = File.ReadAllLines(pst).Select(l => JsonDocument.Parse(l).RootElement).ToList();
+        var classes = items.Where(i => i.GetProperty("op").GetString() == "folder").Select(i => i.GetProperty("name").GetString() + ":" + i.GetProperty("class").GetString());
+        Assert.Contains("contacts:IPF.Contact", classes);
+        Assert.Contains("cal:IPF.Appointment", classes);
+        var contact = items.First(i => i.GetProperty("op").GetString() == "contact").GetProperty("fields");
+        Assert.Equal("Anna0 Smith0", contact.GetProperty("NameInfo").GetProperty("DisplayName").GetString());
+        Assert.Equal("anna0@example.com", contact.GetProperty("ElectronicAddresses").GetProperty("Email1").GetProperty("EmailAddress").GetString());
+        Assert.Equal("+1 555 0100", contact.GetProperty("Telephones").GetProperty("MobileTelephoneNumber").GetString());
+        string ics = items.Last(i => i.GetProperty("op").GetString() == "appointment").GetProperty("ics").GetString();
+        Assert.Contains("SUMMARY:DEMO Meeting 1", ics);
+        Assert.Contains("DTSTART:20240202T100000Z", ics);
+        Assert.Contains("mailto:ben@example.com", ics);
+    }
+
+    [Fact]
+    public void IcsChoiceWritesVcfForContactsAndIcsForCalendars()
+    {
+        using var app = new AppSession();
+        Export(app, "ICS", 2, 3);
+        string all = File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "contacts/AllContacts.vcf"));
+        Assert.Equal(2, all.Split("BEGIN:VCARD").Length - 1);
+        Assert.Contains("EMAIL;TYPE=HOME,INTERNET,pref:anna1@example.com", all);
+        Assert.Contains("FN:Anna0 Smith0", File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "contacts/Contact_0.vcf")));
+        string calendars = File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "cal/AllCalendars.ics"));
+        Assert.Equal(3, calendars.Split("BEGIN:VEVENT").Length - 1);
+        Assert.Contains("SUMMARY:DEMO Meeting 2", calendars);
+    }
+
+    [Fact]
+    public void DemoConvertsTheFirst25ContactsAndEvents()
+    {
+        using var app = new AppSession();
+        string output = Export(app, "ICS", 30, 27);
+        Assert.Contains("contacts.csv | 0 | 25 | 0 | 0 | Complete", output);
+        Assert.Contains("cal.ics | 0 | 0 | 25 | 0 | Complete", output);
+        Assert.Contains("ALERT: Trial version", output);
+        Assert.Equal(25, File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "cal/AllCalendars.ics")).Split("SUMMARY:DEMO ").Length - 1);
+    }
+}
