@@ -2611,6 +2611,38 @@ namespace MacMBoxExport
 								Log.WriteErrorLog(" " + strErrMsg+" RFS.113");
 							}
 						}
+						else if (iSavingType == 8 || iSavingType == 10 || iSavingType == 12)
+						{
+							// Append retry loop for one message, as in the Graph branch: a failed append asks the
+							// user to abort the file, retry on a new connection or skip the message.
+							while (true)
+							{
+								try
+								{
+									imapClient.AppendMessage(folderPath, aMailMessage);
+									iTotMailConverted++;
+									TotConvertedEmailCountList[iCurrentFileNo] = iTotMailConverted;
+									Tab4ItemStatusUpdateStr = "Email - " + aMailMessage.Subject;
+									break;
+								}
+								catch(Exception ex)
+								{
+									string strErrMsg = string.Format("{0} exception caught", ex);
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.114");
+									IMAPAppendAlertReturnFlag = 2;
+									BeginInvokeOnMainThread(delegate {
+										IMAPAppendAlert();
+									});
+									while (System.Threading.Volatile.Read(ref IMAPAppendAlertReturnFlag) == 2)
+									{
+									}
+									if (IMAPAppendAlertReturnFlag == 1)
+									{
+										break;
+									}
+								}
+							}
+						}
 					}
 					catch(Exception ex)
 					{
