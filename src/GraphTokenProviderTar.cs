@@ -19,9 +19,13 @@ namespace MacMBoxExport
 
         public GraphTokenProviderTar(AccessParameters accessParams)
         {
-            _app = PublicClientApplicationBuilder.Create(accessParams.ClientId)
-                .WithRedirectUri("http://localhost:64547")
-                .WithAuthority(Microsoft.Identity.Client.AzureCloudInstance.AzurePublic, "common", true)
+            // MACMBOX_AUTHORITY_HOST can point sign-in at another authority host; unset, the
+            // public cloud stays.
+            string authorityHost = Environment.GetEnvironmentVariable("MACMBOX_AUTHORITY_HOST");
+            PublicClientApplicationBuilder builder = PublicClientApplicationBuilder.Create(accessParams.ClientId)
+                .WithRedirectUri("http://localhost:64547");
+            _app = (authorityHost == null ? builder.WithAuthority(Microsoft.Identity.Client.AzureCloudInstance.AzurePublic, "common", true)
+                : builder.WithAuthority(authorityHost, "common", true).WithInstanceDiscovery(false))
                 .Build();
 
             _scopes = new string[] { accessParams.ApiUrl };

@@ -23,8 +23,28 @@ namespace MacMBoxExport
             // The delay keeps the method truly asynchronous, so callers awaiting it still yield
             // once.
             await Task.Delay(50);
+            try
+            {
+                AccessParameters parameters = new AccessParameters();
 
-            return 1;
+                parameters.TenantId = Constants.DT;
+                parameters.ClientId = Constants.DC;
+                parameters.ClientSecret = Constants.TC;
+                parameters.UserId = "";
+
+                // The interactive sign-in sets Constants.resultTar and Constants.iAsyncThreadRet.
+                Constants.tokenProviderTar = new GraphTokenProviderTar(parameters);
+                Constants.tokenProviderTar.GetAccessToken();
+                return Constants.resultTar == null ? 1 : 0;
+            }
+            catch (Exception ex)
+            {
+                string strLine = string.Format("{0} exception caught", ex);
+                Log.WriteErrorLog(" " + strLine + " in DL.T2EL.001");
+                // The worker waits for this flag, so a failed sign-in must set it too.
+                Constants.iAsyncThreadRet = 1;
+                return 1;
+            }
         }
 
 		//**********************************************************************************
@@ -34,7 +54,13 @@ namespace MacMBoxExport
             {
                 // If this throws, the previous client stays in Constants.graphClientTar and the
                 // error is only logged.
-                Constants.graphClientTar = new Microsoft.Graph.GraphServiceClient(new CustomTokenCredential(Constants.resultTar.AccessToken));
+                // MACMBOX_GRAPH_URL can point the client at another Graph host; unset, the SDK's
+                // default stays.
+                Constants.graphClientTar = new Microsoft.Graph.GraphServiceClient(new CustomTokenCredential(Constants.resultTar.AccessToken), null, Environment.GetEnvironmentVariable("MACMBOX_GRAPH_URL"));
+                // The SDK's backing store sends only the values changed since a model was last
+                // posted, so a retry that posts the same model again would send it empty: the
+                // plain JSON writer sends every value each time.
+                Microsoft.Kiota.Abstractions.Serialization.SerializationWriterFactoryRegistry.DefaultInstance.ContentTypeAssociatedFactories["application/json"] = new Microsoft.Kiota.Serialization.Json.JsonSerializationWriterFactory();
 			}
             catch (Exception ex)
             {
