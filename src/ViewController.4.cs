@@ -714,7 +714,7 @@ namespace MacMBoxExport
                                     this.CreateIMAPFolder(ref strImapFolderName, imapClient);
                                 }
                                 // exportPath carries the remote folder name into
-                                // ReadFolderStructure.
+                                // ReadFolderStructureEWS.
                                 exportPath = strImapFolderName; //variable is getting used in later code
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);

@@ -16,8 +16,9 @@ namespace MacMBoxExport
 	{	
 		/// <summary>
 		/// Converts one input file into the chosen output. iSavingType 0 adds items to the given
-		/// data-file folder. 9 and 11 upload through Microsoft Graph. 14, 15 and 16 write per-email
-		/// DOC, DOCX and TXT files under folderPath. Mailbox files go through the message loop; CSV
+		/// data-file folder. 9 and 11 upload through Microsoft Graph, 8, 10 and 12 append to the IMAP
+		/// folder folderPath. 1, 2, 3, 5, 6, 13, 14, 15 and 16 write per-email EML, EMLX, MSG, HTML,
+		/// MHT, PDF, DOC, DOCX and TXT files under folderPath; 4 and 7 one MBOX or CSV file per input. Mailbox files go through the message loop; CSV
 		/// and ICS files are turned into contact and calendar items. Every error is logged under
 		/// its own RFS or VC code and processing goes on wherever the code allows.
 		/// </summary>

@@ -149,16 +149,6 @@ namespace Aspose.Email.Mapi
 
         public MapiCalendarAttendees Attendees
         {
-            get
-            {
-                MapiCalendarAttendees a = new MapiCalendarAttendees();
-                foreach (Attendee at in ev.Attendees)
-                {
-                    a.AppointmentRecipients.Items.Add(new MailAddress(Ics.Email(at.Value), at.CommonName));
-                    a.ResponseRequested |= at.Rsvp;
-                }
-                return a;
-            }
             set
             {
                 ev.Attendees.Clear();

@@ -6,6 +6,7 @@
 // SecurityOptions: SSLImplicit alone = TLS on connect, SSLExplicit alone = STARTTLS, anything else
 // (Auto, UseDefault, combinations) = TLS on port 993, else STARTTLS when the server offers it.
 // The Graph and Exchange interfaces are only declared: the app declares fields of them and calls none.
+// ITokenProvider and OAuthToken are names only: the app implements the one and makes the other; nothing reads them.
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -27,18 +28,13 @@ namespace Aspose.Email.Clients
 
     public class OAuthToken
     {
-        private readonly string token;
-
         public OAuthToken(string token)
         {
-            this.token = token;
         }
     }
 
     public interface ITokenProvider
     {
-        OAuthToken GetAccessToken();
-        OAuthToken GetAccessToken(bool ignoreExistingToken);
     }
 }
 

@@ -147,19 +147,6 @@ namespace Aspose.Email.Mapi
             }
         }
 
-        /// <summary>Writes a .msg file (a contact as a contact item).</summary>
-        public void Save(string path)
-        {
-            if (item is MapiContact contact)
-            {
-                contact.Save(path, ContactSaveFormat.Msg);
-            }
-            else
-            {
-                Mail.Save(path, SaveOptions.DefaultMsgUnicode);
-            }
-        }
-
         private static string Display(MailAddressCollection list)
         {
             return string.Join("; ", list.Select(a => a.DisplayName.Length > 0 ? a.DisplayName : a.Address));

@@ -18,7 +18,7 @@ namespace Aspose.Words
         internal readonly List<List<(string Text, bool Bold)>> Paragraphs = new List<List<(string Text, bool Bold)>>();
         private List<(string Text, bool Bold)> current = new List<(string Text, bool Bold)>();
 
-        public Document(Stream stream, LoadOptions loadOptions)
+        public Document(Stream stream, HtmlLoadOptions loadOptions)
         {
             // The whole stream is the page, wherever its position was left.
             if (stream.CanSeek)

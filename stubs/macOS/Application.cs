@@ -51,9 +51,9 @@ namespace AppKit
 
         public virtual NSApplicationDelegate Delegate { get; set; }
 
+        // Nothing to set up: Main (Host.Run) loads the storyboard and runs the main-thread queue.
         public static void Init()
         {
-            Host.Init();
         }
 
         public static void Main(string[] args)
@@ -87,16 +87,13 @@ namespace AppKit
 
     public class NSStoryboardSegue : NSObject
     {
-        internal NSStoryboardSegue(string identifier, NSObject source, NSObject destination)
+        internal NSStoryboardSegue(string identifier, NSObject destination)
         {
             Identifier = identifier;
-            SourceController = source;
             DestinationController = destination;
         }
 
         public virtual string Identifier { get; }
-
-        public virtual NSObject SourceController { get; }
 
         public virtual NSObject DestinationController { get; }
     }
@@ -105,10 +102,6 @@ namespace AppKit
     {
         private NSView view;
         private bool loaded;
-
-        public NSViewController()
-        {
-        }
 
         public NSViewController(IntPtr handle) : base(handle)
         {
@@ -148,10 +141,6 @@ namespace AppKit
         }
 
         public virtual void ViewWillAppear()
-        {
-        }
-
-        public virtual void ViewDidAppear()
         {
         }
 

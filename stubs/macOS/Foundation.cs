@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using AppKit;
 
 namespace Foundation
@@ -22,36 +21,6 @@ namespace Foundation
         public void BeginInvokeOnMainThread(Action action)
         {
             Host.Post(action);
-        }
-
-        public void InvokeOnMainThread(Action action)
-        {
-            if (Host.OnMainThread)
-            {
-                action();
-                return;
-            }
-            Exception error = null;
-            using (var done = new ManualResetEventSlim())
-            {
-                Host.Post(() =>
-                {
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                    done.Set();
-                });
-                done.Wait();
-            }
-            if (error != null)
-            {
-                throw error;
-            }
         }
 
         public void Dispose()

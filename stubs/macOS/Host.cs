@@ -20,22 +20,10 @@ namespace AppKit
         private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private static readonly BlockingCollection<Action> input = new BlockingCollection<Action>();
         private static readonly List<Scene> presented = new List<Scene>();
-        private static Thread mainThread;
         private static Storyboard storyboard;
         private static Scene main;
         internal static readonly ConcurrentQueue<nint> Replies = new ConcurrentQueue<nint>();
         internal static readonly ConcurrentQueue<string[]> Choices = new ConcurrentQueue<string[]>();
-
-        // Without a running host (no NSApplication.Init) every thread counts as the main thread.
-        internal static bool OnMainThread
-        {
-            get { return mainThread == null || Thread.CurrentThread == mainThread; }
-        }
-
-        internal static void Init()
-        {
-            mainThread = Thread.CurrentThread;
-        }
 
         internal static void Post(Action action)
         {
@@ -58,10 +46,6 @@ namespace AppKit
 
         internal static void Run()
         {
-            if (mainThread == null)
-            {
-                Init();
-            }
             string dir = AppContext.BaseDirectory;
             storyboard = new Storyboard(Path.Combine(dir, PlistString(Path.Combine(dir, "Info.plist"), "NSMainStoryboardFile") + ".storyboard"));
             NSApplication.SharedApplication.Delegate = storyboard.CreateAppDelegate();
@@ -100,13 +84,12 @@ namespace AppKit
             return k.ElementsAfterSelf().First().Value;
         }
 
-        // Appearance as AppKit orders it: View (loads it, ViewDidLoad), AwakeFromNib, ViewWillAppear, ViewDidAppear.
+        // Appearance as AppKit orders it: View (loads it, ViewDidLoad), AwakeFromNib, ViewWillAppear.
         private static void Appear(Scene scene)
         {
             NSView view = scene.Controller.View;
             scene.Controller.AwakeFromNib();
             scene.Controller.ViewWillAppear();
-            scene.Controller.ViewDidAppear();
         }
 
         internal static void PerformSegue(Scene source, string identifier, XElement destination, NSObject sender)
@@ -114,7 +97,7 @@ namespace AppKit
             string title;
             XElement content = storyboard.ContentOf(destination, out title);
             Scene scene = storyboard.Instantiate(content, title);
-            source.Controller.PrepareForSegue(new NSStoryboardSegue(identifier, source.Controller, scene.Controller), sender);
+            source.Controller.PrepareForSegue(new NSStoryboardSegue(identifier, scene.Controller), sender);
             presented.Add(scene);
             Appear(scene);
         }

@@ -206,7 +206,6 @@ namespace AppKit
                     string type = (string)cell?.Attribute("type");
                     button.SetButtonType(type == "radio" ? NSButtonType.Radio : type == "check" ? NSButtonType.Switch : NSButtonType.MomentaryPushIn);
                     button.Title = (string)cell?.Attribute("title") ?? "";
-                    button.AllowsMixedState = (string)cell?.Attribute("allowsMixedState") == "YES";
                     string state = (string)cell?.Attribute("state");
                     button.State = state == "on" ? NSCellStateValue.On : state == "mixed" ? NSCellStateValue.Mixed : NSCellStateValue.Off;
                     return button;
@@ -225,8 +224,6 @@ namespace AppKit
                 case "comboBox":
                     NSTextField field = e.Name == "textField" ? new NSTextField() : e.Name == "comboBox" ? new NSComboBox() : new NSSecureTextField();
                     field.StringValue = (string)cell?.Attribute("title") ?? "";
-                    field.Editable = (string)cell?.Attribute("editable") == "YES";
-                    field.Selectable = field.Editable || (string)cell?.Attribute("selectable") == "YES";
                     return field;
                 case "progressIndicator":
                     return new NSProgressIndicator { DoubleValue = (double?)e.Attribute("doubleValue") ?? 0 };
@@ -248,13 +245,11 @@ namespace AppKit
             return null;
         }
 
-        // What every element may carry: id, hidden, tag, enabled, tool tip, identifier, userLabel.
+        // What every element may carry that the host reads: id, hidden, tag, enabled, userLabel.
         private static void Common(XElement e, NSView v, Scene scene, Dictionary<string, NSObject> objects, List<KeyValuePair<NSControl, XElement>> wired)
         {
             objects[(string)e.Attribute("id") ?? Guid.NewGuid().ToString()] = v;
             v.Hidden = (string)e.Attribute("hidden") == "YES";
-            v.Identifier = (string)e.Attribute("identifier");
-            v.ToolTip = (string)e.Elements("string").FirstOrDefault(s => (string)s.Attribute("key") == "toolTip");
             var control = v as NSControl;
             if (control != null)
             {

@@ -99,8 +99,6 @@ namespace AppKit
 
     public class NSOutlineView : NSTableView
     {
-        internal readonly HashSet<NSObject> Expanded = new HashSet<NSObject>();
-
         public new virtual NSOutlineViewDataSource DataSource { get; set; }
 
         public new virtual NSOutlineViewDelegate Delegate { get; set; }
@@ -110,9 +108,9 @@ namespace AppKit
             get { return Rows().Count; }
         }
 
+        // Every row is listed expanded (see Rows).
         public virtual void ExpandItem(NSObject item, bool expandChildren)
         {
-            Expanded.Add(item);
         }
 
         // Every row of the tree, expanded or not, in display order, with its depth.

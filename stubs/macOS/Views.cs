@@ -50,14 +50,6 @@ namespace AppKit
         internal NSView Superview;
         internal NSWindow OwnWindow;
 
-        public NSView()
-        {
-        }
-
-        public NSView(IntPtr handle) : base(handle)
-        {
-        }
-
         public virtual bool Hidden { get; set; }
 
         public virtual string ToolTip { get; set; }
@@ -111,10 +103,6 @@ namespace AppKit
     {
     }
 
-    public class NSTextFieldCell : NSCell
-    {
-    }
-
     public class NSControl : NSView
     {
         private NSCell cell;
@@ -151,12 +139,6 @@ namespace AppKit
 
         public virtual double DoubleValue
         {
-            get
-            {
-                double d;
-                double.TryParse(StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out d);
-                return d;
-            }
             set { StringValue = value.ToString(CultureInfo.InvariantCulture); }
         }
 
@@ -175,11 +157,6 @@ namespace AppKit
         public NSButton()
         {
             SetCell(new NSButtonCell());
-        }
-
-        public NSButtonCell Cell
-        {
-            get { return (NSButtonCell)BaseCell; }
         }
 
         public virtual string Title { get; set; } = "";
@@ -271,14 +248,9 @@ namespace AppKit
 
     public class NSTextField : NSControl
     {
-        public NSTextField()
+        public NSCell Cell
         {
-            SetCell(new NSTextFieldCell());
-        }
-
-        public NSTextFieldCell Cell
-        {
-            get { return (NSTextFieldCell)BaseCell; }
+            get { return BaseCell; }
         }
 
         public virtual NSColor TextColor { get; set; }
@@ -300,20 +272,17 @@ namespace AppKit
     {
     }
 
+    // The host draws nothing, so an animation has nothing to show.
     public class NSProgressIndicator : NSView
     {
-        internal bool Animating;
-
         public virtual double DoubleValue { get; set; }
 
         public virtual void StartAnimation(NSObject sender)
         {
-            Animating = true;
         }
 
         public virtual void StopAnimation(NSObject sender)
         {
-            Animating = false;
         }
     }
 

@@ -3,12 +3,8 @@ using System.Text;
 
 namespace Aspose.Words.Loading
 {
-    public class LoadOptions
+    public class HtmlLoadOptions
     {
         public Encoding Encoding { get; set; }
-    }
-
-    public class HtmlLoadOptions : LoadOptions
-    {
     }
 }

@@ -30,7 +30,6 @@ namespace iText.Kernel.Pdf
     {
         private readonly PdfSharp.Pdf.PdfDocument document;
         private readonly PdfWriter writer;
-        private readonly PageSize defaultPageSize = new PageSize(595, 842);
 
         public PdfDocument(PdfReader reader, PdfWriter writer)
         {
@@ -55,7 +54,7 @@ namespace iText.Kernel.Pdf
 
         public PageSize GetDefaultPageSize()
         {
-            return defaultPageSize;
+            return new PageSize();
         }
 
         public void Close()
@@ -98,16 +97,9 @@ namespace iText.Kernel.Pdf
 
 namespace iText.Kernel.Geom
 {
+    // The app only hands the page size on to Canvas, which draws at the coordinates it is given.
     public class PageSize
     {
-        internal readonly float Width;
-        internal readonly float Height;
-
-        internal PageSize(float width, float height)
-        {
-            Width = width;
-            Height = height;
-        }
     }
 }
 
