@@ -5,26 +5,24 @@ using Foundation;
 
 namespace MacMBoxExport
 {
-    public class Tab2TableU
+    /// <summary>
+    /// A row of the Tab2 list of chosen files and folders: the Tab1 table's row under the name the
+    /// Tab2 code uses.
+    /// </summary>
+    public class Tab2TableU : Tab1Table
     {
-        public string Title { get; set; } = "";
-        public Tab2TableU(string title)
+        public Tab2TableU(string title) : base(title)
         {
-            Title = title;
         }
     }
     /// <summary>
-    /// The Tab2 list of chosen files and folders. The row count always equals Tab2TableUList.Count.
+    /// The Tab2 list's data source: Tab2TableUList is the Tab1 data source's row list.
     /// </summary>
-    public class Tab2TableUDataSource : NSTableViewDataSource
+    public class Tab2TableUDataSource : Tab1TableDataSource
     {
-        public List<Tab2TableU> Tab2TableUList = new List<Tab2TableU>();
-        public Tab2TableUDataSource()
+        public List<Tab1Table> Tab2TableUList
         {
-        }
-        public override nint GetRowCount(NSTableView tableView)
-        {
-            return Tab2TableUList.Count;
+            get { return Tab1TableList; }
         }
     }
 }
