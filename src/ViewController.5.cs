@@ -151,14 +151,18 @@ namespace MacMBoxExport
                                         try
                                         {
                                             // The retry uses the client that RefreshOTar rebuilt
-                                            // with the new token. It is attempted once, and if it
-                                            // fails the result stays null.
+                                            // with the new token. It is attempted once; a duplicate
+                                            // name is looked up as above, other failures leave null.
                                             result = Constants.graphClientTar.Me.MailFolders.PostAsync(mailFolderLevel0).GetAwaiter().GetResult();
                                         }
                                         catch (System.Exception ex2)
                                         {
                                             string strLine2 = string.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + strLine2 + " in DL.CFO.00111");
+                                            if (strLine2.IndexOf("A folder with the specified name already exists") != -1)
+                                            {
+                                                result = FindFolderOut(strLastDir, "");
+                                            }
                                         }
                                     }
                                 }
@@ -248,6 +252,10 @@ namespace MacMBoxExport
                                         {
                                             string strLine2 = string.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + strLine2 + " in DL.CFO.00111");
+                                            if (strLine2.IndexOf("A folder with the specified name already exists") != -1)
+                                            {
+                                                result = FindFolderOut(strLastDir, strRetDirID);
+                                            }
                                         }
                                     }
                                 }
@@ -337,6 +345,10 @@ namespace MacMBoxExport
                                         {
                                             string strLine2 = string.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + strLine2 + " in DL.CFO.00111");
+                                            if (strLine2.IndexOf("A folder with the specified name already exists") != -1)
+                                            {
+                                                result = FindFolderOut(strLastDir, "");
+                                            }
                                         }
                                     }
                                 }
@@ -420,6 +432,10 @@ namespace MacMBoxExport
                                         {
                                             string strLine2 = string.Format("{0} exception caught", ex2);
                                             Log.WriteErrorLog(" " + strLine2 + " in DL.CFO.00111");
+                                            if (strLine2.IndexOf("A folder with the specified name already exists") != -1)
+                                            {
+                                                result = FindFolderOut(strLastDir, strRetDirID);
+                                            }
                                         }
                                     }
                                 }

@@ -42,7 +42,7 @@ using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Logging;
 
 string dir = Path.GetFullPath(args[0]);
-int lifetime = args.Length > 1 ? int.Parse(args[1]) : 3600;
+double lifetime = args.Length > 1 ? double.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : 3600;
 JsonSerializerOptions web = new JsonSerializerOptions(JsonSerializerDefaults.Web) { WriteIndented = true };
 object gate = new object();
 Dictionary<string, Grant> codes = new Dictionary<string, Grant>();
@@ -118,14 +118,14 @@ app.MapPost("/{tenant}/oauth2/v2.0/token", async (HttpRequest req) =>
         var claims = new
         {
             ver = "2.0", iss = "https://" + req.Host + "/" + tid + "/v2.0", aud = grant.ClientId, tid, oid, sub = oid,
-            preferred_username = grant.User, name = grant.User.Split('@')[0], iat = now, nbf = now, exp = now + lifetime,
+            preferred_username = grant.User, name = grant.User.Split('@')[0], iat = now, nbf = now, exp = now + (long)Math.Ceiling(lifetime),
         };
         string idToken = Base64Url.EncodeToString(JsonSerializer.SerializeToUtf8Bytes(new { alg = "none", typ = "JWT" })) + "."
             + Base64Url.EncodeToString(JsonSerializer.SerializeToUtf8Bytes(claims)) + ".";
         string scope = string.IsNullOrEmpty(form["scope"]) ? grant.Scope : form["scope"].ToString();
         return Results.Json(new
         {
-            token_type = "Bearer", scope, expires_in = lifetime, ext_expires_in = lifetime, access_token = access,
+            token_type = "Bearer", scope, expires_in = Math.Ceiling(lifetime), ext_expires_in = Math.Ceiling(lifetime), access_token = access,
             refresh_token = refresh, id_token = idToken, client_info = ClientInfo(grant.User),
         });
     }

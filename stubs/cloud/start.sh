@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the stand-in for Microsoft sign-in and Graph (stubs/cloud) on https://localhost:5443 with DIR as
 # its data folder (layout: top of Program.cs).
-#   start.sh DIR [LIFETIME_SECONDS]      (access token lifetime, default 3600)
+#   start.sh DIR [LIFETIME_SECONDS]      (access token lifetime, default 3600; fractions allowed)
 # Makes a self-signed certificate for localhost / 127.0.0.1 and DIR/bundle.pem (the system bundle plus that
 # certificate, for SSL_CERT_FILE), builds the project if its dll is missing, starts it in the background
 # (output in DIR/cloud.log), writes its pid to DIR/cloud.pid and waits until it answers.

@@ -8,9 +8,9 @@ public sealed class CloudServer : IDisposable
 {
     public readonly string Dir = Directory.CreateTempSubdirectory("cloud").FullName;
 
-    public CloudServer(int lifetimeSeconds = 3600)
+    public CloudServer(string lifetimeSeconds = "3600")
     {
-        using var start = Process.Start(new ProcessStartInfo("bash", [Path.Combine(AppSession.RepoDir, "stubs/cloud/start.sh"), Dir, lifetimeSeconds.ToString()]) { RedirectStandardError = true });
+        using var start = Process.Start(new ProcessStartInfo("bash", [Path.Combine(AppSession.RepoDir, "stubs/cloud/start.sh"), Dir, lifetimeSeconds]) { RedirectStandardError = true });
         string error = start.StandardError.ReadToEnd();
         start.WaitForExit();
         Assert.True(start.ExitCode == 0, error);

@@ -58,11 +58,11 @@ public class GraphUploadTests
     [Fact]
     public void ExpiredTokenIsRefreshedAndTheUploadGoesOnIntact()
     {
-        using var cloud = new CloudServer(1);
+        using var cloud = new CloudServer("0.2");
         using var app = new AppSession();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 30; i++)
         {
-            app.File(Mail.LocalFolders + "/Box" + i, Mail.Plain("box" + i, 25));
+            app.File(Mail.LocalFolders + "/Deep.sbd/Deeper.sbd/Box" + i, Mail.Plain("box" + i, 5));
         }
         string output = Upload(app, cloud, "Office365");
         Assert.Contains("Token acquired", output);
