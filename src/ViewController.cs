@@ -286,8 +286,7 @@ namespace MacMBoxExport
                 // The edition is copied into a shared constant so that other classes can read the
                 // same edition code.
                 Constants.strProdTypeG = strProductType;
-                // Only the second export popup is used. The alternate one is hidden on every setup
-                // pass.
+                // Setup shows the mail pop-up; mode 2 shows Tab4PopupExportType1 in its place.
                 Tab4PopupExportType1.Hidden = true;
                 Tab4PopupExportType.Hidden = false;
 

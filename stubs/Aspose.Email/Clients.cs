@@ -85,8 +85,8 @@ namespace Aspose.Email.Clients.Imap
         public int Timeout { get; set; } = 100000;
         public SecurityOptions SecurityOptions { get; set; } = SecurityOptions.Auto;
 
-        /// <summary>An OAuth 2 access token; when set, it logs in instead of the password.</summary>
-        public string AccessToken { get; set; }
+        /// <summary>Read by the app, set by nothing: this client logs in with the password.</summary>
+        public string AccessToken { get; }
 
         public IImapConnection CurrentConnection
         {
@@ -163,14 +163,7 @@ namespace Aspose.Email.Clients.Imap
             {
                 try
                 {
-                    if (string.IsNullOrEmpty(AccessToken))
-                    {
-                        client.Authenticate(user, password);
-                    }
-                    else
-                    {
-                        client.Authenticate(new SaslMechanismOAuth2(user, AccessToken));
-                    }
+                    client.Authenticate(user, password);
                 }
                 catch (MailKit.Security.AuthenticationException e)
                 {

@@ -117,10 +117,10 @@ namespace Aspose.Email.Storage.Mbox
     {
         private readonly FileStream stream;
 
-        /// <summary>Creates the file, or appends to it when append is true.</summary>
+        /// <summary>Appends to the file, creating it if missing (the app's only call passes append true).</summary>
         public MboxrdStorageWriter(string path, bool append)
         {
-            stream = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            stream = new FileStream(path, FileMode.Append, FileAccess.Write);
         }
 
         public void WriteMessage(MailMessage message)

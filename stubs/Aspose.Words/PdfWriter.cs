@@ -1,8 +1,6 @@
 // Part of the Aspose.Words replacement: lays the paragraphs out on A4 pages with PDFsharp, in DejaVu Sans.
 using System.Collections.Generic;
-using System.IO;
 using PdfSharp.Drawing;
-using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 
 namespace Aspose.Words
@@ -81,34 +79,6 @@ namespace Aspose.Words
             }
             lines.Add(line);
             return lines;
-        }
-    }
-
-    // Serves DejaVu Sans (regular, bold) from the system fonts for every family name asked for.
-    internal class DejaVuFontResolver : IFontResolver
-    {
-        private const string Folder = "/usr/share/fonts/truetype/dejavu/";
-
-        internal static void Install()
-        {
-            // PDFsharp takes one resolver per process; another library may have set one already.
-            lock (typeof(GlobalFontSettings))
-            {
-                if (GlobalFontSettings.FontResolver == null)
-                {
-                    GlobalFontSettings.FontResolver = new DejaVuFontResolver();
-                }
-            }
-        }
-
-        public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic)
-        {
-            return new FontResolverInfo(bold ? "DejaVuSans-Bold" : "DejaVuSans");
-        }
-
-        public byte[] GetFont(string faceName)
-        {
-            return File.ReadAllBytes(Folder + faceName + ".ttf");
         }
     }
 }

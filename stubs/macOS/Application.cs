@@ -51,9 +51,11 @@ namespace AppKit
 
         public virtual NSApplicationDelegate Delegate { get; set; }
 
-        // Nothing to set up: Main (Host.Run) loads the storyboard and runs the main-thread queue.
+        // Main (Host.Run) loads the storyboard and runs the main-thread queue. A Mac user always has
+        // ~/Desktop; .NET on Linux gives "" for a missing one, so it is made here.
         public static void Init()
         {
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Desktop"));
         }
 
         public static void Main(string[] args)

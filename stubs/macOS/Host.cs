@@ -141,7 +141,8 @@ namespace AppKit
                     Print(presented.Count > 0 ? presented[presented.Count - 1] : main);
                     return;
                 case "choose":
-                    string[] paths = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+                    // A double-quoted path is one path; unquoted ones split on spaces.
+                    string[] paths = line.Trim().Substring(6).Split('"').SelectMany((part, i) => i % 2 == 1 ? new[] { part } : part.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
                     if (paths.Length == 0)
                     {
                         Out("ERROR: choose needs a path");
@@ -166,6 +167,11 @@ namespace AppKit
                     var field = Find<NSTextField>(name, "text field");
                     if (field != null && Usable(field, name, true))
                     {
+                        if (!field.Editable)
+                        {
+                            Out("ERROR: " + name + " is not editable");
+                            return;
+                        }
                         field.StringValue = rest;
                     }
                     return;

@@ -224,6 +224,7 @@ namespace AppKit
                 case "comboBox":
                     NSTextField field = e.Name == "textField" ? new NSTextField() : e.Name == "comboBox" ? new NSComboBox() : new NSSecureTextField();
                     field.StringValue = (string)cell?.Attribute("title") ?? "";
+                    field.Editable = (string)cell?.Attribute("editable") == "YES";
                     return field;
                 case "progressIndicator":
                     return new NSProgressIndicator { DoubleValue = (double?)e.Attribute("doubleValue") ?? 0 };

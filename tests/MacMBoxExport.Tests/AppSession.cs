@@ -17,11 +17,6 @@ public sealed class AppSession : IDisposable
     public string Desktop => Path.Combine(Home, "Desktop");
     public string LogDir => Path.Combine(Desktop, "TalsaTix", "TBConverter");
 
-    public AppSession()
-    {
-        Directory.CreateDirectory(Desktop);
-    }
-
     static string Meta(string key) => typeof(AppSession).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == key).Value;
 
     /// <summary>Writes a file under the session's home and returns its full path.</summary>

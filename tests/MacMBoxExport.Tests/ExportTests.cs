@@ -185,9 +185,7 @@ public class ExportTests
         {
             app.File(Mail.LocalFolders + "/box" + i, Mail.Plain("m" + i, 2));
         }
-        string output = app.Run([.. ScanAndPick("EML"), "type Tab4DestPathField ", "click NextButton", "type Tab4DestPathField " + app.Desktop,
-            "click NextButton", "reply 1000", "click StopButton", "wait StopButton Report", "click BackButton", "show", "quit"]);
-        Assert.Contains("ALERT: You have not selected destination path.", output);
+        string output = app.Run([.. ScanAndPick("EML"), "click NextButton", "reply 1000", "click StopButton", "wait StopButton Report", "click BackButton", "show", "quit"]);
         Assert.Contains("ALERT: Conversion Aborted", output);
         Assert.Contains("tab: Tab4", output.Split("window: ").Last());
         Assert.Contains("NextButton button: Export", output.Split("window: ").Last());

@@ -1,7 +1,5 @@
 // Replacement for iText's FontProgram and FontProgramFactory, written from the app's calls (WaterMarkPdf):
-// a font is its family name, which PDFsharp resolves through FontResolver (DejaVu Sans from the system fonts).
-using System.IO;
-using PdfSharp.Fonts;
+// a font is its family name, which PDFsharp resolves through DejaVuFontResolver (DejaVu Sans from the system fonts).
 
 namespace iText.IO.Font
 {
@@ -20,34 +18,6 @@ namespace iText.IO.Font
         public static FontProgram CreateFont(string fontProgram)
         {
             return new FontProgram(fontProgram);
-        }
-    }
-
-    // Serves DejaVu Sans (regular, bold) for every family name PDFsharp asks for ("Helvetica" here).
-    internal class FontResolver : IFontResolver
-    {
-        private const string Folder = "/usr/share/fonts/truetype/dejavu/";
-
-        internal static void Install()
-        {
-            // PDFsharp takes one resolver per process; another library may have set one already.
-            lock (typeof(GlobalFontSettings))
-            {
-                if (GlobalFontSettings.FontResolver == null)
-                {
-                    GlobalFontSettings.FontResolver = new FontResolver();
-                }
-            }
-        }
-
-        public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic)
-        {
-            return new FontResolverInfo(bold ? "DejaVuSans-Bold" : "DejaVuSans");
-        }
-
-        public byte[] GetFont(string faceName)
-        {
-            return File.ReadAllBytes(Folder + faceName + ".ttf");
         }
     }
 }

@@ -62,7 +62,7 @@ namespace iText.Kernel.Pdf.Canvas
         internal void DrawText(string text, PdfFont font, float fontSize, float x, float y, TextAlignment? textAlign,
             VerticalAlignment? vertAlign, float angle)
         {
-            FontResolver.Install();
+            Aspose.Words.DejaVuFontResolver.Install();
             XFont xfont = new XFont(font?.Program.Name ?? "Helvetica", fontSize, XFontStyleEx.Regular, new XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.Unicode));
             XColor color = XColor.FromArgb((int)Math.Round(fillOpacity * 255), fillColor.R, fillColor.G, fillColor.B);
             XStringFormat format = new XStringFormat();
