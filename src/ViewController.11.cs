@@ -195,8 +195,8 @@ namespace MacMBoxExport
                         {
                             // A pending structured field is flushed when the first row that is not
                             // a component arrives, and only if it holds something other than
-                            // quotes and spaces, so an all-empty N: or ADR: line is dropped.
-                            if (arrayProperty[j, 0] != "2" && strTag != "" && strValue.Replace("\"", "").Trim() != "")
+                            // quotes, separators and spaces, so an all-empty N: or ADR: line is dropped.
+                            if (arrayProperty[j, 0] != "2" && strTag != "" && strValue.Replace("\"", "").Replace(";", "").Trim() != "")
                             {
                                 List.Add(strTag + strValue);
                                 strTag = "";
@@ -267,13 +267,13 @@ namespace MacMBoxExport
                             if (arrayProperty[j, 0] == "2" && strTag != "")
                             {
                                 strParam = getProperty(dataTable.Rows[i], arrayProperty[j, 1]);
-                                if (strValue != "") strValue = strValue + ";";
+                                if (arrayProperty[j - 1, 0] == "2") strValue = strValue + ";";
                                 strValue = strValue + strParam;
                             }
                         }
                         // The last structured field in the table has no following row to trigger a
                         // flush, so it is flushed here.
-                        if (strTag != "" && strValue.Replace("\"", "").Trim() != "")
+                        if (strTag != "" && strValue.Replace("\"", "").Replace(";", "").Trim() != "")
                         {
                             List.Add(strTag + strValue);
                             strTag = "";

@@ -15,9 +15,9 @@ public class CalendarContactTests
         $"DTSTART:202402{i + 1:00}T100000Z\r\nDTEND:202402{i + 1:00}T110000Z\r\nSUMMARY:Meeting {i}\r\n" +
         "ATTENDEE;CN=Ben:mailto:ben@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n"));
 
-    static string Export(AppSession app, string type, int contacts, int events)
+    static string Export(AppSession app, string type, string contacts, int events)
     {
-        string csv = app.File("m2/contacts.csv", Contacts(contacts));
+        string csv = app.File("m2/contacts.csv", contacts);
         string ics = app.File("m2/cal.ics", Events(events));
         return app.Run("click Tab1UserSelectionRadio2", "click NextButton", "choose " + csv + " " + ics, "click Tab2AddFiles",
             "click NextButton", "wait Tab3WaitMessage2 complete", "click NextButton", "pick Tab4PopupExportType1 " + type,
@@ -28,7 +28,7 @@ public class CalendarContactTests
     public void PstHoldsContactAndCalendarFolders()
     {
         using var app = new AppSession();
-        Export(app, "PST", 2, 2);
+        Export(app, "PST", Contacts(2), 2);
         string pst = Directory.GetFiles(ExportTests.OutDir(app), "*.pst").Single();
         var items = File.ReadAllLines(pst).Select(l => JsonDocument.Parse(l).RootElement).ToList();
         var classes = items.Where(i => i.GetProperty("op").GetString() == "folder").Select(i => i.GetProperty("name").GetString() + ":" + i.GetProperty("class").GetString());
@@ -48,7 +48,7 @@ public class CalendarContactTests
     public void IcsChoiceWritesVcfForContactsAndIcsForCalendars()
     {
         using var app = new AppSession();
-        Export(app, "ICS", 2, 3);
+        Export(app, "ICS", Contacts(2), 3);
         string all = File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "contacts/AllContacts.vcf"));
         Assert.Equal(2, all.Split("BEGIN:VCARD").Length - 1);
         Assert.Contains("EMAIL;TYPE=HOME,INTERNET,pref:anna1@example.com", all);
@@ -59,10 +59,21 @@ public class CalendarContactTests
     }
 
     [Fact]
+    public void EmptyNameAndAddressPartsKeepTheirPlacesAndAllEmptyOnesAreLeftOut()
+    {
+        using var app = new AppSession();
+        Export(app, "ICS", "First Name,Last Name,E-mail Address,Home City,Home State,Home Country\nPrince,,prince@example.org,Leeds,Yorks,UK\n", 1);
+        string[] lines = File.ReadAllLines(Path.Combine(ExportTests.OutDir(app), "contacts/AllContacts.vcf"));
+        Assert.Contains("N:;Prince;;;", lines);
+        Assert.Contains("ADR;TYPE=HOME:;;;Leeds;Yorks;;UK", lines);
+        Assert.DoesNotContain(lines, l => l.StartsWith("ORG:") || l.StartsWith("ADR;TYPE=WORK:"));
+    }
+
+    [Fact]
     public void DemoConvertsTheFirst25ContactsAndEvents()
     {
         using var app = new AppSession();
-        string output = Export(app, "ICS", 30, 27);
+        string output = Export(app, "ICS", Contacts(30), 27);
         Assert.Contains("contacts.csv | 0 | 25 | 0 | 0 | Complete", output);
         Assert.Contains("cal.ics | 0 | 0 | 25 | 0 | Complete", output);
         Assert.Contains("ALERT: Trial version", output);
