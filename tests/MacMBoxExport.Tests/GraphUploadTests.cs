@@ -58,18 +58,18 @@ public class GraphUploadTests
     [Fact]
     public void ExpiredTokenIsRefreshedAndTheUploadGoesOnIntact()
     {
-        using var cloud = new CloudServer("0.2");
+        using var cloud = new CloudServer("0.4");
         using var app = new AppSession();
-        for (int i = 0; i < 30; i++)
+        for (int i = 0; i < 60; i++)
         {
-            app.File(Mail.LocalFolders + "/Deep.sbd/Deeper.sbd/Box" + i, Mail.Plain("box" + i, 5));
+            app.File(Mail.LocalFolders + "/Deep.sbd/Deeper.sbd/Box" + i, Mail.Plain("box" + i, 2));
         }
         string output = Upload(app, cloud, "Office365");
         Assert.Contains("Token acquired", output);
         Assert.Contains("ALERT: Conversion Complete", output);
         var messages = cloud.Folders().Keys.SelectMany(id => Directory.Exists(Path.Combine(cloud.Dir, "messages", id))
             ? Directory.GetFiles(Path.Combine(cloud.Dir, "messages", id), "*.json") : []).Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement).ToArray();
-        Assert.Equal(150, messages.Length);
+        Assert.Equal(120, messages.Length);
         Assert.All(messages, m => Assert.Contains("Body of " + Text(m, "subject"), Text(m, "body")));
     }
 
