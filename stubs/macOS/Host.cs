@@ -438,8 +438,7 @@ namespace AppKit
 
         private static string CellText(NSView view)
         {
-            var button = view as NSButton;
-            return OneLine(button != null ? button.Title : Find<NSTextField>(view)?.StringValue ?? Find<NSButton>(view)?.Title ?? "");
+            return OneLine(Find<NSTextField>(view)?.StringValue ?? Find<NSButton>(view)?.Title ?? "");
         }
 
         private static string Kind(NSView v)

@@ -28,6 +28,15 @@ public sealed class AppSession : IDisposable
         return path;
     }
 
+    /// <summary>Runs a start script of stubs/ with bash; its error output is the failure message.</summary>
+    public static void Start(string script, params string[] args)
+    {
+        using var start = Process.Start(new ProcessStartInfo("bash", [Path.Combine(RepoDir, script), .. args]) { RedirectStandardError = true });
+        string error = start.StandardError.ReadToEnd();
+        start.WaitForExit();
+        Assert.True(start.ExitCode == 0, error);
+    }
+
     public string Run(params string[] commands)
     {
         var psi = new ProcessStartInfo("dotnet", Path.Combine(AppDir, "MacMBoxExport.dll"))

@@ -10,10 +10,7 @@ public sealed class CloudServer : IDisposable
 
     public CloudServer(string lifetimeSeconds = "3600")
     {
-        using var start = Process.Start(new ProcessStartInfo("bash", [Path.Combine(AppSession.RepoDir, "stubs/cloud/start.sh"), Dir, lifetimeSeconds]) { RedirectStandardError = true });
-        string error = start.StandardError.ReadToEnd();
-        start.WaitForExit();
-        Assert.True(start.ExitCode == 0, error);
+        AppSession.Start("stubs/cloud/start.sh", Dir, lifetimeSeconds);
     }
 
     public void Use(AppSession app)

@@ -9,12 +9,7 @@ public sealed class ImapServer : IDisposable
 
     public ImapServer()
     {
-        var psi = new ProcessStartInfo("bash", [Path.Combine(AppSession.RepoDir, "stubs/imap/start.sh"), Dir,
-            "carol@example.com:pw", "alice@gmail.com:secret", "bob@yahoo.com:pw", "dora@yahoo.com:pw"]) { RedirectStandardError = true };
-        using var start = Process.Start(psi);
-        string error = start.StandardError.ReadToEnd();
-        start.WaitForExit();
-        Assert.True(start.ExitCode == 0, error);
+        AppSession.Start("stubs/imap/start.sh", Dir, "carol@example.com:pw", "alice@gmail.com:secret", "bob@yahoo.com:pw", "dora@yahoo.com:pw");
     }
 
     /// <summary>The settings that point the app at this server and make it trust its certificate.</summary>
