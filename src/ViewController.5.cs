@@ -648,9 +648,10 @@ namespace MacMBoxExport
                                 Log.WriteErrorLog(" " + strLine2 + " in VC.2.01010981");
                                 break;
                             }
+                            continue;
                         }
-						// After a retry the loop stops. Any page fetched by the retry is not
-						// scanned.
+						// A page fetched by the retry is scanned by the next pass of the loop.
+						// Other errors, a failed refresh or a failed retry end the search.
 						break;
                     }
                 }
@@ -747,6 +748,7 @@ namespace MacMBoxExport
                             Log.WriteErrorLog(" " + strLine2 + " in VC.2.01010981");
                             break;
                         }
+                        continue;
                     }
                     break;
                 }

@@ -58,19 +58,24 @@ public class GraphUploadTests
     [Fact]
     public void ExpiredTokenIsRefreshedAndTheUploadGoesOnIntact()
     {
-        using var cloud = new CloudServer("0.4");
+        using var cloud = new CloudServer("0.3");
         using var app = new AppSession();
-        for (int i = 0; i < 60; i++)
+        for (int i = 0; i < 150; i++)
         {
-            app.File(Mail.LocalFolders + "/Deep.sbd/Deeper.sbd/Box" + i, Mail.Plain("box" + i, 2));
+            app.File((i < 45 ? "top/Top" : "in/sub/In") + i + ".mbox", Mail.Plain("box" + i, 2));
         }
-        string output = Upload(app, cloud, "Office365");
+        cloud.Use(app);
+        // The second upload finds every folder there and looks each one up page by page, at the root and in "in/sub".
+        string[] upload = ["click NextButton", "choose " + string.Join(" ", Directory.GetFiles(Path.Combine(app.Home, "top"))), "click Tab2AddFiles",
+            "choose " + Path.Combine(app.Home, "in"), "click Tab2AddFolder", "click NextButton", "wait Tab3WaitMessage2 complete", "click NextButton",
+            "pick Tab4PopupExportType Outlook.com", "type Tab4Box4EditEmail user@example.com", "click Tab3DefaultFolder", .. ExportTests.ExportAndWait, "quit"];
+        string output = app.Run(upload) + app.Run(upload);
         Assert.Contains("Token acquired", output);
-        Assert.Contains("ALERT: Conversion Complete", output);
-        var messages = cloud.Folders().Keys.SelectMany(id => Directory.Exists(Path.Combine(cloud.Dir, "messages", id))
-            ? Directory.GetFiles(Path.Combine(cloud.Dir, "messages", id), "*.json") : []).Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement).ToArray();
-        Assert.Equal(120, messages.Length);
-        Assert.All(messages, m => Assert.Contains("Body of " + Text(m, "subject"), Text(m, "body")));
+        Assert.Equal(2, output.Split("ALERT: Conversion Complete").Length - 1);
+        var sources = cloud.Folders().Values.Where(p => p.EndsWith(".mbox")).ToArray();
+        Assert.Equal(150, sources.Length);
+        Assert.Contains("in/sub/In149.mbox", sources);
+        Assert.All(sources, p => Assert.Equal(4, cloud.Messages(p).Count(m => Text(m, "body").Contains("Body of " + Text(m, "subject")))));
     }
 
     [Fact]
