@@ -39,9 +39,9 @@ namespace MacMBoxExport
                     dataTable = null;
                 }
 
-                // The first read uses columne=true, which keeps only line 0, so this table holds
-                // the header names plus the header line itself as its one row; it is used only to
-                // build the column-to-field map.
+                // The first read uses columne=true, which keeps only lines 0 and 1, so this table
+                // holds the header names plus the header line itself and the first data line as
+                // its rows; it is used only to build the column-to-field map.
                 dataTable = ReadCsv(strSourceFile, false, true);
 
                 if (dataTable == null)
@@ -82,12 +82,11 @@ namespace MacMBoxExport
                         {
                             // در فایل سی اس وی حالتی هست که متن فیلد تایپ تلفن در سر ستون مربوطه در فایل سی اس وی وجود ندارد
                             // در این بخش باید از روی اطلاعات موجود در فایل سی اس وی کشف کنیم تا بتوانیم آن را به فایل وی سی اف بنویسیم
-                            if (dataTable.Rows.Count >= i - 1)
+                            if (dataTable.Rows.Count > 1)
                             {
-                                // The type text is read from row i-1, column i-1, so the lookup
-                                // row moves with the column index rather than staying on one data
-                                // row.
-                                string strTypeCode = dataTable.Rows[i - 1][i - 1].ToString();
+                                // The type text is read from the first data line (row 1), column
+                                // i-1.
+                                string strTypeCode = dataTable.Rows[1][i - 1].ToString();
                                 // Header pairs "Phone j - Type" / "Phone j - Value" are checked
                                 // for j from 1 to 9; a value column only gets a phone field when
                                 // the column right before it is its matching type column.
@@ -266,7 +265,7 @@ namespace MacMBoxExport
                             // their positions in N: and ADR:.
                             if (arrayProperty[j, 0] == "2" && strTag != "")
                             {
-                                strParam = getProperty(dataTable.Rows[i], arrayProperty[j, 1]);
+                                strParam = getProperty(dataTable.Rows[i], arrayProperty[j, 1]).Replace(";", "\\;");
                                 if (arrayProperty[j - 1, 0] == "2") strValue = strValue + ";";
                                 strValue = strValue + strParam;
                             }
@@ -346,7 +345,7 @@ namespace MacMBoxExport
                     // quote, is a plain field; fields beyond cnt are dropped.
                     if ((temp_ar[i].IndexOf("\"", StringComparison.CurrentCultureIgnoreCase) == -1) || !inside && temp_ar[i][0] != '"')
                     {
-                        if (i < cnt)
+                        if (ret.Count < cnt)
                             ret.Add(temp_ar[i]);
                     }
                     else
@@ -375,7 +374,7 @@ namespace MacMBoxExport
                                 // The run ends at a part that ends with a quote once the running
                                 // count is even; the parts st..i are rejoined with the commas the
                                 // split removed.
-                                if (temp_ar[i][temp_ar[i].Length - 1] != '"' || count % 2 != 0)
+                                if (!temp_ar[i].EndsWith("\"", StringComparison.Ordinal) || count % 2 != 0)
                                 {
                                     i = i + 1;
                                 }
@@ -388,16 +387,16 @@ namespace MacMBoxExport
                                         if (st != i)
                                             temp = temp + ",";
                                     }
-                                    // A rejoined field that ends at an index of cnt or beyond is
-                                    // dropped.
-                                    if (i >= cnt)
+                                    // A rejoined field is dropped once cnt fields are already
+                                    // taken.
+                                    if (ret.Count >= cnt)
                                         break;
                                     ret.Add(temp);
                                     break;
                                 }
                             }
                         }
-                        else if (i < cnt)
+                        else if (ret.Count < cnt)
                             ret.Add(temp_ar[i]);
                     }
                 }
@@ -412,7 +411,7 @@ namespace MacMBoxExport
 
         /// <summary>
         /// multiline joins physical lines until a record has cnt fields; columne limits reading to
-        /// the header line only.
+        /// the header line and the first data line.
         /// </summary>
         private static DataTable ReadCsv(string filepath, bool multiline = false, bool columne = false)
         {
@@ -440,7 +439,7 @@ namespace MacMBoxExport
                 if (columne)
                 {
 
-                    j1 = 1;
+                    j1 = Math.Min(2, lines.Length);
                 }
 
                 if (multiline)
@@ -561,8 +560,8 @@ namespace MacMBoxExport
         }
 
         /// <summary>
-        /// Returns the value of the first column whose mapped field contains key, ignoring case; a
-        /// substring match means a key like "Phone" also matches "Mobile Phone".
+        /// Returns the value of the first column whose mapped field equals key, ignoring case, so a
+        /// key like "Title" does not match "Job Title".
         /// </summary>
         private string getProperty(DataRow row, string key)
         {
@@ -570,7 +569,7 @@ namespace MacMBoxExport
             {
                 try 
                 {
-                    if (CSVToVCFList[i].col1.IndexOf(key, StringComparison.CurrentCultureIgnoreCase) != -1)
+                    if (String.Equals(CSVToVCFList[i].col1, key, StringComparison.CurrentCultureIgnoreCase))
                     {
                         // Commas are escaped with a backslash as vCard text requires.
                         return row[i].ToString().Replace(",", "\\,").Trim();

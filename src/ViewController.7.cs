@@ -356,12 +356,10 @@ namespace MacMBoxExport
 				try
 				{
 					string stNotes = mapiMessageItem.PersonalInfo.Notes;
-					// The marker is stripped only as an exact-case match by Replace, although the
-					// check above ignores case; a lower-case marker passes the check but is left
-					// in place.
+					// The marker is stripped in any letter case, as the check finds it.
 					if (stNotes.IndexOf("NOTE;ENCODING=OTED-PRINTABLE:", StringComparison.OrdinalIgnoreCase) != -1)
 					{
-						stNotes = stNotes.Replace("NOTE;ENCODING=OTED-PRINTABLE:", "");
+						stNotes = stNotes.Replace("NOTE;ENCODING=OTED-PRINTABLE:", "", StringComparison.OrdinalIgnoreCase);
 					}
 					// Quotes are removed from notes rather than doubled.
 					stNotes = stNotes.Replace("\"", "");

@@ -348,8 +348,9 @@ namespace MacMBoxExport
 												break;
 											}
 											// The cut ends right before "END:VCARD", so the end
-											// marker is left out of the card. Example: iStart 0
-											// and iEnd 120 give the first 120 characters.
+											// marker is left out of the card and added where the
+											// card is written. Example: iStart 0 and iEnd 120 give
+											// the first 120 characters.
 											string strTempMail = strr.Substring(iStart, (iEnd - iStart));
 											// Dropping text up to iEnd, not past it, leaves the
 											// next search starting at the old "END:VCARD". The
@@ -364,7 +365,7 @@ namespace MacMBoxExport
 											{
 												System.IO.File.Delete(tempFile);
 											}
-											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempMail));
+											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempMail + "END:VCARD\r\n"));
 											if (System.IO.File.Exists(tempFile))
 											{
 												ContactsClass objuser = new ContactsClass();
@@ -991,8 +992,9 @@ namespace MacMBoxExport
 												break;
 											}
 											// As with vCards, the slice stops before
-											// "END:VCALENDAR". The remaining text is cut at the
-											// old end marker so the next search moves forward.
+											// "END:VCALENDAR", which is added where it is written.
+											// The remaining text is cut at the old end marker so
+											// the next search moves forward.
 											string strTempCalender = strr.Substring(iStart, (iEnd - iStart));
 											strr = strr.Remove(0, iEnd);
 											string tempFile = System.IO.Path.GetTempPath();
@@ -1001,7 +1003,7 @@ namespace MacMBoxExport
 											{
 												System.IO.File.Delete(tempFile);
 											}
-											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempCalender));
+											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempCalender + "END:VCALENDAR\r\n"));
 											if (System.IO.File.Exists(tempFile))
 											{
 												Aspose.Email.Calendar.Appointment calendar = Aspose.Email.Calendar.Appointment.Load(tempFile);

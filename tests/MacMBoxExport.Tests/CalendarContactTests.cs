@@ -6,8 +6,8 @@ namespace MacMBoxExport.Tests;
 public class CalendarContactTests
 {
     static string Contacts(int count) =>
-        "First Name,Last Name,E-mail Address,Mobile Phone,Company\n" +
-        string.Concat(Enumerable.Range(0, count).Select(i => $"Anna{i},Smith{i},anna{i}@example.com,+1 555 01{i:00},Acme\n"));
+        "First Name,Last Name,Job Title,Title,E-mail Address,Company,Phone 1 - Type,Phone 1 - Value,Mobile Phone\n" +
+        string.Concat(Enumerable.Range(0, count).Select(i => $"Anna{i},Smith{i},Chief,Dr,anna{i}@example.com,\"Acme, Inc\",Work,+1 555 02{i:00},+1 555 01{i:00}\n"));
 
     /// <summary>One VCALENDAR block per event, as the app's calendar reader takes them.</summary>
     static string Events(int count) => string.Concat(Enumerable.Range(0, count).Select(i =>
@@ -38,6 +38,9 @@ public class CalendarContactTests
         Assert.Equal("Anna0 Smith0", contact.GetProperty("NameInfo").GetProperty("DisplayName").GetString());
         Assert.Equal("anna0@example.com", contact.GetProperty("ElectronicAddresses").GetProperty("Email1").GetProperty("EmailAddress").GetString());
         Assert.Equal("+1 555 0100", contact.GetProperty("Telephones").GetProperty("MobileTelephoneNumber").GetString());
+        Assert.Equal("+1 555 0200", contact.GetProperty("Telephones").GetProperty("BusinessTelephoneNumber").GetString());
+        Assert.Equal("Dr", contact.GetProperty("NameInfo").GetProperty("DisplayNamePrefix").GetString());
+        Assert.Equal("Chief", contact.GetProperty("ProfessionalInfo").GetProperty("Title").GetString());
         string ics = items.Last(i => i.GetProperty("op").GetString() == "appointment").GetProperty("ics").GetString();
         Assert.Contains("SUMMARY:DEMO Meeting 1", ics);
         Assert.Contains("DTSTART:20240202T100000Z", ics);
@@ -52,6 +55,9 @@ public class CalendarContactTests
         string all = File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "contacts/AllContacts.vcf"));
         Assert.Equal(2, all.Split("BEGIN:VCARD").Length - 1);
         Assert.Contains("EMAIL;TYPE=HOME,INTERNET,pref:anna1@example.com", all);
+        Assert.Contains("N:Smith1;Anna1;;Dr;", all);
+        Assert.Contains("TEL;TYPE=VOICE,WORK;VALUE=text:+1 555 0201", all);
+        Assert.Contains("TEL;TYPE=VOICE,CELL;VALUE=text:+1 555 0101", all);
         Assert.Contains("FN:Anna0 Smith0", File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "contacts/Contact_0.vcf")));
         string calendars = File.ReadAllText(Path.Combine(ExportTests.OutDir(app), "cal/AllCalendars.ics"));
         Assert.Equal(3, calendars.Split("BEGIN:VEVENT").Length - 1);
