@@ -92,8 +92,9 @@ namespace MacMBoxExport
             IAccount email= Constants.resultTar.Account;
             try
             {
-                // Forces a server refresh instead of serving a cached token, and blocks on Result.
-                Constants.resultTar=_app.AcquireTokenSilent(scope1, email).WithForceRefresh(true).ExecuteAsync().Result;
+                // Forces a server refresh instead of serving a cached token, and blocks until it
+                // ends; GetResult throws the MSAL exception itself, so the typed catch below sees it.
+                Constants.resultTar=_app.AcquireTokenSilent(scope1, email).WithForceRefresh(true).ExecuteAsync().GetAwaiter().GetResult();
                 Console.WriteLine("Token acquired");
             }
             catch (MsalServiceException ex) when (ex.Message.Contains("AADSTS70011"))

@@ -269,11 +269,11 @@ namespace MacMBoxExport
                             string attName = attachment.Name;
                             // Name fallback order: the attachment name, then the disposition
                             // filename, then the content-type name, then "Default".
-                            if (attName.Length <= 0)
+                            if (string.IsNullOrEmpty(attName))
                                 attName = attachment.ContentDisposition.FileName;
-                            if (attName.Length <= 0)
+                            if (string.IsNullOrEmpty(attName))
                                 attName = attachment.ContentType.Name;
-                            if (attName.Length <= 0)
+                            if (string.IsNullOrEmpty(attName))
                                 attName = "Default";
 
                             // Attached mails (media types containing "message") get ".eml" added
@@ -344,10 +344,10 @@ namespace MacMBoxExport
 
                 try
                 {
-                    if (mailMessage.Subject.IndexOf("Re: ", 0) != -1)
-                        mailMessage.Subject.Remove(0, 4);
-                    if (mailMessage.Subject.IndexOf("Fw: ", 0) != -1)
-                        mailMessage.Subject.Remove(0, 4);
+                    if (mailMessage.Subject.IndexOf("Re: ", 0) == 0)
+                        mailMessage.Subject = mailMessage.Subject.Remove(0, 4);
+                    if (mailMessage.Subject.IndexOf("Fw: ", 0) == 0)
+                        mailMessage.Subject = mailMessage.Subject.Remove(0, 4);
 
                     // Also sets the flag from the list that was actually built, in case reading
                     // Attachments.Count failed above.
@@ -528,9 +528,9 @@ namespace MacMBoxExport
                                         Log.WriteErrorLog("ListFolders failed - " + exCopyMess);
                                     }
                                     string attName = linkedRes.ContentDisposition.FileName;
-                                    if (attName.Length <= 0)
+                                    if (string.IsNullOrEmpty(attName))
                                         attName = linkedRes.ContentType.Name;
-                                    if (attName.Length <= 0)
+                                    if (string.IsNullOrEmpty(attName))
                                         attName = "Default";
 
                                     requestBodyLink = new Microsoft.Graph.Models.FileAttachment
@@ -548,7 +548,7 @@ namespace MacMBoxExport
                                     // attachment they post.
                                     requestBodyLink.AdditionalData = new Dictionary<string, object>
                                     {
-                {"@odata.mediaContentType", "@odata.mediaContentType"},
+                {"@odata.mediaContentType", linkedRes.ContentType.MediaType},
                 {"value", linkedRes.ContentType.MediaType}
             };
 
@@ -630,9 +630,9 @@ namespace MacMBoxExport
                                                 byteArray = memoryStream.ToArray();
                                             }
                                             string attName = linkedRes.ContentDisposition.FileName;
-                                            if (attName.Length <= 0)
+                                            if (string.IsNullOrEmpty(attName))
                                                 attName = linkedRes.ContentType.Name;
-                                            if (attName.Length <= 0)
+                                            if (string.IsNullOrEmpty(attName))
                                                 attName = "Default";
 
                                             requestBodyLink = new Microsoft.Graph.Models.FileAttachment
@@ -648,7 +648,7 @@ namespace MacMBoxExport
 
                                             requestBodyLink.AdditionalData = new Dictionary<string, object>
                                     {
-                {"@odata.mediaContentType", "@odata.mediaContentType"},
+                {"@odata.mediaContentType", linkedRes.ContentType.MediaType},
                 {"value", linkedRes.ContentType.MediaType}
             };
 

@@ -609,14 +609,17 @@ namespace MacMBoxExport
                         }
                         else
                         {
-                            // Only one retry is made. If it throws, the error is dropped unlogged
-                            // and returnContact stays null, so the caller sees the same null as
-                            // for any other failure.
+                            // Only one retry is made. If it throws, the error is logged and
+                            // returnContact stays null, so the caller sees the same null as for
+                            // any other failure.
                             try
                             {
                                 returnContact = await Constants.graphClientTar.Me.Contacts.PostAsync(contact);
                             }
-                            catch { }
+                            catch (Exception ex2)
+                            {
+                                Log.WriteErrorLog(" " + String.Format("{0} exception caught", ex2) + " in DL.CSC.002");
+                            }
                         }
                     }
                 }
@@ -653,12 +656,15 @@ namespace MacMBoxExport
                         else
                         {
                             // This is a single retry into the same folderID. A failure here is
-                            // dropped and leaves returnContact null.
+                            // logged and leaves returnContact null.
                             try
                             {
                                 returnContact = await Constants.graphClientTar.Me.ContactFolders[folderID].Contacts.PostAsync(contact);
                             }
-                            catch { }
+                            catch (Exception ex2)
+                            {
+                                Log.WriteErrorLog(" " + String.Format("{0} exception caught", ex2) + " in DL.CSC.002");
+                            }
                         }
                     }
                 }
@@ -716,11 +722,10 @@ namespace MacMBoxExport
             }
             try
             {
-                if (constactFolderCollectionResponse != null)
+                // Every page of the folder list is searched, following the next link, until a
+                // match or the last page.
+                while (constactFolderCollectionResponse != null)
                 {
-                    // Only the folders in this single response are searched, and no further page
-                    // is requested. A folder that is not in this response is reported as not
-                    // found.
                     foreach (var item in constactFolderCollectionResponse.Value)
                     {
                         // This field is overwritten for every folder visited, not only for the
@@ -737,10 +742,11 @@ namespace MacMBoxExport
                             return item.Id;
                         }
                     }
-                }
-                else
-                {
-                    return "";
+                    if (string.IsNullOrEmpty(constactFolderCollectionResponse.OdataNextLink))
+                    {
+                        return "";
+                    }
+                    constactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.WithUrl(constactFolderCollectionResponse.OdataNextLink).GetAsync();
                 }
             }
             catch (Exception ex)

@@ -64,6 +64,7 @@ namespace MacMBoxExport
                         Tab4Box3Text.Hidden = true;
                         Tab4Box4.Hidden = false;
                         Tab4Box4Text.Hidden = false;
+                        Tab4Box4Text.StringValue = "Enter IMAP account details";
                         Tab4Box4EditEmail.Hidden = false;
                         Tab4Box4EditPassword.Hidden = false;
                         Tab4Box4TeaxPass.Hidden = false;
@@ -582,6 +583,7 @@ namespace MacMBoxExport
                         String path = url.Path;
 						MboxLoadOptions opt = new MboxLoadOptions();
 						MboxrdStorageReader reader = new MboxrdStorageReader(path, opt);
+						reader.Dispose();
 						if (!FindFileInInputList(path))
                         {
                             inputList.Add(path);                            

@@ -83,10 +83,17 @@ namespace MacMBoxExport
                         } catch (System.Exception excep) {
                             string strLOG = string.Format("{0} exception caught", excep);
                             Log.WriteErrorLog(" " + strLOG + " in VC.Thread03");
-                            NSAlert alert = new NSAlert { AlertStyle = NSAlertStyle.Warning, Icon = NSImage.ImageNamed(NSImageName.Caution), MessageText = "Error in creating pst file." };
-                            alert.RunModal();
+                            base.BeginInvokeOnMainThread(() => {
+                                NSAlert alert = new NSAlert { AlertStyle = NSAlertStyle.Warning, Icon = NSImage.ImageNamed(NSImageName.Caution), MessageText = "Error in creating pst file." };
+                                alert.RunModal();
+                            });
                             // Without a store nothing can be written, so the whole worker ends
-                            // here.
+                            // here, and the UI goes back a step as after a failed sign-in, so the
+                            // user can pick another destination.
+                            base.BeginInvokeOnMainThread(() => { HideFirstProgressBar(); });
+                            base.BeginInvokeOnMainThread(() => { ShowXButton(); });
+                            base.BeginInvokeOnMainThread(() => { EnableTab4BackButton(); });
+                            base.BeginInvokeOnMainThread(() => { this.BackButtonClick(null); });
                             return;
                         }
                     }
@@ -339,6 +346,9 @@ namespace MacMBoxExport
                     // Each entry is either a plain source file or a .wdseml file. Consecutive
                     // .wdseml files from one directory form a group that shows as a single row.
                     for (int i =0; i < inputListFin.Count; i++) {
+                        // Set to 1 when this source's output cannot be made; the source is then
+                        // not converted and its row shows "Failed".
+                        int bFileRead = 0;
                         // Stop is checked only between sources, so the current source always
                         // finishes first.
                         if (StopFlag) {
@@ -532,8 +542,8 @@ namespace MacMBoxExport
                                         string strLOG = string.Format("{0} exception caught", excep);
                                         Log.WriteErrorLog(" " + strLOG + " in VC.Thread05");
                                         // A source whose directory or store cannot be created is
-                                        // skipped; the loop goes on with the next one.
-                                        continue;
+                                        // not converted; the loop goes on with the next one.
+                                        bFileRead = 1;
                                     }
                                     exportPath = IncrName;
                                     
@@ -544,13 +554,17 @@ namespace MacMBoxExport
                                         iFileIncr += 1;
                                     }
                                     try {
+                                        // The previous source's store is released first.
+                                        if (outPst != null) {
+                                            outPst.Dispose();
+                                        }
                                         outPst = PersonalStorage.Create(IncrName2, FileFormatVersion.Unicode);
                                         pasteFolder = outPst.RootFolder;
                                         outPst.Store.ChangeDisplayName(personalFolderName + "_" + strFileTitle);
                                     } catch(System.Exception excep) {
                                         string strLOG = string.Format("{0} exception caught", excep);
                                         Log.WriteErrorLog(" " + strLOG + " in VC.Thread06");
-                                        continue;
+                                        bFileRead = 1;
                                     }
 
                                     string remainingPath = strFilePath;
@@ -605,7 +619,7 @@ namespace MacMBoxExport
                                     } catch (System.Exception excep) {
                                         string strLOG = string.Format("{0} exception caught", excep);
                                         Log.WriteErrorLog(" " + strLOG + " in VC.Thread07");
-                                        continue;
+                                        bFileRead = 1;
                                     }
                                 } else {
                                     string remainingPath = strFilePath;
@@ -654,13 +668,13 @@ namespace MacMBoxExport
                                     } catch (System.Exception excep) {
                                         string strLOG = string.Format("{0} exception caught", excep);
                                         Log.WriteErrorLog(" " + strLOG + " in VC.Thread08");
-                                        continue;
+                                        bFileRead = 1;
                                     }
                                 }
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread09");
-                                continue;
+                                bFileRead = 1;
                             }
                         } else if(iExportType == 12) { //export to exchange
                             // With bDefaultFolder set, folders are created at the account root
@@ -710,7 +724,7 @@ namespace MacMBoxExport
                                     strDestFilePath = strDestFilePath.Replace(".", ":");
                                 }
                                 if (this.CreateIMAPFolder(ref strImapFolderName, imapClient) == 1) {
-                                    strImapFolderName = "INBOX." + strDestFilePath;
+                                    strImapFolderName = "INBOX." + strImapFolderName;
                                     this.CreateIMAPFolder(ref strImapFolderName, imapClient);
                                 }
                                 // exportPath carries the remote folder name into
@@ -719,6 +733,7 @@ namespace MacMBoxExport
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread020401");
+                                bFileRead = 1;
                             }
                         } else if (iExportType == 8) { //gmail
                             string strImapFolderName = strDestFilePath;
@@ -760,13 +775,14 @@ namespace MacMBoxExport
                                     strDestFilePath = strDestFilePath.Replace(".", ":");
                                 }
                                 if (this.CreateIMAPFolder(ref strImapFolderName, imapClient) == 1) {
-                                    strImapFolderName = "INBOX." + strDestFilePath;
+                                    strImapFolderName = "INBOX." + strImapFolderName;
                                     this.CreateIMAPFolder(ref strImapFolderName, imapClient);
                                 }
                                 exportPath = strImapFolderName; //variable is getting used in later code
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread020401");
+                                bFileRead = 1;
                             }
                         } else if (iExportType == 10) { //yahoo
                             string strImapFolderName = strDestFilePath;
@@ -808,13 +824,14 @@ namespace MacMBoxExport
                                     strDestFilePath = strDestFilePath.Replace(".", ":");
                                 }
                                 if (this.CreateIMAPFolder(ref strImapFolderName, imapClient) == 1) {
-                                    strImapFolderName = "INBOX." + strDestFilePath;
+                                    strImapFolderName = "INBOX." + strImapFolderName;
                                     this.CreateIMAPFolder(ref strImapFolderName, imapClient);
                                 }
                                 exportPath = strImapFolderName; //variable is getting used in later code
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread020401");
+                                bFileRead = 1;
                             }
                         } else { //mbox, windows,thunderbird, zimbra
                             try {
@@ -848,6 +865,7 @@ namespace MacMBoxExport
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread10");
+                                bFileRead = 1;
                             }
                         }
 
@@ -883,7 +901,9 @@ namespace MacMBoxExport
                                 // plain file.
                                 fileCountofImport = fileI + 1;
                             }
-                            ReadFolderStructureEWS(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport, "");
+                            if (bFileRead == 0) {
+                                ReadFolderStructureEWS(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport, "");
+                            }
                             // Progress grows by one share per source, for example the 3rd of 4
                             // sources gives 75.0.
                             FileProgress = ProgressValue * iFileCountForDispaly;
@@ -906,6 +926,8 @@ namespace MacMBoxExport
                         // otherwise it is closed when a later entry leaves the group.
                         if(StopFlag) {
                             ExportedStatusList[iFileCountVirtual] = "Aborted";
+                        } else if (bFileRead == 1) {
+                            ExportedStatusList[iFileCountVirtual] = "Failed";
                         } else if(folderFlag == 0 || totfilecount == srcFileCounter) {
                             ExportedStatusList[iFileCountVirtual] = "Complete";
                         }

@@ -140,12 +140,12 @@ namespace MacMBoxExport
                                         strLine.IndexOf("InvalidAuthenticationToken", 0) != -1 || strLine.IndexOf("IDX14100", 0) != -1 ||
                                         strLine.IndexOf("JWT is not well formed", 0) != -1 || strLine.IndexOf("the token is expired", 0) != -1)
                                     {
-                                        // break leaves the whole segment loop, not just this
-                                        // branch. The method then returns the id reached so far.
+                                        // Without a new token no level can be made, so the
+                                        // method gives up with an empty id.
                                         if (RefreshOTar() == false)
                                         {
                                             Log.WriteErrorLog("Token Refresh failed 007");
-                                            break;
+                                            return string.Empty;
                                         }
 
                                         try
@@ -184,8 +184,9 @@ namespace MacMBoxExport
                                 string strLine = string.Format("{0} exception caught", ex);
                                 Log.WriteErrorLog(" " + strLine + " in DL.CFO.001");
                                 // A second, name-based lookup is used if something outside the
-                                // inner handler throws. A failure here leaves the previous id in
-                                // place.
+                                // inner handler throws with a duplicate name; any other failure
+                                // ends the method with an empty id, so no child is posted under a
+                                // wrong parent.
                                 if (strLine.Contains("A folder with the specified name already exists"))
                                 {
                                     try
@@ -193,6 +194,10 @@ namespace MacMBoxExport
                                         strRetDirID = GetFolderID(strLastDir, strRetDirID);
                                     }
                                     catch { };
+                                }
+                                else
+                                {
+                                    return string.Empty;
                                 }
                             }
                         }
@@ -239,7 +244,7 @@ namespace MacMBoxExport
                                         if (RefreshOTar() == false)
                                         {
                                             Log.WriteErrorLog("Token Refresh failed 008");
-                                            break;
+                                            return string.Empty;
                                         }
 
                                         try
@@ -282,6 +287,10 @@ namespace MacMBoxExport
                                     catch
                                     {
                                     };
+                                }
+                                else
+                                {
+                                    return string.Empty;
                                 }
                             }
                         }
@@ -334,7 +343,7 @@ namespace MacMBoxExport
                                         if (RefreshOTar() == false)
                                         {
                                             Log.WriteErrorLog("Token Refresh failed 009");
-                                            break;
+                                            return string.Empty;
                                         }
 
                                         try
@@ -421,7 +430,7 @@ namespace MacMBoxExport
                                         if (RefreshOTar() == false)
                                         {
                                             Log.WriteErrorLog("Token Refresh failed 0010");
-                                            break;
+                                            return string.Empty;
                                         }
 
                                         try
@@ -464,6 +473,10 @@ namespace MacMBoxExport
                                     catch
                                     {
                                     };
+                                }
+                                else
+                                {
+                                    return string.Empty;
                                 }
                                 break;
                             }
@@ -601,8 +614,9 @@ namespace MacMBoxExport
                     }
 
                 }
-                // Top-level pages are scanned until a match is found or there is no next link.
-                while (folderCollection.Value != null)
+                // Top-level pages are scanned until a match is found or there is no next link; a
+                // first page that could not be fetched gives null.
+                while (folderCollection?.Value != null)
                 {
                     for (int i = 0; i < folderCollection.Value.Count; i++)
                     {
@@ -781,9 +795,9 @@ namespace MacMBoxExport
 				Thread.Sleep(100);
 			}
 
-			// Reads the token stored in Constants.resultTar after the refresh. A null token is
-			// treated as a failed refresh.
-			if (Constants.resultTar.AccessToken == null)
+			// Reads the token stored in Constants.resultTar after the refresh. A missing result or
+			// a null token is treated as a failed refresh.
+			if (Constants.resultTar?.AccessToken == null)
 			{
 				return false;
 			}

@@ -293,17 +293,17 @@ namespace MacMBoxExport
                             byte[] bytes = null;
                             var name = activityAttachment.Name;
                             // The name falls back from Name to the disposition file name, then to
-                            // the content-type name, and finally to "Default". A null at any step
-                            // throws and ends the whole attachment loop through the catch below.
-                            if (name.Length <= 0)
+                            // the content-type name, and finally to "Default"; a missing one (null)
+                            // counts as empty.
+                            if (string.IsNullOrEmpty(name))
                             {
                                 name = activityAttachment.ContentDisposition.FileName;
-                                if (name.Length <= 0)
+                                if (string.IsNullOrEmpty(name))
                                 {
                                     name = activityAttachment.ContentType.Name;
                                 }
                             }
-                            if (name.Length <= 0)
+                            if (string.IsNullOrEmpty(name))
                             {
                                 name = "Default";
                             }
@@ -572,17 +572,17 @@ namespace MacMBoxExport
                                     // property and fall back from the disposition file name to the
                                     // content-type name, then to "Default".
                                     var name = itt.ContentDisposition.FileName;
-                                    if (name.Length <= 0)
+                                    if (string.IsNullOrEmpty(name))
                                     {
                                         name = itt.ContentType.Name;
                                     }
-                                    if (name.Length <= 0)
+                                    if (string.IsNullOrEmpty(name))
                                     {
                                         name = "Default";
                                     }
-                                    // AdditionalData adds an "@odata.mediaContentType" entry whose
-                                    // value is its own key string, plus a "value" entry holding
-                                    // the media type, to the serialized body.
+                                    // AdditionalData adds an "@odata.mediaContentType" entry and a
+                                    // "value" entry, both holding the media type, to the
+                                    // serialized body.
                                     var requestBodyLink = new FileAttachment
                                     {
                                         Name = name,
@@ -594,7 +594,7 @@ namespace MacMBoxExport
                                         Size = (int)itt.ContentStream.Length,
                                         AdditionalData = new Dictionary<string, object>()
                                         {
-                                            {"@odata.mediaContentType", "@odata.mediaContentType"},
+                                            {"@odata.mediaContentType", itt.ContentType.MediaType},
                                             {"value", itt.ContentType.MediaType }
                                         }
 
@@ -675,11 +675,11 @@ namespace MacMBoxExport
                                                 bytes = memoryStream.ToArray();
                                             }
                                             var name = lnk.ContentDisposition.FileName;
-                                            if (name.Length <= 0)
+                                            if (string.IsNullOrEmpty(name))
                                             {
                                                 name = lnk.ContentType.Name;
                                             }
-                                            if (name.Length <= 0)
+                                            if (string.IsNullOrEmpty(name))
                                             {
                                                 name = "Default";
                                             }
@@ -694,7 +694,7 @@ namespace MacMBoxExport
                                                 Size = (int)lnk.ContentStream.Length,
                                                 AdditionalData = new Dictionary<string, object>()
                                                 {
-                                                    {"@odata.mediaContentType", "@odata.mediaContentType"},
+                                                    {"@odata.mediaContentType", lnk.ContentType.MediaType},
                                                     {"value", lnk.ContentType.MediaType }
                                                 }
                                             };

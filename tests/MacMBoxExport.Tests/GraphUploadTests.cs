@@ -21,6 +21,10 @@ public class GraphUploadTests
         using var app = new AppSession();
         Mail.Profile(app);
         app.File(Mail.LocalFolders + "/Sent", Mail.Plain("sent", 30));
+        // An inline image with only a Content-ID and an attachment with no name at all.
+        app.File(Mail.LocalFolders + "/Pictures", Mail.Mbox("From: alice@example.com\nSubject: Inline\nDate: Mon, 15 Jan 2024 09:05:00 +0000\nMIME-Version: 1.0\nContent-Type: multipart/mixed; boundary=\"m\"\n\n" +
+            "--m\nContent-Type: multipart/related; boundary=\"r\"\n\n--r\nContent-Type: text/html\n\n<img src=\"cid:p1\">\n--r\nContent-Type: image/png\nContent-ID: <p1>\n\nPNG\n--r--\n" +
+            "--m\nContent-Type: application/octet-stream\nContent-Disposition: attachment\n\nRAW\n--m--\n"));
         string output = Upload(app, cloud, "Office365");
         Assert.Contains("ALERT: Conversion Complete", output);
         string inbox = cloud.Folders().Values.Single(p => p.EndsWith("/Profiles/abc.default/Mail/Local Folders/Inbox"));
@@ -39,6 +43,11 @@ public class GraphUploadTests
         Assert.Equal("attached text of notes.txt", Encoding.UTF8.GetString(Convert.FromBase64String(Text(attachment, "contentBytes"))));
         Assert.Contains(messages, m => Text(m, "subject") == "Hello Ünïcødé");
         Assert.Equal(25, cloud.Messages(dated + "/Profiles/abc.default/Mail/Local Folders/Sent").Length);
+        var inline = cloud.Messages(dated + "/Profiles/abc.default/Mail/Local Folders/Pictures").Single();
+        Assert.Equal("Default", Text(inline.GetProperty("attachments")[0], "name"));
+        string pictures = Path.Combine(cloud.Dir, "messages", cloud.Folders().Single(f => f.Value.EndsWith("/Pictures")).Key);
+        var image = JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(Directory.GetDirectories(pictures).Single()).Single())).RootElement;
+        Assert.Equal("p1", Text(image, "contentId"));
     }
 
     [Fact]
