@@ -600,7 +600,7 @@ namespace MacMBoxExport
                 
                 try
                 {
-                    strData = strData + quotes.ToString() + mapiMessageObj.Subject + quotes.ToString() + comma.ToString();
+                    strData = strData + quotes.ToString() + mapiMessageObj.Subject.Replace("\"", "\"\"") + quotes.ToString() + comma.ToString();
                 }
                 catch
                 {
@@ -774,7 +774,7 @@ namespace MacMBoxExport
                 if (mailMessages.Subject.ToString().Length > 0)
                 {
                     strSubject = mailMessages.Subject.ToString();
-                    strSubject.Trim();
+                    strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
                     strSubject = strSubject.Replace('?', '_');
@@ -800,7 +800,7 @@ namespace MacMBoxExport
                 if (mailMessages.From.ToString().Length > 0)
                 {
                     strFrom = mailMessages.From.ToString();
-                    strFrom.Trim();
+                    strFrom = strFrom.Trim();
                     strFrom = strFrom.Replace(':', '_');
                     strFrom = strFrom.Replace('*', '_');
                     strFrom = strFrom.Replace('?', '_');

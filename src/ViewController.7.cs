@@ -108,12 +108,12 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Subject + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.Subject.Replace("\"", "\"\"") + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
-				// Only the body doubles embedded quotes; subject, sender, To and Cc are written as
-				// they are, so a quote inside them shifts the CSV columns.
+				// Embedded quotes are doubled in every text field, so a quote inside one stays in
+				// its column.
 				try
 				{
 					string strBody = mapiMessageItem.Body;
@@ -124,7 +124,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.SenderEmailAddress + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.SenderEmailAddress.Replace("\"", "\"\"") + chrDblQuote + chrComma;
 				}
 				catch
 				{
@@ -133,13 +133,13 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.DisplayTo + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.DisplayTo.Replace("\"", "\"\"") + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.DisplayCc + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.DisplayCc.Replace("\"", "\"\"") + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 				#endregion
@@ -584,8 +584,12 @@ namespace MacMBoxExport
 				{
 					string emessage = String.Format("{0} exception caught", e4);
 					Log.WriteErrorLog(" " + emessage + " in GetTotalMailsCount1 func");
-					// On open failure this returns before the cleanup below; a stream opened
-					// before the reader failed stays open until collected.
+					// On open failure this returns before the cleanup below, so a stream opened
+					// before the reader failed is closed here.
+					if (fReader != null)
+					{
+						fReader.Close();
+					}
 					return;
 				}
 
@@ -645,8 +649,8 @@ namespace MacMBoxExport
 		}
 
 		/// <summary>
-		/// Returns an HTML page with the image as the body background; the path is inserted as is
-		/// inside single quotes, so a path containing a quote breaks the attribute.
+		/// Returns an HTML page with the image as the body background; the path is HTML-encoded
+		/// inside single quotes, so a quote in it stays part of the attribute.
 		/// </summary>
 		public string ImagePathToHtml(string imagePath)
 		{
@@ -659,7 +663,7 @@ namespace MacMBoxExport
 	                                background-size: contain;
                                 }
                                 </style>
-                                <body background='" + imagePath + @"'></body>
+                                <body background='" + System.Net.WebUtility.HtmlEncode(imagePath) + @"'></body>
                             </HTML>";
 
 			return s;

@@ -1356,7 +1356,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");throw;
 								}
 								// A name clash gets "_" plus the message number, so "Re_x.html"
 								// becomes "Re_x_7.html" for message 7.
@@ -1414,7 +1414,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
 								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
 								string stremlHtml = string.Empty;
@@ -1649,10 +1649,11 @@ namespace MacMBoxExport
 								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
 								string strDestFilePath = "";
 								strDestFilePath = folderPath + "/" + fullName + ".doc";
-								if (System.IO.File.Exists(strDestFilePath))//filename already exists
+								while (System.IO.File.Exists(strDestFilePath))//filename already exists
 								{
 									strDestFilePath = string.Empty;
-									strDestFilePath = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + ".doc";
+									fullName = fullName + "_" + iCurrentMsgCount.ToString();
+									strDestFilePath = folderPath + "/" + fullName + ".doc";
 								}
 								try
 								{
@@ -1723,11 +1724,15 @@ namespace MacMBoxExport
 									}
 									// After each mail the temp HTML is deleted and the Attachments
 									// folder emptied, so the next mail's attachments start in an
-									// empty folder.
-									string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
-									foreach (string file in files)
+									// empty folder. When that subfolder could not be made, the
+									// attachments went to the output folder, which is not emptied.
+									if (strAttachmentsFolder == folderPath + "/Attachments")
 									{
-										System.IO.File.Delete(file);
+										string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
+										foreach (string file in files)
+										{
+											System.IO.File.Delete(file);
+										}
 									}
 								}
 								catch(Exception ex)
@@ -1789,7 +1794,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");throw;
 								}
 								if (System.IO.File.Exists(strFiledir))//filename already exists
 								{
@@ -1836,7 +1841,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
 								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
 								string stremlHtml = string.Empty;
@@ -2058,10 +2063,11 @@ namespace MacMBoxExport
 								string strDestFilePath = "";
 								string strDocExt = iSavingType == 13 ? ".pdf" : ".docx";
 								strDestFilePath = folderPath + "/" + fullName + strDocExt;
-								if (System.IO.File.Exists(strDestFilePath))//filename already exists
+								while (System.IO.File.Exists(strDestFilePath))//filename already exists
 								{
 									strDestFilePath = string.Empty;
-									strDestFilePath = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + strDocExt;
+									fullName = fullName + "_" + iCurrentMsgCount.ToString();
+									strDestFilePath = folderPath + "/" + fullName + strDocExt;
 								}
 								try
 								{
@@ -2133,8 +2139,9 @@ namespace MacMBoxExport
 									{
 										System.IO.File.Delete(strFiledirN);
 									}
-									// A PDF's attachments stay beside it when "PDF attachments" is on.
-									if (iSavingType != 13 || !bTab4PdfAttFlag)
+									// A PDF's attachments stay beside it when "PDF attachments" is on,
+									// and an output folder standing in for the subfolder is not emptied.
+									if ((iSavingType != 13 || !bTab4PdfAttFlag) && strAttachmentsFolder == folderPath + "/Attachments")
 									{
 										string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
 										foreach (string file in files)
@@ -2202,7 +2209,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.083");throw;
 								}
 								if (System.IO.File.Exists(strFiledir))//filename already exists
 								{
@@ -2249,7 +2256,7 @@ namespace MacMBoxExport
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
-									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");continue;
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
 								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
 								string stremlHtml = string.Empty;
@@ -2470,10 +2477,11 @@ namespace MacMBoxExport
 								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
 								string strDestFilePath = "";
 								strDestFilePath = folderPath + "/" + fullName + ".txt";
-								if (System.IO.File.Exists(strDestFilePath))//filename already exists
+								while (System.IO.File.Exists(strDestFilePath))//filename already exists
 								{
 									strDestFilePath = string.Empty;
-									strDestFilePath = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + ".txt";
+									fullName = fullName + "_" + iCurrentMsgCount.ToString();
+									strDestFilePath = folderPath + "/" + fullName + ".txt";
 								}
 								try
 								{
@@ -2541,10 +2549,13 @@ namespace MacMBoxExport
 									{
 										System.IO.File.Delete(strFiledirN);
 									}
-									string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
-									foreach (string file in files)
+									if (strAttachmentsFolder == folderPath + "/Attachments")
 									{
-										System.IO.File.Delete(file);
+										string[] files = System.IO.Directory.EnumerateFiles(strAttachmentsFolder, "*.*", System.IO.SearchOption.TopDirectoryOnly).ToArray();
+										foreach (string file in files)
+										{
+											System.IO.File.Delete(file);
+										}
 									}
 								}
 								catch(Exception ex)
@@ -2572,9 +2583,10 @@ namespace MacMBoxExport
 								}
 								string fullName = GetSavingName(appendmsg, aMailMessage, iCurrentMsgCount);
 								string strFiledir = folderPath + "/" + fullName + strExtensions[iSavingType];
-								if (System.IO.File.Exists(strFiledir))//filename already exists
+								while (System.IO.File.Exists(strFiledir))//filename already exists
 								{
-									strFiledir = folderPath + "/" + fullName + "_" + iCurrentMsgCount.ToString() + strExtensions[iSavingType];
+									fullName = fullName + "_" + iCurrentMsgCount.ToString();
+									strFiledir = folderPath + "/" + fullName + strExtensions[iSavingType];
 								}
 								aMailMessage.Save(strFiledir, saveOptions[iSavingType]);
 								iTotMailConverted++;
@@ -2763,7 +2775,15 @@ namespace MacMBoxExport
 										{
 											string strErrMsg = string.Format("{0} exception caught", ex);
 											Log.WriteErrorLog(" " + strErrMsg+" RFS.108");
+											if (objFileStreameml != null)
+											{
+												objFileStreameml.Close();
+												System.IO.File.Delete(TempFilePath);
+											}
 										}
+										// message already starts with this line, so it is not
+										// added again.
+										continue;
 									}
 								}
 								message += strLine;
@@ -2815,12 +2835,21 @@ namespace MacMBoxExport
 							try
 							{
 								// On an exception the read is tried once more. A second failure
-								// escapes to the loop's outer catch with msg_n unchanged.
+								// ends the loop, so the reader and stream are still closed below.
 								msg_n = mbox_reader.ReadNextMessage();
 							}
 							catch
 							{
-								msg_n = mbox_reader.ReadNextMessage();
+								try
+								{
+									msg_n = mbox_reader.ReadNextMessage();
+								}
+								catch (Exception ex)
+								{
+									string strErrMsg = string.Format("{0} exception caught", ex);
+									Log.WriteErrorLog(" " + strErrMsg+" RFS.115");
+									msg_n = null;
+								}
 							}
 						}
 					}
@@ -2842,11 +2871,16 @@ namespace MacMBoxExport
 				try
 				{
 					// Final release of whichever reader and stream are still open after the loop,
-					// stop or skip.
+					// stop or skip, with a pending fallback message's temp stream and file.
 					if(mbox_reader != null)
 					{
 						mbox_reader.Dispose();  
 						fs.Close();
+					}
+					if (objFileStreameml != null)
+					{
+						objFileStreameml.Close();
+						System.IO.File.Delete(TempFilePath);
 					}
 				}catch (Exception ex)
 				{

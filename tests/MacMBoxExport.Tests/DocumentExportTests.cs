@@ -55,6 +55,24 @@ public class DocumentExportTests
     }
 
     [Fact]
+    public void DocStraightOnTheDesktopLeavesItsOtherFiles()
+    {
+        using var app = new AppSession();
+        app.File(Mail.LocalFolders + "/Inbox", Mail.Plain("x", 2));
+        // Files where the dated folder and the source's folder would be made send the export
+        // straight onto the Desktop; one named Attachments keeps that subfolder from being made.
+        for (int i = 0; i < 3; i++)
+        {
+            app.File("Desktop/" + DateTime.Now.AddMinutes(i).GetDateTimeFormats()[15], "");
+        }
+        app.File("Desktop/Profiles", "");
+        app.File("Desktop/Attachments", "kept");
+        ExportTests.Export(app, "DOC");
+        Assert.Equal(2, Directory.GetFiles(app.Desktop, "*.doc").Length);
+        Assert.Equal("kept", File.ReadAllText(Path.Combine(app.Desktop, "Attachments")));
+    }
+
+    [Fact]
     public void DocxHoldsTheHeaderAndBodyParagraphs()
     {
         using var app = new AppSession();

@@ -129,7 +129,9 @@ public class ExportTests
     {
         using var app = new AppSession();
         Mail.Profile(app);
+        app.File(Mail.LocalFolders + "/Quoted", Mail.Mbox(Mail.Message("Say \"hi\"", "quoted")));
         Export(app, "CSV");
+        Assert.Contains(",\"Say \"\"hi\"\"\",\"quoted", File.ReadAllText(Path.Combine(Folder(app, "Quoted"), "Quoted.csv")));
         string inbox = Folder(app, "Inbox");
         string[] rows = File.ReadAllLines(Path.Combine(inbox, "Inbox.csv")).Where(l => l.Contains("alice@example.com")).ToArray();
         Assert.Equal(3, rows.Length);
