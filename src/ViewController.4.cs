@@ -865,7 +865,6 @@ namespace MacMBoxExport
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread10");
-                                bFileRead = 1;
                             }
                         }
 
