@@ -190,7 +190,7 @@ namespace MacMBoxExport
 								}
 								i++;
 								// Check if line starts with required "FROM ???@??? " sub-string.
-								if (strLine.IndexOf("From ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("FROM ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("From ", StringComparison.CurrentCultureIgnoreCase) == 0)
+								if (strLine.IndexOf("From ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("FROM ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("From ", StringComparison.Ordinal) == 0)
 								{
 									// If message is not empty, try to re-parse and adds it to the collection.
 									if (message.Length > 0)
@@ -2727,11 +2727,12 @@ namespace MacMBoxExport
 										DisplayLongFile();                           
 									});
 								}
-								// A line starting with "From " (any case) begins a new message.
+								// A line starting with "From " (in that case, so a body line such as
+								// "from tomorrow on" stays in its message) begins a new message.
 								// The text collected so far is then parsed as one message. The
 								// same test as in the first pass keeps chunk boundaries consistent
 								// between the two passes.
-								if (strLine.IndexOf("From ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("FROM ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("From ", StringComparison.CurrentCultureIgnoreCase) == 0)
+								if (strLine.IndexOf("From ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("FROM ???@???", StringComparison.CurrentCultureIgnoreCase) == 0 || strLine.IndexOf("From ", StringComparison.Ordinal) == 0)
 								{
 									if (message.Length > 0)
 									{

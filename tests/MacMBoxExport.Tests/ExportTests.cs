@@ -49,7 +49,9 @@ public class ExportTests
     {
         using var app = new AppSession();
         Mail.Profile(app);
+        app.File(Mail.LocalFolders + "/Single", Mail.Mbox(Mail.Message("Alone", "Hello\nfrom tomorrow on\nBye")));
         Export(app, "EML");
+        Assert.Contains("from tomorrow on\nBye", File.ReadAllText(Directory.GetFiles(Folder(app, "Single")).Single()).ReplaceLineEndings("\n"));
         string inbox = Folder(app, "Inbox");
         Assert.Equal(new[] { "Hello Ünïcødé_15-1-2024.eml", "Html one_15-1-2024.eml", "With file_15-1-2024.eml" }, Names(inbox));
         string eml = File.ReadAllText(Path.Combine(inbox, "With file_15-1-2024.eml"));
