@@ -1,6 +1,6 @@
 // Replacement for Aspose.Email's appointment classes, written from the app's calls; hands on to
-// Ical.Net. Appointment.Load reads the first VEVENT of an ICS file (a missing END:VCALENDAR, as
-// the app's slicing leaves it, is added). MapiCalendar keeps the parsed event: its Subject and
+// Ical.Net. Appointment.Load reads the first VEVENT of an ICS file (a missing END:VCALENDAR is
+// added). MapiCalendar keeps the parsed event: its Subject and
 // Attendees write through to it and Save writes it back as ICS. StartDate/EndDate are UTC for
 // timed events and the plain date for all-day ones. Billing and Mileage have no ICS property and
 // stay null; ReminderFileParameter is the sound file of an AUDIO alarm.

@@ -1,6 +1,6 @@
 // Replacement for Aspose.Email's MapiContact, written from the app's calls. FromVCard is a small
 // vCard 2.1/3.0/4.0 reader (N, FN, NICKNAME, BDAY, ANNIVERSARY, GENDER, ORG, TITLE, ROLE, TEL,
-// EMAIL, ADR, URL, NOTE, CATEGORIES, IMPP); a missing END:VCARD, as the app's slicing leaves it,
+// EMAIL, ADR, URL, NOTE, CATEGORIES, IMPP); a missing END:VCARD
 // is no matter. TEL: FAX+WORK/HOME are the faxes, CELL the mobile, WORK/HOME the business/home
 // numbers (a second one goes to Business2/Home2), others the other number. EMAIL lines fill
 // Email1..3 in order (type "SMTP", display name FN). ADR: WORK, HOME, else other; a value without
