@@ -15,7 +15,7 @@ namespace MacMBoxExport
         private readonly IPublicClientApplication _app;
         private readonly string[] _scopes;
         private string _token;
-        public string[] scope1 = { "user.readwrite", "mail.readwrite", "mailboxfolder.readwrite", "contacts.readwrite", "calendars.readwrite", "mailboxsettings.readwrite" };
+        public string[] permissionScopes = { "user.readwrite", "mail.readwrite", "mailboxfolder.readwrite", "contacts.readwrite", "calendars.readwrite", "mailboxsettings.readwrite" };
 
         public GraphTokenProviderTar(AccessParameters accessParams)
         {
@@ -62,8 +62,8 @@ namespace MacMBoxExport
             
             try 
             { 
-                // Requests scope1, not _scopes, so the Graph permissions come from that list.
-                Constants.resultTar = await _app.AcquireTokenInteractive(scope1).WithTenantId("common").ExecuteAsync();
+                // Requests permissionScopes, not _scopes, so the Graph permissions come from that list.
+                Constants.resultTar = await _app.AcquireTokenInteractive(permissionScopes).WithTenantId("common").ExecuteAsync();
             } 
             catch (MsalServiceException ex) when (ex.Message.Contains("AADSTS70011")) 
             { 
@@ -89,12 +89,12 @@ namespace MacMBoxExport
         public string GetRefreshAccessTokenAsync()
         {
             // Needs an earlier successful sign-in; a null resultTar throws here.
-            IAccount email= Constants.resultTar.Account;
+            IAccount account = Constants.resultTar.Account;
             try
             {
                 // Forces a server refresh instead of serving a cached token, and blocks until it
                 // ends; GetResult throws the MSAL exception itself, so the typed catch below sees it.
-                Constants.resultTar=_app.AcquireTokenSilent(scope1, email).WithForceRefresh(true).ExecuteAsync().GetAwaiter().GetResult();
+                Constants.resultTar=_app.AcquireTokenSilent(permissionScopes, account).WithForceRefresh(true).ExecuteAsync().GetAwaiter().GetResult();
                 Console.WriteLine("Token acquired");
             }
             catch (MsalServiceException ex) when (ex.Message.Contains("AADSTS70011"))

@@ -56,8 +56,7 @@ namespace MacMBoxExport
                 // hidden there.
                 if (TabView.Selected == Tab2)
                 {
-	                var tab1Seleted = TabView.Item(0);
-	                TabView.Select(tab1Seleted);
+	                TabView.Select(TabView.Item(0));
 	                BackButton.Enabled = false;
 	                BackButton.Hidden = true;
 	                StopButton.Hidden = true;
@@ -138,8 +137,7 @@ namespace MacMBoxExport
             {
                 if (TabView.Selected == Tab4)
 		            {
-		                var tab3 = TabView.Item(2);
-		                TabView.Select (tab3);
+		                TabView.Select (TabView.Item(2));
 		                BackButton.Enabled = true;
 		                BackButton.Hidden = false;
 		                StopButton.Hidden = true;
@@ -170,8 +168,7 @@ namespace MacMBoxExport
 	            // turns the Next button into "Export" again and restores the Stop caption.
 	            if(TabView.Selected == Tab5)
 	            {
-		                var tab4 = TabView.Item(3);
-		                TabView.Select (tab4);
+		                TabView.Select (TabView.Item(3));
 		                NextButton.Title = "Export";
 		                BackButton.Enabled = true;
 		                BackButton.Hidden = false;
