@@ -458,16 +458,16 @@ namespace MacMBoxExport {
 					if (file.EndsWith ("_D", StringComparison.Ordinal) == true) {
 						//May be a folder, start from Root folder
 						int charPos2 = file.Length;
-						string fileName2 = file.Remove (charPos2 - 2);
+						string folderPath = file.Remove (charPos2 - 2);
 						string wildcardName = "*.*";
-						string startFileName = fileName2;
+						string startFileName = folderPath;
 						// A ".sbd" directory holds the subfolders of the mailbox with the same
 						// name, so the suffix is dropped for the display name. "Inbox.sbd" is
 						// shown as "Inbox".
-						if (fileName2.ToLower ().EndsWith (".sbd", StringComparison.CurrentCultureIgnoreCase) == true) {
-							startFileName = fileName2.Remove (fileName2.Length - 4, 4);
+						if (folderPath.ToLower ().EndsWith (".sbd", StringComparison.CurrentCultureIgnoreCase) == true) {
+							startFileName = folderPath.Remove (folderPath.Length - 4, 4);
 						}
-						Node fileNode = new Node (fileName2, fileName2, lPrevState, lNextParent, 1, 0, "", "", startFileName, 0);
+						Node fileNode = new Node (folderPath, folderPath, lPrevState, lNextParent, 1, 0, "", "", startFileName, 0);
 						if (fileNode == null) {
 							NSAlert alertnow = new NSAlert () {
 								AlertStyle = NSAlertStyle.Critical,
@@ -475,7 +475,7 @@ namespace MacMBoxExport {
 								MessageText = "Memory allocation error during dir1 Tree creation.",
 							};
 							alertnow.RunModal ();
-							Log.WriteErrorLog ("FileInfo: " + fileName2 + " Memory allocation error in VC.FillDataForTab3-1 func");
+							Log.WriteErrorLog ("FileInfo: " + folderPath + " Memory allocation error in VC.FillDataForTab3-1 func");
 							iRetValue = 1;
 							return iRetValue;
 						}
@@ -489,10 +489,10 @@ namespace MacMBoxExport {
 						// AllDirectories walks the whole subtree. One unreadable directory throws
 						// out of this enumeration into the outer catch, which ends the scan with
 						// code 1.
-						foreach (string FilesInfo in Directory.EnumerateFiles (fileName2, wildcardName, SearchOption.AllDirectories)) {
+						foreach (string filePath in Directory.EnumerateFiles (folderPath, wildcardName, SearchOption.AllDirectories)) {
 							// The status field is shared. The queued delegate reads it when it
 							// runs, so it may show a later path than this one.
-							Tab2StatusUpdateStr = FilesInfo;
+							Tab2StatusUpdateStr = filePath;
 							BeginInvokeOnMainThread (delegate {
 								Tab2ScanInProgressStatusUpdate ();
 							});
@@ -504,16 +504,16 @@ namespace MacMBoxExport {
 								// When Tab1NextFlag is 2, only files ending in csv or ics are
 								// accepted and the mailbox checks below are skipped.
 								if (Tab1NextFlag == 2) {
-									if ((FilesInfo.ToLower ().EndsWith ("csv", StringComparison.CurrentCultureIgnoreCase) == true) ||
-										FilesInfo.ToLower ().EndsWith ("ics", StringComparison.CurrentCultureIgnoreCase) == true) {
+									if ((filePath.ToLower ().EndsWith ("csv", StringComparison.CurrentCultureIgnoreCase) == true) ||
+										filePath.ToLower ().EndsWith ("ics", StringComparison.CurrentCultureIgnoreCase) == true) {
 										flag = 0;
 									} else {
 										flag = 1;
 									}
-								} else if (FilesInfo.ToLower ().EndsWith ("mbox", StringComparison.CurrentCultureIgnoreCase) == true ||
-									FilesInfo.ToLower ().EndsWith ("mbx", StringComparison.CurrentCultureIgnoreCase) == true ||
-									FilesInfo.ToLower ().EndsWith ("mbs") == true ||
-									FilesInfo.ToLower ().StartsWith ("mbox") == true)//general naming without extension
+								} else if (filePath.ToLower ().EndsWith ("mbox", StringComparison.CurrentCultureIgnoreCase) == true ||
+									filePath.ToLower ().EndsWith ("mbx", StringComparison.CurrentCultureIgnoreCase) == true ||
+									filePath.ToLower ().EndsWith ("mbs") == true ||
+									filePath.ToLower ().StartsWith ("mbox") == true)//general naming without extension
 									 {
 									flag = 0;
 								} else {
@@ -522,7 +522,7 @@ namespace MacMBoxExport {
 									// If CheckSignature throws, bSignatureFound stays false and
 									// the file is rejected by the test that follows.
 									try {
-										bSignatureFound = CheckSignature (FilesInfo);
+										bSignatureFound = CheckSignature (filePath);
 									} catch {
 										flag = 1;
 									}
@@ -535,28 +535,28 @@ namespace MacMBoxExport {
 
 								if (flag == 0) {
 									//Found file present in thunderbird folder
-									FileInfo fiinfo = new FileInfo (FilesInfo);
+									FileInfo fileInfo = new FileInfo (filePath);
 									// Empty files are never added to the tree or to the file list.
-									if (fiinfo.Length <= 0)//Skip files of size 0 bytes
+									if (fileInfo.Length <= 0)//Skip files of size 0 bytes
 										continue;
 									//Found one valid file
 									//Get the Extension and only file name infocharPos2
 									string lastFolder1 = "";
 									string upLastFolder1 = "";
-									int charPos3 = fileName2.LastIndexOf ("/", StringComparison.CurrentCulture);
-									int charPos4 = fileName2.Length;
+									int charPos3 = folderPath.LastIndexOf ("/", StringComparison.CurrentCulture);
+									int charPos4 = folderPath.Length;
 									// A trailing "/" is removed here so that LastIndexOf finds the
-									// real last folder. fileName2 keeps the trimmed value for the
+									// real last folder. folderPath keeps the trimmed value for the
 									// files that follow.
 									if (charPos3 == (charPos4 - 1)) {
 										//ends with "/" - root selection
-										fileName2 = fileName2.Remove (charPos3, 1);
-										charPos3 = fileName2.LastIndexOf ("/", StringComparison.CurrentCulture);
+										folderPath = folderPath.Remove (charPos3, 1);
+										charPos3 = folderPath.LastIndexOf ("/", StringComparison.CurrentCulture);
 									}
 
 									if (charPos3 != -1) {
-										lastFolder1 = fileName2.Substring (charPos3 + 1);
-										upLastFolder1 = fileName2.Substring (0, charPos3);
+										lastFolder1 = folderPath.Substring (charPos3 + 1);
+										upLastFolder1 = folderPath.Substring (0, charPos3);
 									}
 									//Now Create List of thunderbird files and the corresponding folder info
 									//Extract the subdirectory info and construct nodes accordingly
@@ -568,12 +568,12 @@ namespace MacMBoxExport {
 									// match and 2 for a partial one. foundInfo tells how many
 									// leading subdirectory levels already exist, and the loop
 									// below starts from that index.
-									int searchInfo = FindNode (ref node, fileName2, FilesInfo, ref foundInfo, 1);//0: cant find.1:found exact.2:found partially
+									int searchInfo = FindNode (ref node, folderPath, filePath, ref foundInfo, 1);//0: cant find.1:found exact.2:found partially
 
 									fileNode1 = fileNode;//for root setting
 
 									//Check the sub directories info and handle accordingly
-									string[] subDirInfo = getSubDirInfo (fileName2, FilesInfo);
+									string[] subDirInfo = getSubDirInfo (folderPath, filePath);
 									if (subDirInfo == null) {
 										//failed to parse
 										iRetValue = 1;
@@ -602,7 +602,7 @@ namespace MacMBoxExport {
 													MessageText = "Memory allocation error during dir2 Tree creation.",
 												};
 												alertnow.RunModal ();
-												Log.WriteErrorLog ("FileInfo1: " + fileName2 + "FileInfo2: " + FilesInfo + " Memory allocation error in VC.FillDataForTab3-2 func");
+												Log.WriteErrorLog ("FileInfo1: " + folderPath + "FileInfo2: " + filePath + " Memory allocation error in VC.FillDataForTab3-2 func");
 												iRetValue = 1;
 												return iRetValue;
 											}
@@ -619,7 +619,7 @@ namespace MacMBoxExport {
 										fileNode = LParentNode;
 										foreach (string di in subDirInfo) {
 											//break for file - last track.
-											if (di == fiinfo.Name)//latest file info
+											if (di == fileInfo.Name)//latest file info
 												break;
 											string startFileName1 = di;
 											if (di.ToLower ().EndsWith (".sbd", StringComparison.CurrentCultureIgnoreCase) == true) {
@@ -633,7 +633,7 @@ namespace MacMBoxExport {
 													MessageText = "Memory allocation error during dir3 Tree creation.",
 												};
 												alertnow.RunModal ();
-												Log.WriteErrorLog ("FileInfo1: " + fileName2 + "FileInfo2: " + FilesInfo + " Memory allocation error in VC.FillDataForTab3-3 func");
+												Log.WriteErrorLog ("FileInfo1: " + folderPath + "FileInfo2: " + filePath + " Memory allocation error in VC.FillDataForTab3-3 func");
 												iRetValue = 1;
 												return iRetValue;
 											}
@@ -646,11 +646,11 @@ namespace MacMBoxExport {
 										}
 									}
 									//Create node for the current file.
-									FileInfo @fitemp = new FileInfo(FilesInfo);
+									FileInfo nodeFileInfo = new FileInfo(filePath);
 									// The index passed here is the count before the Add below, so
 									// it equals this file's position in inputThunderBirdFilesList.
 									// Both must stay in step.
-									Node fileNode2 = new Node (@fitemp.Name, FilesInfo, lPrevState, lParent, 2, inputThunderBirdFilesList.Count, lastFolder1, upLastFolder1, @fitemp.Name, 1);
+									Node fileNode2 = new Node (nodeFileInfo.Name, filePath, lPrevState, lParent, 2, inputThunderBirdFilesList.Count, lastFolder1, upLastFolder1, nodeFileInfo.Name, 1);
 									if (fileNode2 == null) {
 										NSAlert alertnow = new NSAlert () {
 											AlertStyle = NSAlertStyle.Critical,
@@ -668,7 +668,7 @@ namespace MacMBoxExport {
 									// folder node.
 									fileNode2.Parent = fileNode1;//setting last created directory as parent
 									fileNode1.NodeList.Add (fileNode2);
-									inputThunderBirdFilesList.Add (FilesInfo);
+									inputThunderBirdFilesList.Add (filePath);
 									BeginInvokeOnMainThread (delegate {
 										RefreshTab3 ();
 									});
