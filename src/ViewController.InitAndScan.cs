@@ -457,8 +457,7 @@ namespace MacMBoxExport {
 					// get the real path, for example "/x/Profile_D" becomes "/x/Profile".
 					if (file.EndsWith ("_D", StringComparison.Ordinal) == true) {
 						//May be a folder, start from Root folder
-						int charPos2 = file.Length;
-						string folderPath = file.Remove (charPos2 - 2);
+						string folderPath = file.Remove (file.Length - 2);
 						string wildcardName = "*.*";
 						string startFileName = folderPath;
 						// A ".sbd" directory holds the subfolders of the mailbox with the same
