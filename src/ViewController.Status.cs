@@ -930,19 +930,19 @@ namespace MacMBoxExport
         public int CreateIMAPFolder(ref string dir, ImapClient imapClient)
         {
             int index = 0;
-            string exItem = dir;
+            string remainingPath = dir;
             string newItem = "";
 
             try
             {
                 while (index != -1)
                 {
-                    // Finding no delimiter means exItem now holds only the last segment, which
+                    // Finding no delimiter means remainingPath now holds only the last segment, which
                     // takes the else branch and ends the loop.
-                    index = exItem.IndexOf(imapClient.Delimiter);
+                    index = remainingPath.IndexOf(imapClient.Delimiter);
                     if (index != -1)
                     {
-                        string itemStr = exItem.Substring(0, index);
+                        string itemStr = remainingPath.Substring(0, index);
                         if (newItem.Length <= 0)
                         {
                             newItem = itemStr;
@@ -993,18 +993,18 @@ namespace MacMBoxExport
                         }
                         // Drops the segment just handled plus its one-character delimiter, so the
                         // next IndexOf finds the following level.
-                        exItem = exItem.Remove(0, index + 1);
+                        remainingPath = remainingPath.Remove(0, index + 1);
                         continue;
                     }
                     else
                     {
                         if (newItem.Length <= 0)
                         {
-                            newItem = exItem;
+                            newItem = remainingPath;
                         }
                         else
                         {
-                            newItem = newItem + imapClient.Delimiter + exItem;
+                            newItem = newItem + imapClient.Delimiter + remainingPath;
                         }
                         // The leaf already exists, so nothing is created, and dir is still set to
                         // the full path below.
