@@ -484,7 +484,7 @@ namespace MacMBoxExport
                     alert2.RunModal();
                 }
                 
-                if (alertButton == 1000)
+                if (alertButton == (nint)(long)NSAlertButtonReturn.First)
                 {
                     try
                     {
@@ -550,7 +550,7 @@ namespace MacMBoxExport
                 }
                 
 
-                if (alertButton == 1000)
+                if (alertButton == (nint)(long)NSAlertButtonReturn.First)
                 {
                     string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                     path = path + @"/TalsaTix/TBConverter/SavingLog.txt";
