@@ -157,7 +157,7 @@ namespace MacMBoxExport
 		/// written, so a missing NameInfo or address still leaves later columns in place. Adding or
 		/// removing a comma anywhere moves every following column.
 		/// </summary>
-		string GetCSVString(MapiContact mapiMessageItem)
+		string GetCSVString(MapiContact mapiContactItem)
 		{
 			string strCSVData = string.Empty;
 			try
@@ -169,11 +169,11 @@ namespace MacMBoxExport
 				#region Contact Name
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.DisplayNamePrefix + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.GivenName + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.MiddleName + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.Surname + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.NameInfo.Generation + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.NameInfo.DisplayNamePrefix + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.NameInfo.GivenName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.NameInfo.MiddleName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.NameInfo.Surname + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.NameInfo.Generation + chrDblQuote + chrComma;
 				}
 				catch
 				{
@@ -191,16 +191,16 @@ namespace MacMBoxExport
 				#region Organization
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.CompanyName + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.DepartmentName + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.ProfessionalInfo.Title + chrDblQuote + chrComma;//Job Title
+					strCSVData += chrDblQuote + mapiContactItem.ProfessionalInfo.CompanyName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.ProfessionalInfo.DepartmentName + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.ProfessionalInfo.Title + chrDblQuote + chrComma;//Job Title
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 				#endregion
 				#region Business
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.Street + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.WorkAddress.Street + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -210,17 +210,17 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.City + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.StateOrProvince + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.PostalCode + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.WorkAddress.Country + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.WorkAddress.City + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.WorkAddress.StateOrProvince + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.WorkAddress.PostalCode + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.WorkAddress.Country + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 				#endregion
 				#region Home
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.Street + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.HomeAddress.Street + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -229,10 +229,10 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.City + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.StateOrProvince + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.PostalCode + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.PhysicalAddresses.HomeAddress.Country + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.HomeAddress.City + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.HomeAddress.StateOrProvince + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.HomeAddress.PostalCode + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.PhysicalAddresses.HomeAddress.Country + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 				#endregion
@@ -250,8 +250,8 @@ namespace MacMBoxExport
 				#region Telephone Numbers
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.ElectronicAddresses.BusinessFax.FaxNumber + chrDblQuote + chrComma;
-					strCSVData += chrDblQuote + mapiMessageItem.Telephones.BusinessTelephoneNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.ElectronicAddresses.BusinessFax.FaxNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Telephones.BusinessTelephoneNumber + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -263,7 +263,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Telephones.HomeTelephoneNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Telephones.HomeTelephoneNumber + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -272,14 +272,14 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Telephones.MobileTelephoneNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Telephones.MobileTelephoneNumber + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				strCSVData += chrComma;
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Telephones.OtherTelephoneNumber + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Telephones.OtherTelephoneNumber + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -295,7 +295,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Events.WeddingAnniversary.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Events.WeddingAnniversary.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote + "0-0-00" + chrDblQuote + chrComma; }
 
@@ -304,7 +304,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Events.Birthday.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.Events.Birthday.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote + "0-0-00" + chrDblQuote + chrComma; }
 
@@ -317,7 +317,7 @@ namespace MacMBoxExport
 				#region Internet-Email1
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.ElectronicAddresses.Email1.EmailAddress + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiContactItem.ElectronicAddresses.Email1.EmailAddress + chrDblQuote + chrComma;
 				}
 				catch
 				{
@@ -337,7 +337,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					strCSVData += chrDblQuote.ToString() + mapiMessageItem.PersonalInfo.Gender + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote.ToString() + mapiContactItem.PersonalInfo.Gender + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -355,7 +355,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					string stNotes = mapiMessageItem.PersonalInfo.Notes;
+					string stNotes = mapiContactItem.PersonalInfo.Notes;
 					// The marker is stripped in any letter case, as the check finds it.
 					if (stNotes.IndexOf("NOTE;ENCODING=OTED-PRINTABLE:", StringComparison.OrdinalIgnoreCase) != -1)
 					{
@@ -388,7 +388,7 @@ namespace MacMBoxExport
 		/// Builds a calendar row: subject, start, end, all-day, reminder ON/OFF, reminder file, two
 		/// blank columns, billing, first category, location, mileage.
 		/// </summary>
-		string GetCalendarCSVString(MapiCalendar mapiMessageItem)
+		string GetCalendarCSVString(MapiCalendar mapiCalendarItem)
 		{
 			string strCSVData = string.Empty;
 			try
@@ -399,41 +399,41 @@ namespace MacMBoxExport
 				#region Message Info
 				try
 				{
-					strCSVData += chrDblQuote + mapiMessageItem.Subject + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.Subject + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					DateTime datetimestart = Convert.ToDateTime(mapiMessageItem.StartDate);
+					DateTime datetimestart = Convert.ToDateTime(mapiCalendarItem.StartDate);
 					strCSVData += chrDblQuote + datetimestart.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					DateTime datetimeend = Convert.ToDateTime(mapiMessageItem.EndDate);
+					DateTime datetimeend = Convert.ToDateTime(mapiCalendarItem.EndDate);
 					strCSVData += chrDblQuote + datetimeend.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					bool bAllDayEvent = mapiMessageItem.IsAllDay;
+					bool bAllDayEvent = mapiCalendarItem.IsAllDay;
 					strCSVData += chrDblQuote + bAllDayEvent.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					if (mapiMessageItem.ReminderSet == true) { strCSVData += chrDblQuote + "ON" + chrDblQuote + chrComma; }
+					if (mapiCalendarItem.ReminderSet == true) { strCSVData += chrDblQuote + "ON" + chrDblQuote + chrComma; }
 					else { strCSVData += chrDblQuote + "OFF" + chrDblQuote + chrComma; }
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string stReminder = mapiMessageItem.ReminderFileParameter;
+					string stReminder = mapiCalendarItem.ReminderFileParameter;
 					strCSVData += chrDblQuote + stReminder + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
@@ -446,14 +446,14 @@ namespace MacMBoxExport
 
 				try
 				{
-					string stBilling = mapiMessageItem.Billing;
+					string stBilling = mapiCalendarItem.Billing;
 					strCSVData += chrDblQuote + stBilling + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string[] arrayCategory = mapiMessageItem.Categories;
+					string[] arrayCategory = mapiCalendarItem.Categories;
 					// Only the first category is exported; a null or empty array throws and falls
 					// into the empty-field catch.
 					strCSVData += chrDblQuote + arrayCategory[0] + chrDblQuote + chrComma;
@@ -462,14 +462,14 @@ namespace MacMBoxExport
 
 				try
 				{
-					string stLocation = mapiMessageItem.Location;
+					string stLocation = mapiCalendarItem.Location;
 					strCSVData += chrDblQuote + stLocation + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string stMileage = mapiMessageItem.Mileage;
+					string stMileage = mapiCalendarItem.Mileage;
 					strCSVData += chrDblQuote + stMileage + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
@@ -515,11 +515,11 @@ namespace MacMBoxExport
 			try
 			{
 				byte[] bdata = null;
-				using (FileStream fileStreamfile = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+				using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
 				{
-					if (fileStreamfile != null)
+					if (fileStream != null)
 					{
-						using (BinaryReader br = new BinaryReader(fileStreamfile))
+						using (BinaryReader br = new BinaryReader(fileStream))
 						{
 							long iFileLength = new FileInfo(fileName).Length;
 							// Files of exactly 5000 bytes take the else branch and are read whole,
@@ -528,11 +528,11 @@ namespace MacMBoxExport
 							{
 								bdata = br.ReadBytes(5000);
 
-								string stversion = System.Text.Encoding.UTF8.GetString(bdata);
-								fileCheck = stversion.Contains("From ");
+								string stHeader = System.Text.Encoding.UTF8.GetString(bdata);
+								fileCheck = stHeader.Contains("From ");
 								if (fileCheck == false)
 								{
-									fileCheck = stversion.Contains("From:");
+									fileCheck = stHeader.Contains("From:");
 								}
 							}
 							else
@@ -541,15 +541,15 @@ namespace MacMBoxExport
 								// 5000.
 								bdata = br.ReadBytes((int)iFileLength);
 
-								string stversion = System.Text.Encoding.UTF8.GetString(bdata);
-								fileCheck = stversion.Contains("From ");
+								string stHeader = System.Text.Encoding.UTF8.GetString(bdata);
+								fileCheck = stHeader.Contains("From ");
 								if (fileCheck == false)
 								{
-									fileCheck = stversion.Contains("From:");
+									fileCheck = stHeader.Contains("From:");
 								}
 							}
 						}
-						fileStreamfile.Close();
+						fileStream.Close();
 					}
 				}
 			}
@@ -566,8 +566,8 @@ namespace MacMBoxExport
 		/// </summary>
 		public void GetTotalMailsCount()
 		{
-			int iFileCount1 = iFileCount;
-			int iFileCountVirtual1 = iFileCountVirtual;
+			int iFileIndex = iFileCount;
+			int iVirtualIndex = iFileCountVirtual;
 
 			MboxrdStorageReader readerAsp = null;
 			FileStream fReader = null;
@@ -576,13 +576,13 @@ namespace MacMBoxExport
 			{
 				try
 				{
-					fReader = new FileStream(inputListFin[iFileCount1], FileMode.Open, FileAccess.Read);
+					fReader = new FileStream(inputListFin[iFileIndex], FileMode.Open, FileAccess.Read);
 					MboxLoadOptions options = new MboxLoadOptions();
 					readerAsp = new MboxrdStorageReader(fReader, options);
 				}
-				catch (System.Exception e4)
+				catch (System.Exception ex)
 				{
-					string emessage = String.Format("{0} exception caught", e4);
+					string emessage = String.Format("{0} exception caught", ex);
 					Log.WriteErrorLog(" " + emessage + " in GetTotalMailsCount1 func");
 					// On open failure this returns before the cleanup below, so a stream opened
 					// before the reader failed is closed here.
@@ -598,11 +598,11 @@ namespace MacMBoxExport
 				{
 					iTotCount = readerAsp.GetTotalItemsCount();
 					// On a count failure the list entry keeps its previous value.
-					TotEmailCountList[iFileCountVirtual1] = iTotCount;
+					TotEmailCountList[iVirtualIndex] = iTotCount;
 				}
-				catch (System.Exception e3)
+				catch (System.Exception ex)
 				{
-					string emessage = String.Format("{0} exception caught", e3);
+					string emessage = String.Format("{0} exception caught", ex);
 					Log.WriteErrorLog(" " + emessage + " in VC.GetTotalMailsCount2");
 				}
 
@@ -610,7 +610,7 @@ namespace MacMBoxExport
 			}
 			else
 			{
-				TotEmailCountList[iFileCountVirtual1] += 1;
+				TotEmailCountList[iVirtualIndex] += 1;
 			}
 
 			// The reader is disposed before the stream it reads from is closed.
@@ -631,20 +631,20 @@ namespace MacMBoxExport
 		void GetTotCalendarCount()
 		{
 			byte[] data = File.ReadAllBytes(inputListFin[iFileCount]);
-			string documentTest = System.Text.Encoding.UTF8.GetString(data);
+			string documentText = System.Text.Encoding.UTF8.GetString(data);
 
 			#region Find total no of 'BEGIN:VCALENDAR'
-			int removeCount = 0;
+			int calendarCount = 0;
 			int iFileIndex = iFileCount;
-			int indexOfBeginVcnard = documentTest.IndexOf("BEGIN:VCALENDAR", 0, StringComparison.OrdinalIgnoreCase);
-			while (indexOfBeginVcnard != -1)
+			int indexOfBeginVcalendar = documentText.IndexOf("BEGIN:VCALENDAR", 0, StringComparison.OrdinalIgnoreCase);
+			while (indexOfBeginVcalendar != -1)
 			{
-				removeCount++;
+				calendarCount++;
 				// Search resumes 15 characters on, the length of the marker, so matches do not
 				// overlap; e.g. markers at 0 and 200 give a count of 2.
-				indexOfBeginVcnard = documentTest.IndexOf("BEGIN:VCALENDAR", indexOfBeginVcnard + 15, StringComparison.OrdinalIgnoreCase);
+				indexOfBeginVcalendar = documentText.IndexOf("BEGIN:VCALENDAR", indexOfBeginVcalendar + 15, StringComparison.OrdinalIgnoreCase);
 			}
-			TotCalendarCountList[iFileIndex] = removeCount;
+			TotCalendarCountList[iFileIndex] = calendarCount;
 			#endregion
 		}
 
