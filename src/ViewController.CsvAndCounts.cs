@@ -101,8 +101,7 @@ namespace MacMBoxExport
 				#region Message Info
 				try
 				{
-					DateTime deliverytime = mapiMessageItem.DeliveryTime;
-					strCSVData += chrDblQuote + deliverytime.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiMessageItem.DeliveryTime.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -405,22 +404,19 @@ namespace MacMBoxExport
 
 				try
 				{
-					DateTime datetimestart = Convert.ToDateTime(mapiCalendarItem.StartDate);
-					strCSVData += chrDblQuote + datetimestart.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + Convert.ToDateTime(mapiCalendarItem.StartDate).ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					DateTime datetimeend = Convert.ToDateTime(mapiCalendarItem.EndDate);
-					strCSVData += chrDblQuote + datetimeend.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + Convert.ToDateTime(mapiCalendarItem.EndDate).ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					bool bAllDayEvent = mapiCalendarItem.IsAllDay;
-					strCSVData += chrDblQuote + bAllDayEvent.ToString() + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.IsAllDay.ToString() + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -433,8 +429,7 @@ namespace MacMBoxExport
 
 				try
 				{
-					string stReminder = mapiCalendarItem.ReminderFileParameter;
-					strCSVData += chrDblQuote + stReminder + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.ReminderFileParameter + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -446,31 +441,27 @@ namespace MacMBoxExport
 
 				try
 				{
-					string stBilling = mapiCalendarItem.Billing;
-					strCSVData += chrDblQuote + stBilling + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.Billing + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string[] arrayCategory = mapiCalendarItem.Categories;
 					// Only the first category is exported; a null or empty array throws and falls
 					// into the empty-field catch.
-					strCSVData += chrDblQuote + arrayCategory[0] + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.Categories[0] + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string stLocation = mapiCalendarItem.Location;
-					strCSVData += chrDblQuote + stLocation + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.Location + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
 				try
 				{
-					string stMileage = mapiCalendarItem.Mileage;
-					strCSVData += chrDblQuote + stMileage + chrDblQuote + chrComma;
+					strCSVData += chrDblQuote + mapiCalendarItem.Mileage + chrDblQuote + chrComma;
 				}
 				catch { strCSVData += chrDblQuote.ToString() + chrDblQuote + chrComma; }
 
@@ -654,7 +645,7 @@ namespace MacMBoxExport
 		/// </summary>
 		public string ImagePathToHtml(string imagePath)
 		{
-			string s = @"
+			return @"
                             <HTML>
                                 <style>
                                 body {
@@ -665,8 +656,6 @@ namespace MacMBoxExport
                                 </style>
                                 <body background='" + System.Net.WebUtility.HtmlEncode(imagePath) + @"'></body>
                             </HTML>";
-
-			return s;
 		}
 	}
 }
