@@ -135,9 +135,9 @@ namespace MacMBoxExport
                                 Tab1Radio2ChangeFlag = 0;
                             }
                         }
-                        catch (Exception e1b)
+                        catch (Exception ex)
                         {
-                            string sBigDisplayError = String.Format("{0} exception caught", e1b);
+                            string sBigDisplayError = String.Format("{0} exception caught", ex);
                             Log.WriteErrorLog(" " + sBigDisplayError + " in VC.NextButtonClick01 func");
                         }
                         #endregion
@@ -390,9 +390,9 @@ namespace MacMBoxExport
                         Tab4Box4EditPort.Hidden = true;
                     }
                 }
-                catch (Exception eUI2)
+                catch (Exception ex)
                 {
-                    string sBigDisplayError = String.Format("{0} exception caught", eUI2);
+                    string sBigDisplayError = String.Format("{0} exception caught", ex);
                     Log.WriteErrorLog(" " + sBigDisplayError + " in VC.NBC0801");
                 }
                 // The four output lists are cleared before GetSelectedItems fills them. Without
