@@ -667,11 +667,10 @@ namespace MacMBoxExport
                     SelectedNamingCon = (int)Tab4PopupNameCon.IndexOfSelectedItem;
                     // Cleared so that a Stop from an earlier run does not end this one at once.
                     StopFlag = false;
-                    DateTime dd = System.DateTime.Now;
                     // The folder name is the sixteenth entry of the current culture's date and
                     // time format list, so its exact shape follows the user's locale rather than a
                     // fixed pattern.
-                    string strToday = dd.GetDateTimeFormats()[15];
+                    string strToday = System.DateTime.Now.GetDateTimeFormats()[15];
                     // Each file export goes into a new subfolder of the chosen destination, named
                     // from the current time.
                     strDestFilePath = strDestFilePathTab3 + "/" + strToday;
