@@ -359,8 +359,8 @@ namespace MacMBoxExport
         {
             // The radio button's Tag picks the option. Tag 1 gives Tab1NextFlag 0, and tag 2 gives
             // 1.
-            var senderS = sender as NSButton;
-            Tab1EmailFlag = senderS.Tag.ToString();
+            var senderButton = sender as NSButton;
+            Tab1EmailFlag = senderButton.Tag.ToString();
 			if (Tab1EmailFlag == "1")
 			{
 				Tab1NextFlag = 0;
@@ -469,10 +469,10 @@ namespace MacMBoxExport
         [Action("Tab1UserSelection:")]
         partial void Tab1UserSelection(NSObject sender)
         {
-            var senderS = sender as NSButton;
+            var senderButton = sender as NSButton;
             // Tag "1" and tag "2" select the two user options. Tag "2" sets Tab1NextFlag to 2 and
             // disables both email radios and their labels.
-            Tab1UserSelectionFlag = senderS.Tag.ToString();
+            Tab1UserSelectionFlag = senderButton.Tag.ToString();
             
             if(Tab1UserSelectionFlag == "1")
 			{
@@ -562,14 +562,14 @@ namespace MacMBoxExport
                 openPanel.CanChooseDirectories = false;
                 openPanel.CanSelectHiddenExtension = true;
                 openPanel.ShowsHiddenFiles = true;
-                string[] pstTypes = new string[2];
+                string[] fileTypes = new string[2];
                 // The file-type filter applies only in mode 2 (set by Tab1UserSelection tag "2"),
                 // which limits choices to csv and ics. In other modes any file can be picked.
                 if (Tab1NextFlag == 2)
                 {
-                    pstTypes[0] = "csv";
-                    pstTypes[1] = "ics";
-                    openPanel.AllowedFileTypes = pstTypes;
+                    fileTypes[0] = "csv";
+                    fileTypes[1] = "ics";
+                    openPanel.AllowedFileTypes = fileTypes;
                 }
                 // 1 means the user confirmed the panel. On cancel, neither list nor the table is
                 // touched.
@@ -646,9 +646,9 @@ namespace MacMBoxExport
                     foreach (var url in urls)
                     {
                         String path = url.Path;
-                        String path2 = path;
+                        String plainPath = path;
                         // Folder entries are stored in inputList with "_D" appended, while the
-                        // table shows the plain path (path2). This keeps them apart from file
+                        // table shows the plain path (plainPath). This keeps them apart from file
                         // entries, and the duplicate check below compares the suffixed form.
                         path += "_D";
                         // Duplicates are checked against inputList before either list is appended,
@@ -659,7 +659,7 @@ namespace MacMBoxExport
                             
                             // The table row gets the unsuffixed path, so what the user sees
                             // differs from the inputList entry at the same index.
-                            Tab2TableUDataSourceObj.Tab2TableUList.Add(new Tab2TableU(path2));
+                            Tab2TableUDataSourceObj.Tab2TableUList.Add(new Tab2TableU(plainPath));
 
                         }
                     }
@@ -719,11 +719,11 @@ namespace MacMBoxExport
             {
                 // SelectedRows are table indices, which match inputList indices because both lists
                 // are kept in step.
-                NSIndexSet x = Tab2TableU.SelectedRows;
+                NSIndexSet selectedRows = Tab2TableU.SelectedRows;
 
 
                 // With no rows selected, the user is warned and neither list is changed.
-                if (x.Count == 0)
+                if (selectedRows.Count == 0)
                 {
                     new NSAlert()
                     {
@@ -733,18 +733,18 @@ namespace MacMBoxExport
                     }.RunModal();
                     return;
                 }
-                int dupRowNo = 0;
-                foreach (var item in x)
+                int removedCount = 0;
+                foreach (var item in selectedRows)
                 {
                     // Selected rows come in ascending order, and each removal shifts later rows
                     // down by one. Subtracting the count already removed keeps the index right.
                     // For example, with rows 2 and 5 selected, row 2 is removed first, then what
                     // was row 5 is now at 4 (5 - 1).
-                    inputList.RemoveAt((int)item - dupRowNo);
+                    inputList.RemoveAt((int)item - removedCount);
                     // inputList and the table list are removed at the same index, so they must
                     // stay in step row for row.
-                    Tab2TableUDataSourceObj.Tab2TableUList.RemoveAt((int)item - dupRowNo);
-                    dupRowNo++;
+                    Tab2TableUDataSourceObj.Tab2TableUList.RemoveAt((int)item - removedCount);
+                    removedCount++;
                 }
                 Tab2TableU.DataSource = Tab2TableUDataSourceObj;
                 Tab2TableU.Delegate = new Tab2TableUDelegate(Tab2TableUDataSourceObj);
