@@ -317,7 +317,7 @@ namespace MacMBoxExport
                     alert.AddButton("Cancel");
                     // 1000 is the return value for the first button added, which is "Ok". "Cancel"
                     // returns 1001 and leaves StopFlag untouched.
-                    if (alert.RunModal() == 1000)
+                    if (alert.RunModal() == (nint)(long)NSAlertButtonReturn.First)
                     {
                         StopFlag = true;
                     }
@@ -775,7 +775,7 @@ namespace MacMBoxExport
             alert.AddButton("Cancel");
             // 1000 means the first button, "Ok", was pressed. Any other result leaves Tab2StopFlag
             // as it was.
-            if (alert.RunModal() == 1000)
+            if (alert.RunModal() == (nint)(long)NSAlertButtonReturn.First)
             {
                 Tab2StopFlag = 1;
             }
