@@ -589,11 +589,11 @@ namespace MacMBoxExport {
 										fileNode1 = node;
 										//Remaining dir folders needs to appended.
 										for (int diLoop = foundInfo; diLoop < (diCount - 1); diLoop++) {
-											string startFileName1 = subDirInfo [diLoop].ToString ();
+											string startFileName1 = subDirInfo [diLoop];
 											if (subDirInfo [diLoop].ToLower ().EndsWith (".sbd", StringComparison.CurrentCultureIgnoreCase) == true) {
-												startFileName1 = subDirInfo [diLoop].ToString ().Remove (subDirInfo [diLoop].ToString ().Length - 4, 4);
+												startFileName1 = subDirInfo [diLoop].Remove (subDirInfo [diLoop].Length - 4, 4);
 											}
-											fileNode1 = new Node (subDirInfo [diLoop].ToString (), subDirInfo [diLoop].ToString (), lPrevState, lParent, 1, 0, "", "", startFileName1, 0);
+											fileNode1 = new Node (subDirInfo [diLoop], subDirInfo [diLoop], lPrevState, lParent, 1, 0, "", "", startFileName1, 0);
 											if (fileNode1 == null) {
 												NSAlert alertnow = new NSAlert () {
 													AlertStyle = NSAlertStyle.Critical,
