@@ -325,8 +325,7 @@ namespace MacMBoxExport
         /// </summary>
         public string getDestDir(string strPath)
         {
-            FileInfo sourceDirInfo = new FileInfo(strPath);
-            string dirName = sourceDirInfo.DirectoryName;
+            string dirName = new FileInfo(strPath).DirectoryName;
             string destSubDir = "";
             while (true)
             {
