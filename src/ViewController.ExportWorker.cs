@@ -50,7 +50,7 @@ namespace MacMBoxExport
                     int fileFolderCounter = 0, srcFileCounter = 0; 
 
                     string strFileExtension, strFileName, strFilePath, exportPath, strActualSrcFilePath;
-                    string strdestdrive;
+                    string strRelativePath;
                     PersonalStorage outPst = null;
                     FolderInfo pasteFolder = null, rootPasteFolder = null;
                     // Share of the progress bar per source, in percent, for example 4 sources give
@@ -512,17 +512,17 @@ namespace MacMBoxExport
                         // srcFileCounter, for example root "/M" and file "/M/Local.sbd/Inbox" give
                         // "Local.sbd/Inbox". inputListFinSuperRoot must stay parallel to
                         // inputListFin.
-                        strdestdrive = inputListFin[i].Remove(0, inputListFinSuperRoot[srcFileCounter].Length + 1);
+                        strRelativePath = inputListFin[i].Remove(0, inputListFinSuperRoot[srcFileCounter].Length + 1);
                         if (strFileExtension == ".wdseml") {
                             // For .wdseml the file name is dropped, so the whole group maps to its
                             // directory.
-                            strdestdrive = strdestdrive.Remove(strdestdrive.Length - strFileName.Length - 1, strFileName.Length + 1);
+                            strRelativePath = strRelativePath.Remove(strRelativePath.Length - strFileName.Length - 1, strFileName.Length + 1);
                         } else if (Tab1NextFlag == 2 && strFileExtension.Length > 0) {
                             // When Tab1NextFlag is 2, the extension is also removed from the
                             // relative path.
-                            strdestdrive = strdestdrive.Remove(strdestdrive.Length - strFileExtension.Length, strFileExtension.Length);
+                            strRelativePath = strRelativePath.Remove(strRelativePath.Length - strFileExtension.Length, strFileExtension.Length);
                         }
-                        strFilePath = strdestdrive;
+                        strFilePath = strRelativePath;
                         if (iExportType == 0) {
                             try {
                                 // Per-source mode: each source gets its own directory, made unique
@@ -531,10 +531,10 @@ namespace MacMBoxExport
                                     var IncrName = "";
                                     IncrName = exportPath + "/" + strFilePath;
                                     int iFileIncr = 1;
-                                    var IncrName1 = IncrName;
+                                    var IncrBaseName = IncrName;
                                     try {
                                         while (Directory.Exists(IncrName)) {
-                                            IncrName = IncrName1 + "_" + iFileIncr.ToString();
+                                            IncrName = IncrBaseName + "_" + iFileIncr.ToString();
                                             iFileIncr += 1;
                                         }
                                         Directory.CreateDirectory(IncrName);
@@ -547,10 +547,10 @@ namespace MacMBoxExport
                                     }
                                     exportPath = IncrName;
                                     
-                                    var IncrName2 = exportPath + "/" + strFileTitle + ".pst";
+                                    var strSourcePstPath = exportPath + "/" + strFileTitle + ".pst";
                                     iFileIncr = 1;
-                                    while (File.Exists(IncrName2)) {
-                                        IncrName2 = exportPath + strFileTitle + "_" + iFileIncr.ToString() + ".pst";
+                                    while (File.Exists(strSourcePstPath)) {
+                                        strSourcePstPath = exportPath + strFileTitle + "_" + iFileIncr.ToString() + ".pst";
                                         iFileIncr += 1;
                                     }
                                     try {
@@ -558,7 +558,7 @@ namespace MacMBoxExport
                                         if (outPst != null) {
                                             outPst.Dispose();
                                         }
-                                        outPst = PersonalStorage.Create(IncrName2, FileFormatVersion.Unicode);
+                                        outPst = PersonalStorage.Create(strSourcePstPath, FileFormatVersion.Unicode);
                                         pasteFolder = outPst.RootFolder;
                                         outPst.Store.ChangeDisplayName(personalFolderName + "_" + strFileTitle);
                                     } catch(System.Exception excep) {
@@ -835,33 +835,33 @@ namespace MacMBoxExport
                             }
                         } else { //mbox, windows,thunderbird, zimbra
                             try {
-                                string srcFileName = "";
-                                int srcFileIndex = 0;
+                                string strSourceDir = "";
+                                int sbdIndex = 0;
                                 // Every ".sbd" is removed, for example "Local.sbd/Inbox" gives
                                 // "Local/Inbox".
-                                while (srcFileIndex != -1) {
-                                    srcFileIndex = strFilePath.IndexOf(".sbd", StringComparison.CurrentCultureIgnoreCase);
-                                    if (srcFileIndex != -1) {
-                                        strFilePath = strFilePath.Remove(srcFileIndex, 4);
+                                while (sbdIndex != -1) {
+                                    sbdIndex = strFilePath.IndexOf(".sbd", StringComparison.CurrentCultureIgnoreCase);
+                                    if (sbdIndex != -1) {
+                                        strFilePath = strFilePath.Remove(sbdIndex, 4);
                                     }
                                 }
-                                srcFileName = exportPath + "/" + strFilePath;
+                                strSourceDir = exportPath + "/" + strFilePath;
 
-                                int IncrFlag = 1;
-                                var IncrName = srcFileName;
+                                int iFileIncr = 1;
+                                var IncrBaseName = strSourceDir;
                                 // Plain sources get a fresh directory with _n added. .wdseml files
                                 // reuse the existing one, so a whole group lands in one directory.
-                                while (Directory.Exists(srcFileName)) {
+                                while (Directory.Exists(strSourceDir)) {
                                     if (strFileExtension == ".wdseml") {
                                         break;
                                     }
-                                    srcFileName = IncrName + "_" + IncrFlag.ToString();
-                                    IncrFlag += 1;
+                                    strSourceDir = IncrBaseName + "_" + iFileIncr.ToString();
+                                    iFileIncr += 1;
                                 }
                                 // CreateDirectory does nothing if the directory already exists,
                                 // which the .wdseml reuse relies on.
-                                Directory.CreateDirectory(srcFileName);
-                                exportPath = srcFileName;
+                                Directory.CreateDirectory(strSourceDir);
+                                exportPath = strSourceDir;
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
                                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread10");
