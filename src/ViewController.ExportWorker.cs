@@ -27,12 +27,10 @@ namespace MacMBoxExport
                 Log.WriteErrorLog(" " + strLOG + " in VC.Thread01");
             }
             try {
-                DateTime currentDateTime = DateTime.Now;
-                var strDateArray = currentDateTime.GetDateTimeFormats();
+                var strDateArray = DateTime.Now.GetDateTimeFormats();
 
                 //Log Export Destination Type
-                string convtype = GetExportTypeString(iExportType);
-                Log.WriteLog("Saving Type : " + convtype);
+                Log.WriteLog("Saving Type : " + GetExportTypeString(iExportType));
                 Log.WriteLog("\n");
 
                 try { 
@@ -157,9 +155,7 @@ namespace MacMBoxExport
                             return;
                         }
 
-                        string dateMonthStr = strDateArray[15];
-
-                        strDestFilePath = "TalsaTix_" + dateMonthStr;
+                        strDestFilePath = "TalsaTix_" + strDateArray[15];
 
                         try {
                             // With a '.' hierarchy delimiter, dots in the folder name would split
@@ -239,9 +235,7 @@ namespace MacMBoxExport
                             return;
                         }
 
-                        string dateMonthStr = strDateArray[15];
-
-                        strDestFilePath = "TalsaTix_" + dateMonthStr;
+                        strDestFilePath = "TalsaTix_" + strDateArray[15];
 
                         try {
                             if (imapClient.Delimiter == ".") {
@@ -316,9 +310,7 @@ namespace MacMBoxExport
                             return;
                         }
 
-                        string dateMonthStr = strDateArray[15];
-
-                        strDestFilePath = "TalsaTix_" + dateMonthStr;
+                        strDestFilePath = "TalsaTix_" + strDateArray[15];
 
                         try {
                             if (imapClient.Delimiter == ".") {
