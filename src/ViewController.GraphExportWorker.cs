@@ -38,8 +38,8 @@ namespace MacMBoxExport
             }
             try
             {
-                DateTime today1 = DateTime.Now;
-                string[] resulttoday1String = today1.GetDateTimeFormats();
+                DateTime currentDateTime = DateTime.Now;
+                string[] strDateArray = currentDateTime.GetDateTimeFormats();
 	
 	            string TypeText = GetExportTypeString(iExportType);
                 Log.WriteLog("Saving Type : " + TypeText);
@@ -66,8 +66,8 @@ namespace MacMBoxExport
                         // inputs the loop never runs, so the quotient is never used.
                         ProgressValue = 100d / inputListFin.Count;
                         int iTotCount = inputListFin.Count;
-                        FolderInfo folderInfo1 = null;
-                        FolderInfo folderInfo2 = null;
+                        FolderInfo pasteFolder = null;
+                        FolderInfo rootPasteFolder = null;
 
                         if (iExportType == 9 || iExportType == 11)
                         {
@@ -80,7 +80,7 @@ namespace MacMBoxExport
                                     // Sign-in runs on a pool thread. This worker polls the shared
                                     // flag that the sign-in code sets, rather than awaiting,
                                     // because DoWork is synchronous.
-                                    Task<int> WF = Task.Run(Tab2EWS_Login);
+                                    Task<int> loginTask = Task.Run(Tab2EWS_Login);
                                     // Constants.iAsyncThreadRet must be set to non-zero by the
                                     // sign-in path, or this loop never ends. It is cleared just
                                     // above so a value from an earlier run can't end the wait
@@ -95,7 +95,7 @@ namespace MacMBoxExport
                                     // A result of 1 means sign-in failed. Any other result still
                                     // needs a target access token before the Graph client is
                                     // built.
-                                    if (WF.Result == 1)
+                                    if (loginTask.Result == 1)
                                     {
                                         ret = 1;
                                     }
@@ -154,14 +154,14 @@ namespace MacMBoxExport
                             }
                         }
 
-                        string strDestFilePath2 = strDestFilePath;
-                        int message2 = 0;
-                        string emailPath2 = "";
+                        string strRootDestFilePath = strDestFilePath;
+                        int lastFolderFlag = 0;
+                        string prevFolderPath = "";
                         int folderEmailCount = 0;
                         // The base destination folder name is the sixteenth entry of the current
                         // culture's date-time formats for now. Its text therefore depends on the
                         // machine's culture, and it differs between runs.
-                        string DirectoryPath = resulttoday1String[15];
+                        string DirectoryPath = strDateArray[15];
 
                         foreach (string file in inputListFin)
                         {
@@ -187,7 +187,7 @@ namespace MacMBoxExport
                                     // Cuts "/" plus the file name to get the parent folder. For
                                     // example, "/a/Inbox/7.wdseml" gives "/a/Inbox".
                                     string currentFolderPath = file.Remove(file.Length - currentFileName.Length - 1, currentFileName.Length + 1);
-                                    if (emailPath2 != currentFolderPath)
+                                    if (prevFolderPath != currentFolderPath)
                                     {
                                         ExportedStatusList[iFileCountVirtual] = "Complete";
                                         TotEmailCountList[iFileCountVirtual] = folderEmailCount;
@@ -238,10 +238,10 @@ namespace MacMBoxExport
                                 // The row shows the folder path, not the message file.
                                 if (folderEmailCount == 0)
                                 {
-                                    FileInfo fileInfo1 = new FileInfo(file);
-                                    string newFileName1 = fileInfo1.Name;
-                                    string folderPath12 = file.Remove(file.Length - newFileName1.Length - 1, newFileName1.Length + 1);
-                                    DisplayFileList.Insert(statusIndex, folderPath12);
+                                    FileInfo messageFileInfo = new FileInfo(file);
+                                    string messageFileName = messageFileInfo.Name;
+                                    string messageFolderPath = file.Remove(file.Length - messageFileName.Length - 1, messageFileName.Length + 1);
+                                    DisplayFileList.Insert(statusIndex, messageFolderPath);
                                     ExportedStatusList.Insert(statusIndex, "in progress");
                                     iFileCountForDispalyVirtual++;
 
@@ -256,7 +256,7 @@ namespace MacMBoxExport
                                 // A mailbox file that follows folder messages must first close the
                                 // still-open folder row. Otherwise that folder's counts would
                                 // never be logged.
-                                if (message2 == 1)
+                                if (lastFolderFlag == 1)
                                 {
                                     ExportedStatusList[iFileCountVirtual] = "Complete";
                                     TotEmailCountList[iFileCountVirtual] = folderEmailCount;
@@ -295,15 +295,15 @@ namespace MacMBoxExport
                                 ExportedStatusList.Insert(statusIndex, "in progress");
                             }
 
-                            strDestFilePath = strDestFilePath2;
-                            folderInfo1 = folderInfo2;
+                            strDestFilePath = strRootDestFilePath;
+                            pasteFolder = rootPasteFolder;
                             iFileCountForDispaly++;
                             FileInfo fileInfo = new FileInfo(file);
-                            string newFileName = fileInfo.Name;
-                            string oldExtension = fileInfo.Extension;
+                            string strFileName = fileInfo.Name;
+                            string strFileExtension = fileInfo.Extension;
                             // Kept so the next message can tell whether it is in the same folder
                             // as this one.
-                            emailPath2 = file.Remove(file.Length - newFileName.Length - 1, newFileName.Length + 1);
+                            prevFolderPath = file.Remove(file.Length - strFileName.Length - 1, strFileName.Length + 1);
                             try
                             {
                                 // Shows the text "n/total" of inputs handled so far. For example,
@@ -322,7 +322,7 @@ namespace MacMBoxExport
                             }
 
                             strDestFilePath = DirectoryPath;
-                            string strEmailFolder1 = "";
+                            string strEmailFolder = "";
                             string localPath = strDestFilePath;
                             string filePath = file;
 
@@ -334,18 +334,18 @@ namespace MacMBoxExport
                             
                             // For a message file only its folder part is kept, so all messages in
                             // one folder map to the same destination folder.
-                            if (oldExtension == ".wdseml")
+                            if (strFileExtension == ".wdseml")
                             {
-                                filePath = filePath.Remove(filePath.Length - newFileName.Length - 1, newFileName.Length + 1);
+                                filePath = filePath.Remove(filePath.Length - strFileName.Length - 1, strFileName.Length + 1);
                             }
-                            else if (Tab1NextFlag == 2 && oldExtension.Length > 0)
+                            else if (Tab1NextFlag == 2 && strFileExtension.Length > 0)
                             {
                                 // In this mode the mailbox file's extension is removed so the
                                 // folder is named after the bare file name.
-                                filePath = filePath.Remove(filePath.Length - oldExtension.Length, oldExtension.Length);
+                                filePath = filePath.Remove(filePath.Length - strFileExtension.Length, strFileExtension.Length);
                             }
 
-                            strEmailFolder1 = filePath;
+                            strEmailFolder = filePath;
 
                             string newFolderPathEWS = string.Empty;
                             try
@@ -357,19 +357,19 @@ namespace MacMBoxExport
                                 // example, "Inbox.sbd/Work" becomes "Inbox/Work".
                                 while (pos != -1)
                                 {
-                                    pos = strEmailFolder1.IndexOf(".sbd", StringComparison.OrdinalIgnoreCase);
+                                    pos = strEmailFolder.IndexOf(".sbd", StringComparison.OrdinalIgnoreCase);
                                     if (pos != -1)
-                                        strEmailFolder1 = strEmailFolder1.Remove(pos, 4);
+                                        strEmailFolder = strEmailFolder.Remove(pos, 4);
                                 }
                                 // With bDefaultFolder set, the folder tree is created from the
                                 // relative path alone. Otherwise it is created under the
                                 // date-named base folder.
                                 if (bDefaultFolder)
                                 {
-                                    strTemp = strEmailFolder1;
+                                    strTemp = strEmailFolder;
                                 }
                                 else
-                                    strTemp = localPath + "/" + strEmailFolder1;
+                                    strTemp = localPath + "/" + strEmailFolder;
                                 
                                 localPath = strTemp;
                                 // newFolderPathEWS is set only for mail. On the non-mail path it
@@ -400,9 +400,9 @@ namespace MacMBoxExport
                             {
                                 if(folderEmailCount == 0)
                                 {
-                                    string pstFile1 = "";
-                                    pstFile1 = file.Remove(file.Length - newFileName.Length - 1, newFileName.Length + 1);
-                                    Log.WriteLog("Thunderbird Folder Path: " + pstFile1);
+                                    string strThunderBirdFolderPath = "";
+                                    strThunderBirdFolderPath = file.Remove(file.Length - strFileName.Length - 1, strFileName.Length + 1);
+                                    Log.WriteLog("Thunderbird Folder Path: " + strThunderBirdFolderPath);
                                     Log.WriteLog("\n");
                                 }
                             }
@@ -425,23 +425,23 @@ namespace MacMBoxExport
                                     TotOtherCountList.Insert(statusIndex, 0);
                                 }
 
-                                int messageTemp2 = 0;
+                                int fileCountInFolder = 0;
                                 if(folderFlag == 1)
                                 {
                                     // A 1-based position of the message within its folder, for
                                     // example 1 for the first and 2 for the second. A mailbox file
                                     // passes 0.
-                                    messageTemp2 = folderEmailCount + 1;
+                                    fileCountInFolder = folderEmailCount + 1;
                                 }
                                 else
                                 {
-                                    messageTemp2 = 0;
+                                    fileCountInFolder = 0;
                                 }
                                 // bFileRead is never set to 1 in this method, so every input
                                 // reaches ReadFolderStructureEWS.
                                 if (bFileRead == 0)
                                 {
-                                    ReadFolderStructureEWS(statusIndex, iExportType, folderInfo1, localPath, file, "", messageTemp2, newFolderPathEWS);
+                                    ReadFolderStructureEWS(statusIndex, iExportType, pasteFolder, localPath, file, "", fileCountInFolder, newFolderPathEWS);
                                 }
                                 FileProgress = ProgressValue * iFileCountForDispaly;
                             }
@@ -453,16 +453,16 @@ namespace MacMBoxExport
                             
                             folderCount++;
                             // A mailbox file closes its row at once. A folder row stays open
-                            // (message2 = 1) until the folder changes, a mailbox file follows, or
-                            // the input list ends.
+                            // (lastFolderFlag = 1) until the folder changes, a mailbox file
+                            // follows, or the input list ends.
                             if (folderFlag == 0)
                             {
                                 statusIndex++;
-                                message2 = 0;
+                                lastFolderFlag = 0;
                             }
                             else
                             {
-                                message2 = 1;
+                                lastFolderFlag = 1;
                                 folderEmailCount++;
                             }
                             
