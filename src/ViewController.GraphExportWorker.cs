@@ -38,11 +38,9 @@ namespace MacMBoxExport
             }
             try
             {
-                DateTime currentDateTime = DateTime.Now;
-                string[] strDateArray = currentDateTime.GetDateTimeFormats();
+                string[] strDateArray = DateTime.Now.GetDateTimeFormats();
 	
-	            string TypeText = GetExportTypeString(iExportType);
-                Log.WriteLog("Saving Type : " + TypeText);
+                Log.WriteLog("Saving Type : " + GetExportTypeString(iExportType));
                 Log.WriteLog("\n");
 	
 	                try
@@ -182,8 +180,7 @@ namespace MacMBoxExport
                                 // folder's row is opened.
                                 if (folderCount > 0 && folderEmailCount != 0)
                                 {
-                                    FileInfo currentFileInfo = new FileInfo(file);
-                                    string currentFileName = currentFileInfo.Name;
+                                    string currentFileName = new FileInfo(file).Name;
                                     // Cuts "/" plus the file name to get the parent folder. For
                                     // example, "/a/Inbox/7.wdseml" gives "/a/Inbox".
                                     string currentFolderPath = file.Remove(file.Length - currentFileName.Length - 1, currentFileName.Length + 1);
@@ -238,8 +235,7 @@ namespace MacMBoxExport
                                 // The row shows the folder path, not the message file.
                                 if (folderEmailCount == 0)
                                 {
-                                    FileInfo messageFileInfo = new FileInfo(file);
-                                    string messageFileName = messageFileInfo.Name;
+                                    string messageFileName = new FileInfo(file).Name;
                                     string messageFolderPath = file.Remove(file.Length - messageFileName.Length - 1, messageFileName.Length + 1);
                                     DisplayFileList.Insert(statusIndex, messageFolderPath);
                                     ExportedStatusList.Insert(statusIndex, "in progress");
