@@ -584,10 +584,10 @@ namespace MacMBoxExport
                 char comma = ',';
                 try
                 {
-                    DateTime deliveryTime1  = mapiMessageObj.DeliveryTime;
+                    DateTime deliveryTime  = mapiMessageObj.DeliveryTime;
                     // The date is formatted with the current culture, so it can vary between
                     // machines.
-                    strData = strData + quotes.ToString() + deliveryTime1.ToString() + quotes.ToString() + comma.ToString();
+                    strData = strData + quotes.ToString() + deliveryTime.ToString() + quotes.ToString() + comma.ToString();
                 }
                 catch
                 {
@@ -621,11 +621,11 @@ namespace MacMBoxExport
                 
                 try
                 {
-                    string frommailId1 = mapiMessageObj.SenderEmailAddress;
+                    string fromMailId = mapiMessageObj.SenderEmailAddress;
                     // Commas become semicolons and quotes are dropped, so a list of addresses
                     // stays in one field.
-                    frommailId1 = frommailId1.Replace("\"", ""); frommailId1 = frommailId1.Replace(",", ";");
-                    strData = strData + quotes.ToString() + frommailId1 + quotes.ToString() + comma.ToString();
+                    fromMailId = fromMailId.Replace("\"", ""); fromMailId = fromMailId.Replace(",", ";");
+                    strData = strData + quotes.ToString() + fromMailId + quotes.ToString() + comma.ToString();
                 }
                 catch
                 {
@@ -634,9 +634,9 @@ namespace MacMBoxExport
                 
                 try
                 {
-                    string tomailId1 = mapiMessageObj.DisplayTo;
-                    tomailId1 = tomailId1.Replace("\"", ""); tomailId1 = tomailId1.Replace(",", ";");
-                    strData = strData + quotes.ToString() + tomailId1 + quotes.ToString() + comma.ToString();
+                    string toMailId = mapiMessageObj.DisplayTo;
+                    toMailId = toMailId.Replace("\"", ""); toMailId = toMailId.Replace(",", ";");
+                    strData = strData + quotes.ToString() + toMailId + quotes.ToString() + comma.ToString();
                 }
                 catch
                 {
@@ -645,61 +645,61 @@ namespace MacMBoxExport
                 
                 try
                 {
-                    string CCmailId1 = mapiMessageObj.DisplayCc;
-                    CCmailId1 = CCmailId1.Replace("\"", ""); CCmailId1 = CCmailId1.Replace(",", ";");
-                    strData = strData + quotes.ToString() + CCmailId1 + quotes.ToString() + comma.ToString();
+                    string ccMailId = mapiMessageObj.DisplayCc;
+                    ccMailId = ccMailId.Replace("\"", ""); ccMailId = ccMailId.Replace(",", ";");
+                    strData = strData + quotes.ToString() + ccMailId + quotes.ToString() + comma.ToString();
                 }
                 catch
                 {
 			        strData = strData + quotes.ToString() + quotes.ToString() + comma.ToString();
                 }
                 
-                string attachmentStr1 = string.Empty;
+                string attachmentStr = string.Empty;
                 try
                 {
                     // A name is taken from LongFileName first, then DisplayName, then FileName. An
                     // attachment with none of these is neither listed nor saved.
-                    foreach (MapiAttachment attachment1 in mapiMessageObj.Attachments)
+                    foreach (MapiAttachment attachment in mapiMessageObj.Attachments)
                     {
-                        string fileName0 = string.Empty;
-                        if (attachment1.LongFileName != null)
+                        string fileName = string.Empty;
+                        if (attachment.LongFileName != null)
                         {
-                            fileName0 = attachment1.LongFileName;
+                            fileName = attachment.LongFileName;
                         }
-                        else if (attachment1.DisplayName != null)
+                        else if (attachment.DisplayName != null)
                         {
-                            fileName0 = attachment1.DisplayName;
+                            fileName = attachment.DisplayName;
                         }
-                        else if (attachment1.FileName != null)
+                        else if (attachment.FileName != null)
                         {
-                            fileName0 = attachment1.FileName;
+                            fileName = attachment.FileName;
                         }
-                        if (fileName0.Length > 0)
+                        if (fileName.Length > 0)
                         {
                             // The name goes into the CSV as it was, with "; " after each one. Only
                             // the saved file name has the path-unsafe characters replaced.
-                            attachmentStr1 = attachmentStr1 + fileName0;
-                            attachmentStr1 = attachmentStr1 + "; ";
-                            fileName0.Trim();
-                            fileName0 = fileName0.Replace(':', '_');
-                            fileName0 = fileName0.Replace('*', '_');
-                            fileName0 = fileName0.Replace('?', '_');
-                            fileName0 = fileName0.Replace('>', '_');
-                            fileName0 = fileName0.Replace('<', '_');
-                            fileName0 = fileName0.Replace('|', '_');
-                            fileName0 = fileName0.Replace('"', '_');
-                            fileName0 = fileName0.Replace('\\', '_');
-                            fileName0 = fileName0.Replace('/', '_');
-                            fileName0 = fileName0.Replace('\t', '_');
-                            fileName0 = fileName0.Replace('\n', '_');
+                            attachmentStr = attachmentStr + fileName;
+                            attachmentStr = attachmentStr + "; ";
+                            fileName.Trim();
+                            fileName = fileName.Replace(':', '_');
+                            fileName = fileName.Replace('*', '_');
+                            fileName = fileName.Replace('?', '_');
+                            fileName = fileName.Replace('>', '_');
+                            fileName = fileName.Replace('<', '_');
+                            fileName = fileName.Replace('|', '_');
+                            fileName = fileName.Replace('"', '_');
+                            fileName = fileName.Replace('\\', '_');
+                            fileName = fileName.Replace('/', '_');
+                            fileName = fileName.Replace('\t', '_');
+                            fileName = fileName.Replace('\n', '_');
                             try
                             {
                                 // Each attachment is saved into strFolderPath under its cleaned
                                 // name. An attachment with the same name as an earlier one is
                                 // written to the same path. A failed save is logged and the
                                 // listing continues.
-                                string svFilePath = strFolderPath + "/" + fileName0;
-                                attachment1.Save(svFilePath);
+                                string svFilePath = strFolderPath + "/" + fileName;
+                                attachment.Save(svFilePath);
                             }
                             catch(Exception ex)
                             {
@@ -710,7 +710,7 @@ namespace MacMBoxExport
                             
                         }
                     }
-                    strData = strData + quotes.ToString() + attachmentStr1 + quotes.ToString() + comma.ToString();
+                    strData = strData + quotes.ToString() + attachmentStr + quotes.ToString() + comma.ToString();
                 }
                 catch(Exception ex)
                 {
@@ -725,7 +725,7 @@ namespace MacMBoxExport
                 {
                     // The folder column is added only when at least one attachment was listed.
                     // Rows without attachments therefore have one field fewer.
-                    if(attachmentStr1.Length > 0)
+                    if(attachmentStr.Length > 0)
                     {
                         strData = strData + quotes.ToString() + strFolderPath + quotes.ToString() + comma.ToString();
                     }
