@@ -749,7 +749,7 @@ namespace MacMBoxExport
         /// Builds a file name from subject, sender and delivery date, according to
         /// SelectedNamingCon 0 to 9. Any other value returns an empty string.
         /// </summary>
-        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessages, int iFileNo)
+        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessage, int iFileNo)
         {
             string strSavingName = string.Empty;
             
@@ -767,9 +767,9 @@ namespace MacMBoxExport
                 // Characters that are not allowed in file names, along with tab and newline,
                 // become "_". A missing subject or sender leaves that part empty. The error is
                 // logged and the name is still built.
-                if (mailMessages.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.ToString().Length > 0)
                 {
-                    strSubject = mailMessages.Subject.ToString();
+                    strSubject = mailMessage.Subject.ToString();
                     strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
@@ -793,9 +793,9 @@ namespace MacMBoxExport
 
             try
             {
-                if (mailMessages.From.ToString().Length > 0)
+                if (mailMessage.From.ToString().Length > 0)
                 {
-                    strFrom = mailMessages.From.ToString();
+                    strFrom = mailMessage.From.ToString();
                     strFrom = strFrom.Trim();
                     strFrom = strFrom.Replace(':', '_');
                     strFrom = strFrom.Replace('*', '_');
@@ -832,12 +832,12 @@ namespace MacMBoxExport
                 // If the MAPI delivery time can't be read, the parts come from the MailMessage
                 // date instead.
                 string str = string.Format("{0} exception caught", ex);
-                d = mailMessages.Date.Day.ToString(); //dd
-                m = mailMessages.Date.Month.ToString(); //mm
-                y = mailMessages.Date.Year.ToString(); //yyyy
-                h = mailMessages.Date.Hour.ToString(); //hh
-                min = mailMessages.Date.Minute.ToString(); //mm
-                sec = mailMessages.Date.Second.ToString(); //ss
+                d = mailMessage.Date.Day.ToString(); //dd
+                m = mailMessage.Date.Month.ToString(); //mm
+                y = mailMessage.Date.Year.ToString(); //yyyy
+                h = mailMessage.Date.Hour.ToString(); //hh
+                min = mailMessage.Date.Minute.ToString(); //mm
+                sec = mailMessage.Date.Second.ToString(); //ss
                 Log.WriteErrorLog(" " + str + " in GetSavingName03 func");
             }
 
