@@ -698,8 +698,7 @@ namespace MacMBoxExport
                                 // name. An attachment with the same name as an earlier one is
                                 // written to the same path. A failed save is logged and the
                                 // listing continues.
-                                string svFilePath = strFolderPath + "/" + fileName;
-                                attachment.Save(svFilePath);
+                                attachment.Save(strFolderPath + "/" + fileName);
                             }
                             catch(Exception ex)
                             {
