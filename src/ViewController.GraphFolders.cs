@@ -70,7 +70,7 @@ namespace MacMBoxExport
 		}
 
 		//********************************************************************************
-		public string CreateFolderOut(string dir)            // implements new method
+		public string CreateFolderOut(string dir)
 		{
 			// Holds the index of the next "/" in the remaining path. -1 means the last segment is
 			// being handled and ends the loop.
@@ -498,7 +498,7 @@ namespace MacMBoxExport
 		}
 
 		//*********************************************************************************
-		public string GetFolderID(string FolderName, string RootID) 		// implements new method
+		public string GetFolderID(string FolderName, string RootID)
 		{
 			try
 			{
@@ -570,7 +570,7 @@ namespace MacMBoxExport
 		}
 
 		//********************************************************************************
-		public Microsoft.Graph.Models.MailFolder? FindFolderOut(string dir, string folderID)          // implements new method
+		public Microsoft.Graph.Models.MailFolder? FindFolderOut(string dir, string folderID)
 		{		
 			// Only an empty string selects the root. Any other value is used as a parent folder
 			// id.
@@ -776,7 +776,7 @@ namespace MacMBoxExport
 		/// Refreshes the target token and rebuilds the Graph client. It returns false only when no
 		/// access token is present afterwards. It blocks the calling thread while it waits.
 		/// </summary>
-		public bool RefreshOTar()         // implements new method
+		public bool RefreshOTar()
 		{
 			// The flag is reset before the refresh so that the wait below cannot be satisfied by
 			// an earlier refresh.
