@@ -129,10 +129,10 @@ namespace MacMBoxExport
                                     // instead.
                                     if (strLine.IndexOf("A folder with the specified name already exists") != -1)
                                     {
-                                        Microsoft.Graph.Models.MailFolder? resultID = FindFolderOut(strLastDir, "");
-                                        if (resultID != null)
+                                        Microsoft.Graph.Models.MailFolder? existingFolder = FindFolderOut(strLastDir, "");
+                                        if (existingFolder != null)
                                         {
-                                            result = resultID;
+                                            result = existingFolder;
                                         }
                                     }
                                     else if (strLine.IndexOf("Connection timed out", 0) != -1 || strLine.IndexOf("The OData request is not supported.", 0) != -1 || strLine.IndexOf("HttpRequestException", 0) != -1 ||
@@ -230,10 +230,10 @@ namespace MacMBoxExport
                                     // parents.
                                     if (strLine.IndexOf("A folder with the specified name already exists") != -1)
                                     {
-                                        Microsoft.Graph.Models.MailFolder? resultID = FindFolderOut(strLastDir, strRetDirID);
-                                        if (resultID != null)
+                                        Microsoft.Graph.Models.MailFolder? existingFolder = FindFolderOut(strLastDir, strRetDirID);
+                                        if (existingFolder != null)
                                         {
-                                            result = resultID;
+                                            result = existingFolder;
                                         }
                                     }
                                     else if (strLine.IndexOf("Connection timed out", 0) != -1 || strLine.IndexOf("The OData request is not supported.", 0) != -1 || strLine.IndexOf("HttpRequestException", 0) != -1 ||
@@ -329,10 +329,10 @@ namespace MacMBoxExport
                                     {
                                         // An empty parent id tells FindFolderOut to search the
                                         // top-level folders.
-                                        Microsoft.Graph.Models.MailFolder? resultID = FindFolderOut(strLastDir, "");
-                                        if (resultID != null)
+                                        Microsoft.Graph.Models.MailFolder? existingFolder = FindFolderOut(strLastDir, "");
+                                        if (existingFolder != null)
                                         {
-                                            result = resultID;
+                                            result = existingFolder;
                                         }
                                     }
                                     else if (strLine.IndexOf("Connection timed out", 0) != -1 || strLine.IndexOf("The OData request is not supported.", 0) != -1 || strLine.IndexOf("HttpRequestException", 0) != -1 ||
@@ -416,10 +416,10 @@ namespace MacMBoxExport
                                     Log.WriteErrorLog(" " + strLine + " in Dl.CFO.00110");
                                     if (strLine.IndexOf("A folder with the specified name already exists") != -1)
                                     {
-                                        Microsoft.Graph.Models.MailFolder? resultID = FindFolderOut(strLastDir, strRetDirID);
-                                        if (resultID != null)
+                                        Microsoft.Graph.Models.MailFolder? existingFolder = FindFolderOut(strLastDir, strRetDirID);
+                                        if (existingFolder != null)
                                         {
-                                            result = resultID;
+                                            result = existingFolder;
                                         }
                                     }
                                     else if (strLine.IndexOf("Connection timed out", 0) != -1 || strLine.IndexOf("The OData request is not supported.", 0) != -1 || strLine.IndexOf("HttpRequestException", 0) != -1 ||
