@@ -63,15 +63,15 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.001");
                 }
                 // To Create List
-                var toRecepientslist = new List<Recipient>();
+                var toRecipientsList = new List<Recipient>();
                 try
                 {
-                    foreach (Aspose.Email.MailAddress itttoL in mailMessage.To)
+                    foreach (Aspose.Email.MailAddress toAddress in mailMessage.To)
                     {
-                        var emailAddress = itttoL.Address;
-                        toRecepientslist.Add(new Recipient
+                        var emailAddress = toAddress.Address;
+                        toRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = itttoL.DisplayName }
+                            EmailAddress = new EmailAddress { Address = emailAddress, Name = toAddress.DisplayName }
                         });
                     }
                 }
@@ -81,15 +81,15 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.002");
                 }
                 //CC To Create List
-                var ccRecepientslist = new List<Recipient>();
+                var ccRecipientsList = new List<Recipient>();
                 try
                 {
-                    foreach (Aspose.Email.MailAddress itttCC in mailMessage.CC)
+                    foreach (Aspose.Email.MailAddress ccAddress in mailMessage.CC)
                     {
-                        var emailAddress = itttCC.Address;
-                        ccRecepientslist.Add(new Recipient
+                        var emailAddress = ccAddress.Address;
+                        ccRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = itttCC.DisplayName }
+                            EmailAddress = new EmailAddress { Address = emailAddress, Name = ccAddress.DisplayName }
                         });
                     }
 
@@ -99,17 +99,17 @@ namespace MacMBoxExport
                     string errMessg = String.Format("{0} exception caught", ex);
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.003");
                 }
-                var bccRecepientslist = new List<Recipient>();
+                var bccRecipientsList = new List<Recipient>();
                 try
                 {
                     //BCC To Create List
 
-                    foreach (Aspose.Email.MailAddress itttbCC in mailMessage.Bcc)
+                    foreach (Aspose.Email.MailAddress bccAddress in mailMessage.Bcc)
                     {
-                        var emailAddress = itttbCC.Address;
-                        bccRecepientslist.Add(new Recipient
+                        var emailAddress = bccAddress.Address;
+                        bccRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = itttbCC.DisplayName }
+                            EmailAddress = new EmailAddress { Address = emailAddress, Name = bccAddress.DisplayName }
                         });
                     }
                 }
@@ -119,15 +119,15 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.004");
                 }
                 // ReplyTo To Create List
-                var rplyRecepientslist = new List<Recipient>();
+                var replyToRecipientsList = new List<Recipient>();
                 try
                 {
-                    foreach (Aspose.Email.MailAddress itttCC in mailMessage.ReplyToList)
+                    foreach (Aspose.Email.MailAddress replyToAddress in mailMessage.ReplyToList)
                     {
-                        var emailAddress = itttCC.Address;
-                        rplyRecepientslist.Add(new Recipient
+                        var emailAddress = replyToAddress.Address;
+                        replyToRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = itttCC.DisplayName }
+                            EmailAddress = new EmailAddress { Address = emailAddress, Name = replyToAddress.DisplayName }
                         });
                     }
                 }
@@ -257,7 +257,7 @@ namespace MacMBoxExport
                 // Gives a local-style timestamp with no zone suffix, for example 2021, 3, 5,
                 // 9:07:02 gives "2021-03-05T09:07:02". The year is not padded, so years below 1000
                 // give fewer than four digits.
-                var reccd = mailMessage.Date.Year + "-" + Month + "-" + Day + "T" + Hour + ":" + Minute + ":" + Second;
+                var timestamp = mailMessage.Date.Year + "-" + Month + "-" + Day + "T" + Hour + ":" + Minute + ":" + Second;
 
                 // hasAttachments follows the source count and is set again below when at least one
                 // attachment was converted.
@@ -362,9 +362,9 @@ namespace MacMBoxExport
                 {
                     if (mailMessage.AlternateViews.Count > 0)
                     {
-                        foreach (AlternateView itt in mailMessage.AlternateViews)
+                        foreach (AlternateView altView in mailMessage.AlternateViews)
                         {
-                            if (itt.LinkedResources.Count > 0)
+                            if (altView.LinkedResources.Count > 0)
                             {
                                 lnkFlag = true;
                             }
@@ -377,11 +377,11 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.013");
                 }
 
-                String AsString = string.Empty;
+                String OrigSubject = string.Empty;
                 string MimeUID = string.Empty;
                 try
                 {
-                    AsString = mailMessage.Subject;
+                    OrigSubject = mailMessage.Subject;
                     // string.Remove returns a new string and the result is discarded, so the
                     // subject sent below keeps any "Re: " or "Fw: " prefix. IndexOf matches
                     // anywhere in the subject, not only at the start.
@@ -418,7 +418,7 @@ namespace MacMBoxExport
                     string errMessg = String.Format("{0} exception caught", ex);
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.01401");
                 }
-                var xxx1 = reccd;
+                var xxx1 = timestamp;
                 Microsoft.Graph.Models.Message requestBody = null;
                 try
                 {
@@ -433,10 +433,10 @@ namespace MacMBoxExport
                             Content = contentHtml,
                         },
                         IsRead = flag,
-                        ToRecipients = toRecepientslist,
-                        CcRecipients = ccRecepientslist,
-                        BccRecipients = bccRecepientslist,
-                        ReplyTo = rplyRecepientslist,
+                        ToRecipients = toRecipientsList,
+                        CcRecipients = ccRecipientsList,
+                        BccRecipients = bccRecipientsList,
+                        ReplyTo = replyToRecipientsList,
                         Sender = new Microsoft.Graph.Models.Recipient
                         {
                             EmailAddress = new Microsoft.Graph.Models.EmailAddress
@@ -488,10 +488,10 @@ namespace MacMBoxExport
                 Microsoft.Graph.Models.Message mess = null;
                 if (requestBody!=null)
                 { 
-                    // x marks a failed first post. The retry happens only when the error text
-                    // matches one of the listed transient or token messages. Any other failure
+                    // iPostFailed marks a failed first post. The retry happens only when the error
+                    // text matches one of the listed transient or token messages. Any other failure
                     // leaves mess null with no retry.
-                    var x = 0;
+                    var iPostFailed = 0;
                     try
                     {
                         mess = await Constants.graphClientTar.Me.MailFolders[folderID].Messages.PostAsync(requestBody);
@@ -499,10 +499,10 @@ namespace MacMBoxExport
                     catch (Exception ex)
                     {
                         lastError = ex;
-                        x = 1;
+                        iPostFailed = 1;
                     }
 
-                    if (x == 1)
+                    if (iPostFailed == 1)
                     {
                         var errMessg = String.Format("{0} exception caught", lastError);
                         Log.WriteErrorLog(" " + errMessg + " in DL.CMMSG.016");
@@ -547,9 +547,9 @@ namespace MacMBoxExport
                             if (mailMessage.LinkedResources.Count > 0)
                             {
                                 LinkedResourceCollection linkList = mailMessage.LinkedResources;
-                                foreach (LinkedResource itt in linkList)
+                                foreach (LinkedResource linkedRes in linkList)
                                 {
-                                    var stream = itt.ContentStream;
+                                    var stream = linkedRes.ContentStream;
                                     stream.Position = 0;
                                     byte[] bytes = null;
                                     // If the copy fails, bytes stays null and the resource is
@@ -564,17 +564,17 @@ namespace MacMBoxExport
                                     }
                                     catch (Exception e)
                                     {
-                                        string f = String.Format("{0} exception caught", e);
-                                        Log.WriteErrorLog("ListFolders failed - " + f);
+                                        string errMessg = String.Format("{0} exception caught", e);
+                                        Log.WriteErrorLog("ListFolders failed - " + errMessg);
                                     }
 
                                     // Unlike regular attachments, linked resources skip the Name
                                     // property and fall back from the disposition file name to the
                                     // content-type name, then to "Default".
-                                    var name = itt.ContentDisposition.FileName;
+                                    var name = linkedRes.ContentDisposition.FileName;
                                     if (string.IsNullOrEmpty(name))
                                     {
-                                        name = itt.ContentType.Name;
+                                        name = linkedRes.ContentType.Name;
                                     }
                                     if (string.IsNullOrEmpty(name))
                                     {
@@ -586,20 +586,20 @@ namespace MacMBoxExport
                                     var requestBodyLink = new FileAttachment
                                     {
                                         Name = name,
-                                        ContentId = itt.ContentId,
+                                        ContentId = linkedRes.ContentId,
                                         ContentBytes = bytes,
-                                        ContentType = itt.ContentType.MediaType,
+                                        ContentType = linkedRes.ContentType.MediaType,
                                         OdataType = "#microsoft.graph.fileAttachment",
-                                        IsInline = itt.ContentDisposition.Inline,
-                                        Size = (int)itt.ContentStream.Length,
+                                        IsInline = linkedRes.ContentDisposition.Inline,
+                                        Size = (int)linkedRes.ContentStream.Length,
                                         AdditionalData = new Dictionary<string, object>()
                                         {
-                                            {"@odata.mediaContentType", itt.ContentType.MediaType},
-                                            {"value", itt.ContentType.MediaType }
+                                            {"@odata.mediaContentType", linkedRes.ContentType.MediaType},
+                                            {"value", linkedRes.ContentType.MediaType }
                                         }
 
                                     };
-                                    var xx = 0;
+                                    var iLinkPostFailed = 0;
                                     try
                                     {
                                         // Each resource is posted on its own, so a failure only
@@ -610,10 +610,10 @@ namespace MacMBoxExport
                                     catch (Exception ex)
                                     {
                                         lastError = ex;
-                                        xx = 1;
+                                        iLinkPostFailed = 1;
                                     }
 
-                                    if (xx == 1)
+                                    if (iLinkPostFailed == 1)
                                     {
                                         var errMessg = String.Format("{0} exception caught", lastError);
                                         Log.WriteErrorLog(" " + errMessg + " in DL.CMMSG.0161");
@@ -645,8 +645,8 @@ namespace MacMBoxExport
                         }
                         catch (Exception e)
                         {
-                            string f = String.Format("{0} exception caught", e);
-                            Log.WriteErrorLog("ListFolders failed - " + f);
+                            string errMessg = String.Format("{0} exception caught", e);
+                            Log.WriteErrorLog("ListFolders failed - " + errMessg);
                         }
                         // Resources attached to alternate views are uploaded in a separate pass.
                         // If the same resource appears at both the message level and in a view, it
@@ -656,11 +656,11 @@ namespace MacMBoxExport
                             if (mailMessage.AlternateViews.Count > 0)
                             {
                                 AlternateViewCollection altCollec = mailMessage.AlternateViews;
-                                foreach (AlternateView itt in altCollec)
+                                foreach (AlternateView altView in altCollec)
                                 {
-                                    if (itt.LinkedResources.Count > 0)
+                                    if (altView.LinkedResources.Count > 0)
                                     {
-                                        LinkedResourceCollection linkList = itt.LinkedResources;
+                                        LinkedResourceCollection linkList = altView.LinkedResources;
                                         foreach (LinkedResource lnk in linkList)
                                         {
                                             byte[] bytes = null;
@@ -698,10 +698,11 @@ namespace MacMBoxExport
                                                     {"value", lnk.ContentType.MediaType }
                                                 }
                                             };
-                                            // x1 follows the same single-retry rule as the message
-                                            // post: one retry after a successful refresh, and only
-                                            // when the error text matches the list.
-                                            var x1 = 0;
+                                            // iViewLinkPostFailed follows the same single-retry
+                                            // rule as the message post: one retry after a
+                                            // successful refresh, and only when the error text
+                                            // matches the list.
+                                            var iViewLinkPostFailed = 0;
                                             try
                                             {
                                                 await Constants.graphClientTar.Me.MailFolders[folderID].Messages[mess.Id].Attachments.PostAsync(requestBodyLink);
@@ -709,10 +710,10 @@ namespace MacMBoxExport
                                             catch (Exception ex)
                                             {
                                                 lastError = ex;
-                                                x1 = 1;
+                                                iViewLinkPostFailed = 1;
                                             }
 
-                                            if (x1 == 1)
+                                            if (iViewLinkPostFailed == 1)
                                             {
                                                 var errMessg = String.Format("{0} exception caught", lastError);
                                                 Log.WriteErrorLog(" " + errMessg + " in DL.CMMSG.0162");
@@ -741,8 +742,8 @@ namespace MacMBoxExport
                         }
                         catch (Exception e)
                         {
-                            string f = String.Format("{0} exception caught", e);
-                            Log.WriteErrorLog("ListFolders failed - " + f);
+                            string errMessg = String.Format("{0} exception caught", e);
+                            Log.WriteErrorLog("ListFolders failed - " + errMessg);
                         }
                     }
                 }
