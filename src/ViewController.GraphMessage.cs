@@ -68,10 +68,9 @@ namespace MacMBoxExport
                 {
                     foreach (Aspose.Email.MailAddress toAddress in mailMessage.To)
                     {
-                        var emailAddress = toAddress.Address;
                         toRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = toAddress.DisplayName }
+                            EmailAddress = new EmailAddress { Address = toAddress.Address, Name = toAddress.DisplayName }
                         });
                     }
                 }
@@ -86,10 +85,9 @@ namespace MacMBoxExport
                 {
                     foreach (Aspose.Email.MailAddress ccAddress in mailMessage.CC)
                     {
-                        var emailAddress = ccAddress.Address;
                         ccRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = ccAddress.DisplayName }
+                            EmailAddress = new EmailAddress { Address = ccAddress.Address, Name = ccAddress.DisplayName }
                         });
                     }
 
@@ -106,10 +104,9 @@ namespace MacMBoxExport
 
                     foreach (Aspose.Email.MailAddress bccAddress in mailMessage.Bcc)
                     {
-                        var emailAddress = bccAddress.Address;
                         bccRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = bccAddress.DisplayName }
+                            EmailAddress = new EmailAddress { Address = bccAddress.Address, Name = bccAddress.DisplayName }
                         });
                     }
                 }
@@ -124,10 +121,9 @@ namespace MacMBoxExport
                 {
                     foreach (Aspose.Email.MailAddress replyToAddress in mailMessage.ReplyToList)
                     {
-                        var emailAddress = replyToAddress.Address;
                         replyToRecipientsList.Add(new Recipient
                         {
-                            EmailAddress = new EmailAddress { Address = emailAddress, Name = replyToAddress.DisplayName }
+                            EmailAddress = new EmailAddress { Address = replyToAddress.Address, Name = replyToAddress.DisplayName }
                         });
                     }
                 }
@@ -142,9 +138,7 @@ namespace MacMBoxExport
                 String Month = String.Empty;
                 try
                 {
-                    DateTime dt = mailMessage.Date;
-                    int iMonth = dt.Month;
-                    Month = iMonth.ToString();
+                    Month = mailMessage.Date.Month.ToString();
                     if (Month.Length == 1)
                     {
                         Month = "0" + Month;
@@ -164,9 +158,7 @@ namespace MacMBoxExport
                 String Day = String.Empty;
                 try
                 {
-                    var dt = mailMessage.Date;
-                    int iDay = dt.Day;
-                    Day = iDay.ToString();
+                    Day = mailMessage.Date.Day.ToString();
                     if (Day.Length == 1)
                     {
                         Day = "0" + Day;
@@ -187,9 +179,7 @@ namespace MacMBoxExport
                 String Hour = String.Empty;
                 try
                 {
-                    var dt = mailMessage.Date;
-                    int iHour = dt.Hour;
-                    Hour = iHour.ToString();
+                    Hour = mailMessage.Date.Hour.ToString();
                     if (Hour.Length == 1)
                     {
                         Hour = "0" + Hour;
@@ -210,9 +200,7 @@ namespace MacMBoxExport
                 String Minute = String.Empty;
                 try
                 {
-                    var dt = mailMessage.Date;
-                    int iMinute = dt.Minute;
-                    Minute = iMinute.ToString();
+                    Minute = mailMessage.Date.Minute.ToString();
                     if (Minute.Length == 1)
                     {
                         Minute = "0" + Minute;
@@ -235,9 +223,7 @@ namespace MacMBoxExport
                 String Second = String.Empty;
                 try
                 {
-                    var dt = mailMessage.Date;
-                    int iSecond = dt.Second;
-                    Second = iSecond.ToString();
+                    Second = mailMessage.Date.Second.ToString();
                     if (Second.Length == 1)
                     {
                         Second = "0" + Second;
@@ -313,7 +299,6 @@ namespace MacMBoxExport
                             {
                                 name = name + ".eml";
                             }
-                            var cont_type = "#microsoft.graph.fileAttachment";
                             using (var memoryStream = new MemoryStream())
                             {
                                 stream.CopyTo(memoryStream);
@@ -328,7 +313,7 @@ namespace MacMBoxExport
                                 ContentId = activityAttachment.ContentId,
                                 ContentBytes = bytes,
                                 ContentType = activityAttachment.ContentType.MediaType,
-                                OdataType = cont_type,
+                                OdataType = "#microsoft.graph.fileAttachment",
                                 IsInline = activityAttachment.ContentDisposition.Inline,
                                 Size = (int)activityAttachment.ContentStream.Length,
                                 LastModifiedDateTime = DateTime.SpecifyKind(activityAttachment.ContentDisposition.ModificationDate, DateTimeKind.Utc)
@@ -418,7 +403,6 @@ namespace MacMBoxExport
                     string errMessg = String.Format("{0} exception caught", ex);
                     Log.WriteErrorLog(" " + errMessg + " in Dl.CMMSG.01401");
                 }
-                var xxx1 = timestamp;
                 Microsoft.Graph.Models.Message requestBody = null;
                 try
                 {
@@ -467,12 +451,12 @@ namespace MacMBoxExport
                             new SingleValueLegacyExtendedProperty
                             {
                                 Id = "SystemTime 0x0039",
-                                Value = xxx1,
+                                Value = timestamp,
                             },
                             new SingleValueLegacyExtendedProperty
                             {
                                 Id = "SystemTime 0x0E06",
-                                Value = xxx1,
+                                Value = timestamp,
                             }
                         }
 
