@@ -47,8 +47,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.001");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.001");
                 }
                 
 
@@ -73,8 +73,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.002");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.002");
                 }
                 
 
@@ -96,8 +96,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.003");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.003");
                 }
                 
 
@@ -120,8 +120,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.004");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.004");
                 }
 
                 List<Recipient> replyToRecipients = new List<Recipient>();
@@ -143,8 +143,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.005");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.005");
                 }
                
 
@@ -162,8 +162,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.006");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.006");
                     // If reading the date fails, "00" keeps the timestamp shape intact.
                     mon = "00";
                 }
@@ -179,8 +179,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.007");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.007");
                     day = "00";
                 }
                
@@ -195,8 +195,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.008");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.008");
                     hour = "00";
                 }
 
@@ -210,8 +210,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.009");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.009");
                     minute = "00";
                 }
                
@@ -226,36 +226,36 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.010");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.010");
                 }
                
 
                 // Builds the value for the two SystemTime properties as year-MM-ddTHH:mm:ss with
                 // no zone suffix, taken from the date as the mail holds it. For example, month 3,
                 // day 5, 9:07:03 gives "-03-05T09:07:03" after the year.
-                string self = mailMessage.Date.Year.ToString() + "-" + mon + "-" + day + "T" + hour + ":" + minute + ":" + sec;
+                string timestamp = mailMessage.Date.Year.ToString() + "-" + mon + "-" + day + "T" + hour + ":" + minute + ":" + sec;
 
                 bool hasAttachments = false;
-                int attachmntCnt = 0;
+                int attachmentCount = 0;
                 try
                 {
-                    attachmntCnt = mailMessage.Attachments.Count;
-                    if (attachmntCnt > 0)
+                    attachmentCount = mailMessage.Attachments.Count;
+                    if (attachmentCount > 0)
                     {
                         hasAttachments = true;
                     }
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.01101");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.01101");
                 }
                
                 List<Microsoft.Graph.Models.Attachment> attachments = new List<Microsoft.Graph.Models.Attachment>();
                 try
                 {
-                    if (attachmntCnt > 0)
+                    if (attachmentCount > 0)
                     {
                         // Any exception here ends the loop. Attachments already added stay in the
                         // list, and the ones after the failure are dropped.
@@ -308,8 +308,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.011");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.011");
                 }
                 
 
@@ -322,8 +322,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.012");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.012");
                 }
 
                 try
@@ -338,8 +338,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.013");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.013");
                 }
 
                 try
@@ -355,8 +355,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.014");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.014");
                 }
               
 
@@ -371,8 +371,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.01401");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.01401");
                 }
 
 
@@ -421,13 +421,13 @@ namespace MacMBoxExport
 							   // uploaded copy carry the original mail's date instead of the
 							   // upload time.
 							   Id = "SystemTime 0x0039",
-							   Value = self,
+							   Value = timestamp,
 							},
 
                             new SingleValueLegacyExtendedProperty
 							{
 							   Id = "SystemTime 0x0E06",
-							   Value = self,
+							   Value = timestamp,
 							}
 
 						}
@@ -436,8 +436,8 @@ namespace MacMBoxExport
                 }
                 catch (Exception ex)
                 {
-                    var exMessge = string.Format("{0} exception caught", ex);
-                    Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.015");
+                    var exMessage = string.Format("{0} exception caught", ex);
+                    Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.015");
                 }
                 
 
@@ -452,22 +452,22 @@ namespace MacMBoxExport
                     }
                     catch (Exception ex)
                     {
-                        string exMessge = string.Format("{0} exception caught", ex);
-                        Log.WriteErrorLog(" " + exMessge + " in DL.CMMSG.016");
+                        string exMessage = string.Format("{0} exception caught", ex);
+                        Log.WriteErrorLog(" " + exMessage + " in DL.CMMSG.016");
                         // The match is on the text of the whole exception, which includes the type
                         // name, the message and the stack trace. That is why type names such as
                         // HttpRequestException are matched as plain substrings. Connection drops
                         // and token errors get one refresh and one retry. Any other error, or a
                         // second failure, leaves mess null and is only logged.
-                        if (((exMessge.IndexOf("Connection timed out", 0) != -1) || (exMessge.IndexOf("The OData request is not supported.", 0) != -1) ||
-                                (exMessge.IndexOf("HttpRequestException", 0) != -1)
+                        if (((exMessage.IndexOf("Connection timed out", 0) != -1) || (exMessage.IndexOf("The OData request is not supported.", 0) != -1) ||
+                                (exMessage.IndexOf("HttpRequestException", 0) != -1)
                             )
                             ||
-                        ((exMessge.IndexOf("TaskCanceledException", 0) != -1)
-                            || (exMessge.IndexOf("does not have a factory registered to be parsed", 0) != -1)
-                            || (exMessge.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
-                                (exMessge.IndexOf("IDX14100", 0) != -1) || (exMessge.IndexOf("JWT is not well formed", 0) != -1)
-                                || (exMessge.IndexOf("the token is expired", 0) != -1))
+                        ((exMessage.IndexOf("TaskCanceledException", 0) != -1)
+                            || (exMessage.IndexOf("does not have a factory registered to be parsed", 0) != -1)
+                            || (exMessage.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
+                                (exMessage.IndexOf("IDX14100", 0) != -1) || (exMessage.IndexOf("JWT is not well formed", 0) != -1)
+                                || (exMessage.IndexOf("the token is expired", 0) != -1))
                             )
                         {
                             // If the refresh fails, the whole method returns null at once, and the
@@ -486,8 +486,8 @@ namespace MacMBoxExport
                                 }
                                 catch (Exception ex1)
                                 {
-                                    var exMessge1 = string.Format("{0} exception caught", ex1);
-                                    Log.WriteErrorLog(" " + exMessge1 + " in DL.CMMSG.017");
+                                    var exMessage1 = string.Format("{0} exception caught", ex1);
+                                    Log.WriteErrorLog(" " + exMessage1 + " in DL.CMMSG.017");
                                 }
                             }
                         }
@@ -558,17 +558,17 @@ namespace MacMBoxExport
                                     }
                                     catch (Exception ex)
                                     {
-                                        string exMessge = string.Format("{0} exception caught", ex);
-                                        Log.WriteErrorLog(" " + exMessge + " in DL.CMMSG.0165");
-                                        if (((exMessge.IndexOf("Connection timed out", 0) != -1) || (exMessge.IndexOf("The OData request is not supported.", 0) != -1) ||
-                                                (exMessge.IndexOf("HttpRequestException", 0) != -1)
+                                        string exMessage = string.Format("{0} exception caught", ex);
+                                        Log.WriteErrorLog(" " + exMessage + " in DL.CMMSG.0165");
+                                        if (((exMessage.IndexOf("Connection timed out", 0) != -1) || (exMessage.IndexOf("The OData request is not supported.", 0) != -1) ||
+                                                (exMessage.IndexOf("HttpRequestException", 0) != -1)
                                             )
                                             ||
-                                        ((exMessge.IndexOf("TaskCanceledException", 0) != -1)
-                                            || (exMessge.IndexOf("does not have a factory registered to be parsed", 0) != -1)
-                                            || (exMessge.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
-                                                (exMessge.IndexOf("IDX14100", 0) != -1) || (exMessge.IndexOf("JWT is not well formed", 0) != -1)
-                                                || (exMessge.IndexOf("the token is expired", 0) != -1))
+                                        ((exMessage.IndexOf("TaskCanceledException", 0) != -1)
+                                            || (exMessage.IndexOf("does not have a factory registered to be parsed", 0) != -1)
+                                            || (exMessage.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
+                                                (exMessage.IndexOf("IDX14100", 0) != -1) || (exMessage.IndexOf("JWT is not well formed", 0) != -1)
+                                                || (exMessage.IndexOf("the token is expired", 0) != -1))
                                             )
                                         {
                                             bool result = RefreshOTar();
@@ -589,8 +589,8 @@ namespace MacMBoxExport
                                                 }
                                                 catch (Exception ex1)
                                                 {
-                                                    var exMessge1 = string.Format("{0} exception caught", ex1);
-                                                    Log.WriteErrorLog(" " + exMessge1 + " in DL.CMMSG.0175");
+                                                    var exMessage1 = string.Format("{0} exception caught", ex1);
+                                                    Log.WriteErrorLog(" " + exMessage1 + " in DL.CMMSG.0175");
                                                 }
                                             }
                                         }
@@ -658,17 +658,17 @@ namespace MacMBoxExport
                                             }
                                             catch (Exception ex)
                                             {
-                                                string exMessge = string.Format("{0} exception caught", ex);
-                                                Log.WriteErrorLog(" " + exMessge + " in DL.CMMSG.0166");
-                                                if (((exMessge.IndexOf("Connection timed out", 0) != -1) || (exMessge.IndexOf("The OData request is not supported.", 0) != -1) ||
-                                                        (exMessge.IndexOf("HttpRequestException", 0) != -1)
+                                                string exMessage = string.Format("{0} exception caught", ex);
+                                                Log.WriteErrorLog(" " + exMessage + " in DL.CMMSG.0166");
+                                                if (((exMessage.IndexOf("Connection timed out", 0) != -1) || (exMessage.IndexOf("The OData request is not supported.", 0) != -1) ||
+                                                        (exMessage.IndexOf("HttpRequestException", 0) != -1)
                                                     )
                                                     ||
-                                                ((exMessge.IndexOf("TaskCanceledException", 0) != -1)
-                                                    || (exMessge.IndexOf("does not have a factory registered to be parsed", 0) != -1)
-                                                    || (exMessge.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
-                                                        (exMessge.IndexOf("IDX14100", 0) != -1) || (exMessge.IndexOf("JWT is not well formed", 0) != -1)
-                                                        || (exMessge.IndexOf("the token is expired", 0) != -1))
+                                                ((exMessage.IndexOf("TaskCanceledException", 0) != -1)
+                                                    || (exMessage.IndexOf("does not have a factory registered to be parsed", 0) != -1)
+                                                    || (exMessage.IndexOf("InvalidAuthenticationToken", 0) != -1) ||
+                                                        (exMessage.IndexOf("IDX14100", 0) != -1) || (exMessage.IndexOf("JWT is not well formed", 0) != -1)
+                                                        || (exMessage.IndexOf("the token is expired", 0) != -1))
                                                     )
                                                 {
                                                     bool result = RefreshOTar();
@@ -687,8 +687,8 @@ namespace MacMBoxExport
                                                         }
                                                         catch (Exception ex1)
                                                         {
-                                                            var exMessge1 = string.Format("{0} exception caught", ex1);
-                                                            Log.WriteErrorLog(" " + exMessge1 + " in DL.CMMSG.01756");
+                                                            var exMessage1 = string.Format("{0} exception caught", ex1);
+                                                            Log.WriteErrorLog(" " + exMessage1 + " in DL.CMMSG.01756");
                                                         }
                                                     }
                                                 }
@@ -714,8 +714,8 @@ namespace MacMBoxExport
             }
             catch (Exception ex)
             {
-                var exMessge = string.Format("{0} exception caught", ex);
-                Log.WriteErrorLog(" " + exMessge + " in Dl.CMMSG.016");
+                var exMessage = string.Format("{0} exception caught", ex);
+                Log.WriteErrorLog(" " + exMessage + " in Dl.CMMSG.016");
                 // Any error not caught in the steps above is logged, and the mail is reported as
                 // failed.
                 return null;
@@ -765,13 +765,13 @@ namespace MacMBoxExport
                     // Retry throws away the old connection and opens a new one with the stored
                     // settings. If making the new client fails, the flag keeps its earlier value.
                     imapClient.Dispose();
-                    int pport = 993;
+                    int imapPort = 993;
                     // The 993 default is always overwritten. A port that doesn't parse throws
                     // outside the inner try, so it reaches the outer catch, which sets the flag to
                     // 0.
-                    pport = int.Parse(IMAPPort);
+                    imapPort = int.Parse(IMAPPort);
                     try {
-                        imapClient = new ImapClient(IMAPHost, pport, IMAPEmail, IMAPPass);
+                        imapClient = new ImapClient(IMAPHost, imapPort, IMAPEmail, IMAPPass);
                         imapClient.Timeout = 40000;
                         // Combining the options lets the client use default, explicit or implicit
                         // TLS, whichever the server offers.
@@ -780,8 +780,8 @@ namespace MacMBoxExport
 
                     }
                     catch (Exception ex) {
-                       var exMessge = string.Format("{0} exception caught", ex);
-                        Log.WriteErrorLog(" " + exMessge + " in VC.IAA01");
+                       var exMessage = string.Format("{0} exception caught", ex);
+                        Log.WriteErrorLog(" " + exMessage + " in VC.IAA01");
                     }
                 }
                 if (intOk == (nint)(long)NSAlertButtonReturn.Third) {
@@ -790,8 +790,8 @@ namespace MacMBoxExport
             }
             catch (Exception ex)
             {
-               var exMessge = string.Format("{0} exception caught", ex);
-                Log.WriteErrorLog(" " + exMessge + " in VC.IAA02");
+               var exMessage = string.Format("{0} exception caught", ex);
+                Log.WriteErrorLog(" " + exMessage + " in VC.IAA02");
                 // Any failure while showing or handling the alert counts as Retry.
                 IMAPAppendAlertReturnFlag = 0;
             }
