@@ -59,12 +59,11 @@ namespace MacMBoxExport
                 {
                     foreach (MailAddress m in mailMessage.To)
                     {
-                        String emailAdd = m.Address;
                         toRecipients.Add(new Recipient
                         {
                             EmailAddress = new Microsoft.Graph.Models.EmailAddress
                             {
-                                Address = emailAdd,
+                                Address = m.Address,
                                 Name = m.DisplayName
                             }
 
@@ -83,12 +82,11 @@ namespace MacMBoxExport
                 {
                     foreach (MailAddress m in mailMessage.CC)
                     {
-                        String emailAdd = m.Address;
                         ccRecipients.Add(new Recipient
                         {
                             EmailAddress = new Microsoft.Graph.Models.EmailAddress
                             {
-                                Address = emailAdd,
+                                Address = m.Address,
                                 Name = m.DisplayName
                             }
                         });
@@ -106,12 +104,11 @@ namespace MacMBoxExport
                 {
                     foreach (MailAddress m in mailMessage.Bcc)
                     {
-                        String emailAdd = m.Address;
                         bccRecipients.Add(new Recipient
                         {
                             EmailAddress = new Microsoft.Graph.Models.EmailAddress
                             {
-                                Address = emailAdd,
+                                Address = m.Address,
                                 Name = m.DisplayName
                             }
 
@@ -129,12 +126,11 @@ namespace MacMBoxExport
                 {
                     foreach (MailAddress m in mailMessage.ReplyToList)
                     {
-                        String emailAdd = m.Address;
                         replyToRecipients.Add(new Recipient
                         {
                             EmailAddress = new Microsoft.Graph.Models.EmailAddress
                             {
-                                Address = emailAdd,
+                                Address = m.Address,
                                 Name = m.DisplayName
                             }
 
@@ -153,8 +149,7 @@ namespace MacMBoxExport
                 mon = string.Empty;
                 try
                 {
-                    DateTime dateTime = mailMessage.Date;
-                    int iMon = dateTime.Month; mon = iMon.ToString();
+                    mon = mailMessage.Date.Month.ToString();
                     // Pads the part to two digits, so 7 becomes "07". Values of 10 and above stay
                     // as they are.
                     if (mon.Length == 1) { mon = "0" + mon; }
@@ -172,8 +167,7 @@ namespace MacMBoxExport
                 day = string.Empty;
                 try
                 {
-                    DateTime dateTime = mailMessage.Date;
-                    int iDay = dateTime.Day; day = iDay.ToString();
+                    day = mailMessage.Date.Day.ToString();
                     if (day.Length == 1) { day = "0" + day; }
                     if (day.Length == 0) { day = "00" + day; }
                 }
@@ -188,8 +182,7 @@ namespace MacMBoxExport
                 hour = string.Empty;
                 try
                 {
-                    DateTime dateTime = mailMessage.Date;
-                    int iHour = dateTime.Hour; hour = iHour.ToString();
+                    hour = mailMessage.Date.Hour.ToString();
                     if (hour.Length == 1) { hour = "0" + hour; }
                     if (hour.Length == 0) { hour = "00" + hour; }
                 }
@@ -203,8 +196,7 @@ namespace MacMBoxExport
                 minute = string.Empty;
                 try
                 {
-                    DateTime dateTime = mailMessage.Date;
-                    int iMin = dateTime.Minute; minute = iMin.ToString();
+                    minute = mailMessage.Date.Minute.ToString();
                     if (minute.Length == 1) { minute = "0" + minute; }
                     if (minute.Length == 0) { minute = "00" + minute; }
                 }
@@ -219,8 +211,7 @@ namespace MacMBoxExport
                 sec = string.Empty;
                 try
                 {
-                    DateTime dateTime = mailMessage.Date;
-                    int iSec = dateTime.Second; sec = iSec.ToString();
+                    sec = mailMessage.Date.Second.ToString();
                     if (sec.Length == 1) { sec = "0" + sec; }
                     if (sec.Length == 0) { sec = "00" + sec; }
                 }
@@ -285,7 +276,6 @@ namespace MacMBoxExport
                                 attName = attName + ".eml";
                             }
 
-                            string odataType = "#microsoft.graph.fileAttachment";
                             using (var memoryStream = new MemoryStream())
                             {
                                 attachmentStream.CopyTo(memoryStream);
@@ -298,7 +288,7 @@ namespace MacMBoxExport
                                     ContentId = attachment.ContentId,
                                     ContentBytes = byteArray,
                                     ContentType = attachment.ContentType.MediaType,
-                                    OdataType = odataType,
+                                    OdataType = "#microsoft.graph.fileAttachment",
                                     IsInline = attachment.ContentDisposition.Inline,
                                     Size = (int)attachment.ContentStream.Length
                                 }
@@ -472,8 +462,7 @@ namespace MacMBoxExport
                         {
                             // If the refresh fails, the whole method returns null at once, and the
                             // inline images are never sent.
-                            bool result = RefreshOTar();
-                            if (result == false)
+                            if (RefreshOTar() == false)
                             {
                                 Log.WriteErrorLog("Token Refresh failed 0015");
                                 return null;
@@ -571,8 +560,7 @@ namespace MacMBoxExport
                                                 || (exMessage.IndexOf("the token is expired", 0) != -1))
                                             )
                                         {
-                                            bool result = RefreshOTar();
-                                            if (result == false)
+                                            if (RefreshOTar() == false)
                                             {
                                                 Log.WriteErrorLog("Token Refresh failed 001551");
                                                 // At this point the message has already been created
@@ -671,8 +659,7 @@ namespace MacMBoxExport
                                                         || (exMessage.IndexOf("the token is expired", 0) != -1))
                                                     )
                                                 {
-                                                    bool result = RefreshOTar();
-                                                    if (result == false)
+                                                    if (RefreshOTar() == false)
                                                     {
                                                         Log.WriteErrorLog("Token Refresh failed 001552");
                                                         // Same as above: the message already exists in the
@@ -747,11 +734,10 @@ namespace MacMBoxExport
         public void IMAPAppendAlert() {
 
             try {
-                string localizedString = "Some problem encountered while saving the message, Connection lost. Try Again?";
                 NSAlert alert = new NSAlert();
                 alert.AlertStyle = NSAlertStyle.Warning;
                 alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
-                alert.InformativeText = localizedString;
+                alert.InformativeText = "Some problem encountered while saving the message, Connection lost. Try Again?";
                 alert.MessageText = "Message Saving failed";
                 alert.AddButton("Abort");
                 alert.AddButton("Retry");
