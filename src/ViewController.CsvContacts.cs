@@ -327,31 +327,31 @@ namespace MacMBoxExport
         /// </summary>
         private static string[] GetRow(string line, int cnt)
         {
-            string[] temp_ar = line.Split(',');
+            string[] parts = line.Split(',');
 
-            if (temp_ar.Length == cnt)
+            if (parts.Length == cnt)
             {
-                return RemoveQuotes(temp_ar);
+                return RemoveQuotes(parts);
             }
             List<String> ret = new List<String>();
             int count = 0;
             int st = 0;
             bool inside = false;
-            for (int i = 0; i < temp_ar.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
                 try
                 {
                     // A part with no quote, or one outside a quoted run that does not start with a
                     // quote, is a plain field; fields beyond cnt are dropped.
-                    if ((temp_ar[i].IndexOf("\"", StringComparison.CurrentCultureIgnoreCase) == -1) || !inside && temp_ar[i][0] != '"')
+                    if ((parts[i].IndexOf("\"", StringComparison.CurrentCultureIgnoreCase) == -1) || !inside && parts[i][0] != '"')
                     {
                         if (ret.Count < cnt)
-                            ret.Add(temp_ar[i]);
+                            ret.Add(parts[i]);
                     }
                     else
                     {
                         count = 0;
-                        foreach (var s in temp_ar[i])
+                        foreach (var s in parts[i])
                         {
                             if (s == '"')
                                 count++;
@@ -364,9 +364,9 @@ namespace MacMBoxExport
                             st = i;
                             i = i + 1;
                             i = st + 1;
-                            while (i < temp_ar.Length)
+                            while (i < parts.Length)
                             {
-                                foreach (var s in temp_ar[i]) 
+                                foreach (var s in parts[i]) 
                                 {
                                     if (s == '"')
                                         count++;
@@ -374,30 +374,30 @@ namespace MacMBoxExport
                                 // The run ends at a part that ends with a quote once the running
                                 // count is even; the parts st..i are rejoined with the commas the
                                 // split removed.
-                                if (!temp_ar[i].EndsWith("\"", StringComparison.Ordinal) || count % 2 != 0)
+                                if (!parts[i].EndsWith("\"", StringComparison.Ordinal) || count % 2 != 0)
                                 {
                                     i = i + 1;
                                 }
                                 else
                                 {
-                                    string temp = "";
+                                    string joined = "";
                                     for (; st <= i; st++)
                                     {
-                                        temp = temp + temp_ar[st];
+                                        joined = joined + parts[st];
                                         if (st != i)
-                                            temp = temp + ",";
+                                            joined = joined + ",";
                                     }
                                     // A rejoined field is dropped once cnt fields are already
                                     // taken.
                                     if (ret.Count >= cnt)
                                         break;
-                                    ret.Add(temp);
+                                    ret.Add(joined);
                                     break;
                                 }
                             }
                         }
                         else if (ret.Count < cnt)
-                            ret.Add(temp_ar[i]);
+                            ret.Add(parts[i]);
                     }
                 }
                 catch (Exception e)
@@ -428,52 +428,52 @@ namespace MacMBoxExport
                 for (int j = 0; j < cnt; j++)
                 {
                     //گرفتن نام ستون از سطر نخست
-                    string tmp = first[j].Replace("\"", " ").Trim();
+                    string columnName = first[j].Replace("\"", " ").Trim();
 
                     // Quotes in header names become spaces and are trimmed off, so "\"Name\""
                     // becomes "Name".
-                    dt.Columns.Add(tmp);
+                    dt.Columns.Add(columnName);
                 }
-                int j1 = lines.Length;
+                int lineLimit = lines.Length;
 
                 if (columne)
                 {
 
-                    j1 = Math.Min(2, lines.Length);
+                    lineLimit = Math.Min(2, lines.Length);
                 }
 
                 if (multiline)
                 {
                     string[] data = new string[0];
-                    for (int i = 0; i < j1; i++)
+                    for (int i = 0; i < lineLimit; i++)
                     {
                         try
                         {
-                            string[] tmp = lines[i].Split(',');
+                            string[] fields = lines[i].Split(',');
 
-                            if (tmp.Length >= cnt)
-                                tmp = GetRow(lines[i], cnt);
+                            if (fields.Length >= cnt)
+                                fields = GetRow(lines[i], cnt);
 
                             if (data.Length != 0)
                             {
-                                for (int j = 0; j < tmp.Length; j++)
+                                for (int j = 0; j < fields.Length; j++)
                                 {
                                     if (j != 0)
                                     {
                                         System.Array.Resize(ref data, data.Length + 1);
-                                        data[data.Length - 1] = tmp[j];
+                                        data[data.Length - 1] = fields[j];
                                     }
                                     else
                                     {
                                         // The first piece of a continuation line is appended to
                                         // the last field of the unfinished record, without the
                                         // line break that separated them.
-                                        data[data.Length - 1] = data[data.Length - 1] + tmp[0];
+                                        data[data.Length - 1] = data[data.Length - 1] + fields[0];
                                     }
                                 }
                             }
                             else
-                                data = tmp;
+                                data = fields;
 
                             if (data.Length >= cnt)
                             {
@@ -496,7 +496,7 @@ namespace MacMBoxExport
                 }
                 else
                 {
-                    for (int i = 0; i < j1; i++)
+                    for (int i = 0; i < lineLimit; i++)
                     {
                         lines[i].Trim();
                         // Blank lines are skipped; rows whose field count does not fit the columns
