@@ -24,24 +24,24 @@ namespace MacMBoxExport
             // Email3. A missing slot adds nothing, so the list may hold zero to three entries.
             if (mapiContact.ElectronicAddresses.Email1 != null)
             {
-                EmailAddress emial1 = new EmailAddress();
+                EmailAddress email1 = new EmailAddress();
                 try
                 {
                     // The address is copied only when AddressType is non-empty. A slot that has an
                     // address but no type is sent with Address "".
                     if (mapiContact.ElectronicAddresses.Email1.AddressType != null && mapiContact.ElectronicAddresses.Email1.AddressType.Length > 0)
                     {
-                        emial1.Address = mapiContact.ElectronicAddresses.Email1.EmailAddress;
+                        email1.Address = mapiContact.ElectronicAddresses.Email1.EmailAddress;
                     }
                     else
                     {
-                        emial1.Address = "";
+                        email1.Address = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial1.Address = "";
+                    email1.Address = "";
                 }
                 // The name is handled in its own try so that a failure reading DisplayName does
                 // not also clear the address set above.
@@ -49,95 +49,95 @@ namespace MacMBoxExport
                 {
                     if (mapiContact.ElectronicAddresses.Email1.DisplayName != null && mapiContact.ElectronicAddresses.Email1.DisplayName.Length > 0)
                     {
-                        emial1.Name = mapiContact.ElectronicAddresses.Email1.DisplayName;
+                        email1.Name = mapiContact.ElectronicAddresses.Email1.DisplayName;
                     }
                     else
                     {
-                        emial1.Name = "";
+                        email1.Name = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial1.Name = "";
+                    email1.Name = "";
                 }
                 // The entry is added even when both Address and Name ended up "". A present slot
                 // always produces one entry.
-                contactEmails.Add(emial1);
+                contactEmails.Add(email1);
             }
             if (mapiContact.ElectronicAddresses.Email2 != null)
             {
-                EmailAddress emial2 = new EmailAddress();
+                EmailAddress email2 = new EmailAddress();
                 try
                 {
                     if (mapiContact.ElectronicAddresses.Email2.AddressType != null && mapiContact.ElectronicAddresses.Email2.AddressType.Length > 0)
                     {
-                        emial2.Address = mapiContact.ElectronicAddresses.Email2.EmailAddress;
+                        email2.Address = mapiContact.ElectronicAddresses.Email2.EmailAddress;
                     }
                     else
                     {
-                        emial2.Address = "";
+                        email2.Address = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial2.Address = "";
+                    email2.Address = "";
                 }
                 try
                 {
                     if (mapiContact.ElectronicAddresses.Email2.DisplayName != null && mapiContact.ElectronicAddresses.Email2.DisplayName.Length > 0)
                     {
-                        emial2.Name = mapiContact.ElectronicAddresses.Email2.DisplayName;
+                        email2.Name = mapiContact.ElectronicAddresses.Email2.DisplayName;
                     }
                     else
                     {
-                        emial2.Name = "";
+                        email2.Name = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial2.Name = "";
+                    email2.Name = "";
                 }
-                contactEmails.Add(emial2);
+                contactEmails.Add(email2);
             }
             if (mapiContact.ElectronicAddresses.Email3 != null)
             {
-                EmailAddress emial3 = new EmailAddress();
+                EmailAddress email3 = new EmailAddress();
                 try
                 {
                     if (mapiContact.ElectronicAddresses.Email3.AddressType != null && mapiContact.ElectronicAddresses.Email3.AddressType.Length > 0)
                     {
-                        emial3.Address = mapiContact.ElectronicAddresses.Email3.EmailAddress;
+                        email3.Address = mapiContact.ElectronicAddresses.Email3.EmailAddress;
                     }
                     else
                     {
-                        emial3.Address = "";
+                        email3.Address = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial3.Address = "";
+                    email3.Address = "";
                 }
                 try
                 {
                     if (mapiContact.ElectronicAddresses.Email3.DisplayName != null && mapiContact.ElectronicAddresses.Email3.DisplayName.Length > 0)
                     {
-                        emial3.Name = mapiContact.ElectronicAddresses.Email3.DisplayName;
+                        email3.Name = mapiContact.ElectronicAddresses.Email3.DisplayName;
                     }
                     else
                     {
-                        emial3.Name = "";
+                        email3.Name = "";
                     }
                 }
                 catch (Exception ex)
                 {
                     string exs = String.Format("{0} exception caught", ex);
-                    emial3.Name = "";
+                    email3.Name = "";
                 }
-                contactEmails.Add(emial3);
+                contactEmails.Add(email3);
             }
             // The name fields default to "" rather than null. The Contact then always carries a
             // value for them, and a missing or failing source field becomes an empty string.
@@ -677,12 +677,12 @@ namespace MacMBoxExport
         /*---------------------------------------------------------------------------------------------------------*/
         public async Task<string> FindContactFolder(string name)
         {
-            ContactFolderCollectionResponse? constactFolderCollectionResponse = null;
+            ContactFolderCollectionResponse? contactFolderCollectionResponse = null;
             try
             {
                 // If this call fails with text that matches none of the patterns, the response
                 // stays null and the method ends with "" further down.
-                constactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.GetAsync();
+                contactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.GetAsync();
             }
             catch (Exception ex)
             {
@@ -709,7 +709,7 @@ namespace MacMBoxExport
                         // that also fails, the method returns "" without trying again.
                         try
                         {
-                            constactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.GetAsync();
+                            contactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.GetAsync();
                         }
                         catch (Exception ex2)
                         {
@@ -724,9 +724,9 @@ namespace MacMBoxExport
             {
                 // Every page of the folder list is searched, following the next link, until a
                 // match or the last page.
-                while (constactFolderCollectionResponse != null)
+                while (contactFolderCollectionResponse != null)
                 {
-                    foreach (var item in constactFolderCollectionResponse.Value)
+                    foreach (var item in contactFolderCollectionResponse.Value)
                     {
                         // This field is overwritten for every folder visited, not only for the
                         // match. After a match it holds that folder's parent. When nothing
@@ -742,11 +742,11 @@ namespace MacMBoxExport
                             return item.Id;
                         }
                     }
-                    if (string.IsNullOrEmpty(constactFolderCollectionResponse.OdataNextLink))
+                    if (string.IsNullOrEmpty(contactFolderCollectionResponse.OdataNextLink))
                     {
                         return "";
                     }
-                    constactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.WithUrl(constactFolderCollectionResponse.OdataNextLink).GetAsync();
+                    contactFolderCollectionResponse = await Constants.graphClientTar.Me.ContactFolders.WithUrl(contactFolderCollectionResponse.OdataNextLink).GetAsync();
                 }
             }
             catch (Exception ex)
