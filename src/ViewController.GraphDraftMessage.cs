@@ -17,9 +17,9 @@ namespace MacMBoxExport
         /// uploads the inline images to it as separate attachments. Returns the created message, or
         /// null if creation failed or a token refresh failed. Each step has its own try block, so a
         /// failure in one part is logged and the message is still built from the defaults of that
-        /// part. The flag argument sets IsRead.
+        /// part. The isRead argument sets IsRead.
         /// </summary>
-        public async Task<Message> CreateMessageMSGraphInDraft(MailMessage mailMessage, bool flag, string folderID)
+        public async Task<Message> CreateMessageMSGraphInDraft(MailMessage mailMessage, bool isRead, string folderID)
         {
             try
             {
@@ -378,7 +378,7 @@ namespace MacMBoxExport
                             ContentType = bodyType,
                             Content = bodyContent,
                         },
-                        IsRead = flag,
+                        IsRead = isRead,
                         ToRecipients = toRecipients,
                         CcRecipients = ccRecipients,
                         BccRecipients = bccRecipients,

@@ -25,11 +25,11 @@ namespace MacMBoxExport
 	{
         /// <summary>
         /// Builds a Graph message from one stored mail and posts it into the folder with id
-        /// folderID, then uploads linked resources one by one to the created message. flag becomes
-        /// IsRead. Returns the created message, or null when the post failed, the body could not be
-        /// built, a token refresh failed, or an unexpected exception escaped.
+        /// folderID, then uploads linked resources one by one to the created message. isRead
+        /// becomes IsRead. Returns the created message, or null when the post failed, the body
+        /// could not be built, a token refresh failed, or an unexpected exception escaped.
         /// </summary>
-        public async Task<Message> CreateMessageMSGraph(MailMessage mailMessage, bool flag, string folderID)
+        public async Task<Message> CreateMessageMSGraph(MailMessage mailMessage, bool isRead, string folderID)
         {
             try
             {
@@ -416,7 +416,7 @@ namespace MacMBoxExport
                             ContentType = contentType,
                             Content = contentHtml,
                         },
-                        IsRead = flag,
+                        IsRead = isRead,
                         ToRecipients = toRecipientsList,
                         CcRecipients = ccRecipientsList,
                         BccRecipients = bccRecipientsList,
