@@ -137,8 +137,8 @@ namespace MacMBoxExport
 									try
 									{
 										fs = new System.IO.FileStream(strTreePath, FileMode.Open, FileAccess.Read);
-										Aspose.Email.Storage.Mbox.MboxLoadOptions ops = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-										mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, ops);						
+										Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
+										mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, opts);						
 										// Read the first message from the file
 										msg_n = mbox_reader.ReadNextMessage();
 									}
@@ -308,17 +308,17 @@ namespace MacMBoxExport
 							// before the count advances. The first contact is therefore numbered
 							// 0.
 							int iCountVcard = 0;
-							string tempFileCsv = System.IO.Path.GetTempPath();
+							string tempFileVcf = System.IO.Path.GetTempPath();
 							// The CSV is first converted into one temp vCard file named after
 							// iCurrentFileNo. Then it is cut into single cards.
-							tempFileCsv = tempFileCsv + "temp_" + iCurrentFileNo.ToString() + ".vcf";
-							ConvertCSVVCF(strTreePath, tempFileCsv);
-							if (System.IO.File.Exists(tempFileCsv))
+							tempFileVcf = tempFileVcf + "temp_" + iCurrentFileNo.ToString() + ".vcf";
+							ConvertCSVVCF(strTreePath, tempFileVcf);
+							if (System.IO.File.Exists(tempFileVcf))
 							{
 								try
 								{
-									byte[] byteData = System.IO.File.ReadAllBytes(tempFileCsv);
-									string strr = System.Text.Encoding.UTF8.GetString(byteData);
+									byte[] byteData = System.IO.File.ReadAllBytes(tempFileVcf);
+									string strFileText = System.Text.Encoding.UTF8.GetString(byteData);
 									bool blRead = true;
 									// Stops on the user's stop flag, on the 25-contact limit for
 									// product type "1", or when no complete BEGIN:VCARD …
@@ -337,12 +337,12 @@ namespace MacMBoxExport
 											}
 											iCountVcard = iCurrentMsgCount;
 											iCurrentMsgCount++;
-											int iStart = strr.IndexOf("BEGIN:VCARD", 0, StringComparison.CurrentCultureIgnoreCase);
+											int iStart = strFileText.IndexOf("BEGIN:VCARD", 0, StringComparison.CurrentCultureIgnoreCase);
 											if (iStart == -1)
 											{
 												break;
 											}
-											int iEnd = strr.IndexOf("END:VCARD", iStart, StringComparison.CurrentCultureIgnoreCase);
+											int iEnd = strFileText.IndexOf("END:VCARD", iStart, StringComparison.CurrentCultureIgnoreCase);
 											if (iEnd == -1)
 											{
 												break;
@@ -351,11 +351,11 @@ namespace MacMBoxExport
 											// marker is left out of the card and added where the
 											// card is written. Example: iStart 0 and iEnd 120 give
 											// the first 120 characters.
-											string strTempMail = strr.Substring(iStart, (iEnd - iStart));
+											string strTempVcard = strFileText.Substring(iStart, (iEnd - iStart));
 											// Dropping text up to iEnd, not past it, leaves the
 											// next search starting at the old "END:VCARD". The
 											// next BEGIN search then finds the following card.
-											strr = strr.Remove(0, iEnd);
+											strFileText = strFileText.Remove(0, iEnd);
 											string tempFile = System.IO.Path.GetTempPath();
 											// One fixed temp path is reused for every card. It is
 											// deleted first so no text from an earlier, longer
@@ -365,12 +365,12 @@ namespace MacMBoxExport
 											{
 												System.IO.File.Delete(tempFile);
 											}
-											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempMail + "END:VCARD\r\n"));
+											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempVcard + "END:VCARD\r\n"));
 											if (System.IO.File.Exists(tempFile))
 											{
-												ContactsClass objuser = new ContactsClass();
+												ContactsClass objContact = new ContactsClass();
 												Aspose.Email.Mapi.MapiContact mc = Aspose.Email.Mapi.MapiContact.FromVCard(tempFile, Encoding.UTF8);
-												string strFname = mc.NameInfo.DisplayName;
+												string strFullName = mc.NameInfo.DisplayName;
 												string strCompany = mc.ProfessionalInfo.CompanyName;
 												string strEmail = string.Empty;
 												string strEmail1 = string.Empty, strEmail2 = string.Empty, strEmail3 = string.Empty;
@@ -471,7 +471,7 @@ namespace MacMBoxExport
 													strEmail = string.Empty;
 												}
 												// For Job Title
-												string strTitle = string.Empty, strWPage = string.Empty, strBusinesssAdd = string.Empty;
+												string strTitle = string.Empty, strWPage = string.Empty, strBusinessAdd = string.Empty;
 												string strWPhone = string.Empty;
 												string str2Phone = string.Empty;
 												try
@@ -494,7 +494,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													strBusinesssAdd = mc.PhysicalAddresses.WorkAddress.Address;
+													strBusinessAdd = mc.PhysicalAddresses.WorkAddress.Address;
 												}
 												catch(Exception ex)
 												{
@@ -519,7 +519,7 @@ namespace MacMBoxExport
 													string strErrMsg = string.Format("{0} exception caught", ex);
 													Log.WriteErrorLog(" " + strErrMsg+" RFS.018");
 												}
-												string str3Phone = string.Empty;
+												string strBusinessPhones = string.Empty;
 												if (strWPhone == null)
 												{
 													strWPhone = string.Empty;
@@ -533,21 +533,21 @@ namespace MacMBoxExport
 												// string.
 												if ((strWPhone != string.Empty) && (str2Phone != string.Empty))
 												{
-													str3Phone = Convert.ToString(mc.Telephones.BusinessTelephoneNumber) + " , " + mc.Telephones.Business2TelephoneNumber;
+													strBusinessPhones = Convert.ToString(mc.Telephones.BusinessTelephoneNumber) + " , " + mc.Telephones.Business2TelephoneNumber;
 												}
 												else if ((strWPhone == string.Empty) && (str2Phone != string.Empty))
 												{
-													str3Phone = Convert.ToString(mc.Telephones.Business2TelephoneNumber);
+													strBusinessPhones = Convert.ToString(mc.Telephones.Business2TelephoneNumber);
 												}
 												if ((strWPhone != string.Empty) && (str2Phone == string.Empty))
 												{
-													str3Phone = Convert.ToString(mc.Telephones.BusinessTelephoneNumber);
+													strBusinessPhones = Convert.ToString(mc.Telephones.BusinessTelephoneNumber);
 												}
-												string strh = string.Empty;
-												string strh2 = string.Empty;
+												string strHomePhone = string.Empty;
+												string strHomePhone2 = string.Empty;
 												try
 												{
-													strh = mc.Telephones.HomeTelephoneNumber;
+													strHomePhone = mc.Telephones.HomeTelephoneNumber;
 												}
 												catch(Exception ex)
 												{
@@ -556,37 +556,37 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													strh2 = mc.Telephones.Home2TelephoneNumber;
+													strHomePhone2 = mc.Telephones.Home2TelephoneNumber;
 												}
 												catch(Exception ex)
 												{
 													string strErrMsg = string.Format("{0} exception caught", ex);
 													Log.WriteErrorLog(" " + strErrMsg+" RFS.020");
 												}
-												if (strh == null)
+												if (strHomePhone == null)
 												{
-													strh = string.Empty;
+													strHomePhone = string.Empty;
 												}
-												if (strh2 == null)
+												if (strHomePhone2 == null)
 												{
-													strh2 = string.Empty;
+													strHomePhone2 = string.Empty;
 												}
-												string strh3 = string.Empty;
-												if ((strh != string.Empty) && (strh2 != string.Empty))
+												string strHomePhones = string.Empty;
+												if ((strHomePhone != string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strh3 = Convert.ToString(mc.Telephones.HomeTelephoneNumber) + " , " + Convert.ToString(mc.Telephones.Home2TelephoneNumber);
+													strHomePhones = Convert.ToString(mc.Telephones.HomeTelephoneNumber) + " , " + Convert.ToString(mc.Telephones.Home2TelephoneNumber);
 												}
-												else if ((strh != string.Empty) && (strh2 == string.Empty))
+												else if ((strHomePhone != string.Empty) && (strHomePhone2 == string.Empty))
 												{
-													strh3 = Convert.ToString(mc.Telephones.HomeTelephoneNumber);
+													strHomePhones = Convert.ToString(mc.Telephones.HomeTelephoneNumber);
 												}
-												else if ((strh == string.Empty) && (strh2 != string.Empty))
+												else if ((strHomePhone == string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strh3 = Convert.ToString(mc.Telephones.Home2TelephoneNumber);
+													strHomePhones = Convert.ToString(mc.Telephones.Home2TelephoneNumber);
 												}
 												string strbfax = string.Empty;
 												string strMob = string.Empty;
-												string stradd = string.Empty;
+												string strHomeAdd = string.Empty;
 												try
 												{
 													if (mc.ElectronicAddresses.BusinessFax != null)
@@ -614,7 +614,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													stradd = mc.PhysicalAddresses.HomeAddress.Address;
+													strHomeAdd = mc.PhysicalAddresses.HomeAddress.Address;
 												}
 												catch(Exception ex)
 												{
@@ -623,9 +623,9 @@ namespace MacMBoxExport
 												}
 												// Fields that are null or only whitespace become
 												// empty, so the HTML rows below never show "null".
-												if ((strFname == null) || (strFname.Trim() == string.Empty))
+												if ((strFullName == null) || (strFullName.Trim() == string.Empty))
 												{
-													strFname = "";
+													strFullName = "";
 												}
 												if ((strCompany == null) || (strCompany.Trim() == string.Empty))
 												{
@@ -647,25 +647,25 @@ namespace MacMBoxExport
 												{
 													strWPage = "";
 												}
-												if ((strBusinesssAdd == null) || (strBusinesssAdd.Trim() == string.Empty))
+												if ((strBusinessAdd == null) || (strBusinessAdd.Trim() == string.Empty))
 												{
-													strBusinesssAdd = "";
+													strBusinessAdd = "";
 												}
-												if ((strBusinesssAdd == null) || (strBusinesssAdd.Trim() == string.Empty))
+												if ((strBusinessAdd == null) || (strBusinessAdd.Trim() == string.Empty))
 												{
-													strBusinesssAdd = "";
+													strBusinessAdd = "";
 												}
-												if ((str3Phone == null) || (str3Phone.Trim() == string.Empty))
+												if ((strBusinessPhones == null) || (strBusinessPhones.Trim() == string.Empty))
 												{
-													str3Phone = "";
+													strBusinessPhones = "";
 												}
 												if ((strWPage == null) || (strWPage.Trim() == string.Empty))
 												{
 													strWPage = "";
 												}
-												if ((strh3 == null) || (strh3.Trim() == string.Empty))
+												if ((strHomePhones == null) || (strHomePhones.Trim() == string.Empty))
 												{
-													strh3 = "";
+													strHomePhones = "";
 												}
 												if ((strbfax == null) || (strbfax.Trim() == string.Empty))
 												{
@@ -675,23 +675,23 @@ namespace MacMBoxExport
 												{
 													strMob = "";
 												}
-												if ((stradd == null) || (stradd.Trim() == string.Empty))
+												if ((strHomeAdd == null) || (strHomeAdd.Trim() == string.Empty))
 												{
-													stradd = "";
+													strHomeAdd = "";
 												}
-												objuser.SNo = iCountVcard.ToString();
-												objuser.FullName = strFname.Trim();
-												objuser.Company = strCompany.Trim();
-												objuser.Email = strEmail;
-												objuser.JobTitle = strTitle;
-												objuser.WebPageAddress = strWPage;
-												objuser.BusinessAddress = strBusinesssAdd;
-												objuser.BusinessPhoneNo = str3Phone;
-												objuser.HomePhoneNo = strh3;
-												objuser.BusinessFaxNo = strbfax;
-												objuser.BusinessFaxNo = strbfax;
-												objuser.MobilePhoneNo = strMob;
-												objuser.HomeAddress = stradd;
+												objContact.SNo = iCountVcard.ToString();
+												objContact.FullName = strFullName.Trim();
+												objContact.Company = strCompany.Trim();
+												objContact.Email = strEmail;
+												objContact.JobTitle = strTitle;
+												objContact.WebPageAddress = strWPage;
+												objContact.BusinessAddress = strBusinessAdd;
+												objContact.BusinessPhoneNo = strBusinessPhones;
+												objContact.HomePhoneNo = strHomePhones;
+												objContact.BusinessFaxNo = strbfax;
+												objContact.BusinessFaxNo = strbfax;
+												objContact.MobilePhoneNo = strMob;
+												objContact.HomeAddress = strHomeAdd;
 												string tempFileMsg = System.IO.Path.GetTempPath();
 												tempFileMsg = tempFileMsg + "tempMsg" + ".msg";
 												if (System.IO.File.Exists(tempFileMsg))
@@ -745,57 +745,57 @@ namespace MacMBoxExport
 												}
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Full Name : " + objuser.FullName + "");
+												htmlText.Append("Full Name : " + objContact.FullName + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Email : " + objuser.Email + "");
+												htmlText.Append("Email : " + objContact.Email + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Company : " + objuser.Company + "");
+												htmlText.Append("Company : " + objContact.Company + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Job Title : " + objuser.JobTitle + "");
+												htmlText.Append("Job Title : " + objContact.JobTitle + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Web Page Address : " + objuser.WebPageAddress + "");
+												htmlText.Append("Web Page Address : " + objContact.WebPageAddress + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Business Address : " + objuser.BusinessAddress + "");
+												htmlText.Append("Business Address : " + objContact.BusinessAddress + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Business Phone No : " + objuser.BusinessPhoneNo + "");
+												htmlText.Append("Business Phone No : " + objContact.BusinessPhoneNo + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Home Phone No : " + objuser.HomePhoneNo + "");
+												htmlText.Append("Home Phone No : " + objContact.HomePhoneNo + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Business Fax No : " + objuser.BusinessFaxNo + "");
+												htmlText.Append("Business Fax No : " + objContact.BusinessFaxNo + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Mobile Phone No : " + objuser.MobilePhoneNo + "");
+												htmlText.Append("Mobile Phone No : " + objContact.MobilePhoneNo + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("<tr>");
 												htmlText.Append("<td Colspan=\"2\">");
-												htmlText.Append("Home Address : " + objuser.HomeAddress + "");
+												htmlText.Append("Home Address : " + objContact.HomeAddress + "");
 												htmlText.Append("</td>");
 												htmlText.Append("</tr>");
 												htmlText.Append("</table>");
@@ -810,9 +810,9 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													if (objuser.Email != null && objuser.Email.Length > 0)
+													if (objContact.Email != null && objContact.Email.Length > 0)
 													{
-														aMM.To = objuser.Email;
+														aMM.To = objContact.Email;
 													}
 													else
 													{
@@ -857,16 +857,16 @@ namespace MacMBoxExport
 														}}catch(Exception ex) {string strErrMsg = string.Format("{0} exception caught", ex);Log.WriteErrorLog(" " + strErrMsg+" RFS.029.1");}
 												}
 												else{
-													string strNam = string.Empty;
-													string strFiledirN = string.Empty;
+													string strContactFile = string.Empty;
+													string strAllContactsFile = string.Empty;
 													try
 													{
-														strNam = folderPath + "/" + "Contact_" + iCountVcard.ToString() + ".vcf";
-														strFiledirN = folderPath + "/" + "AllContacts" + ".vcf";
+														strContactFile = folderPath + "/" + "Contact_" + iCountVcard.ToString() + ".vcf";
+														strAllContactsFile = folderPath + "/" + "AllContacts" + ".vcf";
 														// The card that ConvertCSVVCF made is written on its own and
 														// added to AllContacts.vcf.
-														System.IO.File.WriteAllText(strNam, strTempMail + "END:VCARD\r\n");
-														System.IO.File.AppendAllText(strFiledirN, strTempMail + "END:VCARD\r\n");
+														System.IO.File.WriteAllText(strContactFile, strTempVcard + "END:VCARD\r\n");
+														System.IO.File.AppendAllText(strAllContactsFile, strTempVcard + "END:VCARD\r\n");
 														// Other modes convert the round-tripped MSG back to
 														// a contact item and hand it to CreateSingleContact.
 														// Nothing is counted if the conversion gives null.
@@ -931,7 +931,7 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									System.IO.File.Delete(tempFileCsv);
+									System.IO.File.Delete(tempFileVcf);
 								}catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
@@ -954,15 +954,15 @@ namespace MacMBoxExport
 								// converted.
 								System.Threading.Thread threadics = new System.Threading.Thread(this.GetTotCalendarCount);             
 								threadics.Start();}catch(Exception ex) {string strErrMsg = string.Format("{0} exception caught", ex);Log.WriteErrorLog(" " + strErrMsg+" RFS.036");}
-							int iCountVcard = 0;
-							string tempFileCsv = strTreePath;
-							if (System.IO.File.Exists(tempFileCsv))
+							int iCountCalendar = 0;
+							string strIcsFile = strTreePath;
+							if (System.IO.File.Exists(strIcsFile))
 							{
 								try
 								{
 									Aspose.Email.Mapi.MapiCalendar mapiCalendar = null;
-									byte[] byteData = System.IO.File.ReadAllBytes(tempFileCsv);
-									string strr = System.Text.Encoding.UTF8.GetString(byteData);
+									byte[] byteData = System.IO.File.ReadAllBytes(strIcsFile);
+									string strFileText = System.Text.Encoding.UTF8.GetString(byteData);
 									bool blRead = true;
 									while (blRead)
 									{
@@ -979,14 +979,14 @@ namespace MacMBoxExport
 											{
 												break;
 											}
-											iCountVcard = iCurrentMsgCount;
+											iCountCalendar = iCurrentMsgCount;
 											iCurrentMsgCount++;
-											int iStart = strr.IndexOf("BEGIN:VCALENDAR", 0, StringComparison.CurrentCultureIgnoreCase);
+											int iStart = strFileText.IndexOf("BEGIN:VCALENDAR", 0, StringComparison.CurrentCultureIgnoreCase);
 											if (iStart == -1)
 											{
 												break;
 											}
-											int iEnd = strr.IndexOf("END:VCALENDAR", iStart, StringComparison.CurrentCultureIgnoreCase);
+											int iEnd = strFileText.IndexOf("END:VCALENDAR", iStart, StringComparison.CurrentCultureIgnoreCase);
 											if (iEnd == -1)
 											{
 												break;
@@ -995,18 +995,18 @@ namespace MacMBoxExport
 											// "END:VCALENDAR", which is added where it is written.
 											// The remaining text is cut at the old end marker so
 											// the next search moves forward.
-											string strTempCalender = strr.Substring(iStart, (iEnd - iStart));
-											strr = strr.Remove(0, iEnd);
+											string strTempCalendar = strFileText.Substring(iStart, (iEnd - iStart));
+											strFileText = strFileText.Remove(0, iEnd);
 											string tempFile = System.IO.Path.GetTempPath();
 											tempFile = tempFile + "tempCsv" + ".ics";
 											if (System.IO.File.Exists(tempFile))
 											{
 												System.IO.File.Delete(tempFile);
 											}
-											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempCalender + "END:VCALENDAR\r\n"));
+											System.IO.File.WriteAllBytes(tempFile, Encoding.UTF8.GetBytes(strTempCalendar + "END:VCALENDAR\r\n"));
 											if (System.IO.File.Exists(tempFile))
 											{
-												Aspose.Email.Calendar.Appointment calendar = Aspose.Email.Calendar.Appointment.Load(tempFile);
+												Aspose.Email.Calendar.Appointment appointment = Aspose.Email.Calendar.Appointment.Load(tempFile);
 												Aspose.Email.MailMessage mailMessage = new Aspose.Email.MailMessage();
 												try
 												{
@@ -1015,7 +1015,7 @@ namespace MacMBoxExport
 													// produces a MapiCalendar item. On failure
 													// mapiCalendar is null and the steps below throw
 													// into their own catches.
-													mailMessage.AddAlternateView(calendar.RequestApointment());
+													mailMessage.AddAlternateView(appointment.RequestApointment());
 													mapiCalendar = (Aspose.Email.Mapi.MapiCalendar)(Aspose.Email.Mapi.MapiMessage.FromMailMessage(mailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat).ToMapiMessageItem());
 												}
 												catch (Exception ex)
@@ -1042,12 +1042,12 @@ namespace MacMBoxExport
 													// Attendees are copied as TO recipients, using the
 													// attendee text as both name and address, with no
 													// reply requested.
-													if (calendar != null && calendar.Attendees != null && calendar.Attendees.Count > 0)
+													if (appointment != null && appointment.Attendees != null && appointment.Attendees.Count > 0)
 													{
 														Aspose.Email.Mapi.MapiRecipientCollection recipientCollection = new Aspose.Email.Mapi.MapiRecipientCollection();
-														for (int i = 0; i < calendar.Attendees.Count; i++)
+														for (int i = 0; i < appointment.Attendees.Count; i++)
 														{
-															recipientCollection.Add(calendar.Attendees[i].ToString(), calendar.Attendees[i].ToString(), Aspose.Email.Mapi.MapiRecipientType.MAPI_TO);
+															recipientCollection.Add(appointment.Attendees[i].ToString(), appointment.Attendees[i].ToString(), Aspose.Email.Mapi.MapiRecipientType.MAPI_TO);
 														}
 														Aspose.Email.Mapi.MapiCalendarAttendees objAttendees = new Aspose.Email.Mapi.MapiCalendarAttendees();
 														objAttendees.AppointmentRecipients = recipientCollection;
@@ -1080,27 +1080,27 @@ namespace MacMBoxExport
 												else{
 													try
 													{
-														string strNam = string.Empty;
-														string strFiledirN = string.Empty;
+														string strCalendarFile = string.Empty;
+														string strAllCalendarsFile = string.Empty;
 														// In file mode each event is saved to its own ICS
 														// file, appended to AllCalendars.ics, and then
 														// deleted. A blank line separates events once the
 														// combined file exists.
-														strNam = folderPath + "/" + "Calendar_" + iCountVcard.ToString() + ".ics";
-														strFiledirN = folderPath + "/" + "AllCalendars" + ".ics";
+														strCalendarFile = folderPath + "/" + "Calendar_" + iCountCalendar.ToString() + ".ics";
+														strAllCalendarsFile = folderPath + "/" + "AllCalendars" + ".ics";
 														if (mapiCalendar != null)
 														{
-															mapiCalendar.Save(strNam, Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
+															mapiCalendar.Save(strCalendarFile, Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
 															try
 															{
-																byte[] byteDataNew = System.IO.File.ReadAllBytes(strNam);
-																string strrNew = System.Text.Encoding.UTF8.GetString(byteDataNew);
-																if (System.IO.File.Exists(strFiledirN))
+																byte[] byteDataNew = System.IO.File.ReadAllBytes(strCalendarFile);
+																string strCalendarText = System.Text.Encoding.UTF8.GetString(byteDataNew);
+																if (System.IO.File.Exists(strAllCalendarsFile))
 																{
-																	System.IO.File.AppendAllText(strFiledirN, "\r\n");
+																	System.IO.File.AppendAllText(strAllCalendarsFile, "\r\n");
 																}
-																System.IO.File.AppendAllText(strFiledirN, strrNew);
-																System.IO.File.Delete(strNam);
+																System.IO.File.AppendAllText(strAllCalendarsFile, strCalendarText);
+																System.IO.File.Delete(strCalendarFile);
 																try{
 																	iTotCalendarConverted++;
 																	TotConvertedCalendarCountList[iCurrentFileNo] = iTotCalendarConverted;
@@ -1367,21 +1367,21 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									// Paths longer than 250 characters are cut to 250 and the
 									// extension is added back. If that name is taken, "_0", "_1"…
 									// are tried until one is free.
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += ".html";
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".html";
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + ".html";
+											iSuffix++;
 										}
 									}
 									// Creating and then deleting an empty file tests that the path
@@ -1402,21 +1402,21 @@ namespace MacMBoxExport
 								{
 									strFiledir = folderPath + "/" + iCurrentMsgCount.ToString() + ".html";
 								}
-								string strFiledirN = strFiledir;
+								string strHtmlFile = strFiledir;
 								try
 								{
 									aMailMessage.BodyEncoding = Encoding.UTF8;
 									// The mail is rendered to HTML first. That HTML is then
 									// wrapped with a header block and converted to the document
 									// format.
-									aMailMessage.Save(strFiledirN, Aspose.Email.SaveOptions.DefaultHtml);
+									aMailMessage.Save(strHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
-								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
+								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strHtmlFile);
 								string stremlHtml = string.Empty;
 								try
 								{
@@ -1432,7 +1432,7 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.086");
 								}
-								string emailCC11q = string.Empty;
+								string emailCC = string.Empty;
 								try
 								{
 									if (aMailMessage.CC.Count > 0)
@@ -1445,19 +1445,19 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.087");
 								}
-								string strX = string.Empty;
+								string strAttachmentNames = string.Empty;
 								try
 								{
-									Aspose.Email.Mapi.MapiMessage appendmsg11 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-									int n8 = 0;
+									Aspose.Email.Mapi.MapiMessage aMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+									int iAttachmentNo = 0;
 									// Every attachment is saved into the Attachments folder under
 									// a name with characters replaced that file systems reject. A
 									// nameless one becomes "TalsaTix_" plus its position, starting
 									// at 1. All names, before replacement, are listed in the
 									// header joined by ";".
-									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in appendmsg11.Attachments)
+									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in aMapiMessage.Attachments)
 									{
-										n8 = n8 + 1;
+										iAttachmentNo = iAttachmentNo + 1;
 										try
 										{
 											string fName = string.Empty;
@@ -1475,14 +1475,14 @@ namespace MacMBoxExport
 											}
 											if (fName.Length > 0)
 											{
-												strX += fName;
-												strX += ";";
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											else
 											{
-												fName = "TalsaTix_" + n8.ToString();
-												strX += fName;
-												strX += ";";
+												fName = "TalsaTix_" + iAttachmentNo.ToString();
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											fName.Trim();
 											fName = fName.Replace(':', '_');
@@ -1637,67 +1637,67 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.096");
 								}
-								if (strX.Length > 0)
+								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strX.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								// The rendered mail follows the header inside one body. The whole
 								// page is written back over the temp HTML file.
 								strPrintInfoHTML = strPrintInfoHTML + Encoding.UTF8.GetString(byteDataemlHTML);
 								strPrintInfoHTML = strPrintInfoHTML + "</body>" + "</html>";
-								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
-								string strDestFilePath = "";
-								strDestFilePath = folderPath + "/" + fullName + ".doc";
-								while (System.IO.File.Exists(strDestFilePath))//filename already exists
+								System.IO.File.WriteAllBytes(strHtmlFile, Encoding.UTF8.GetBytes(strPrintInfoHTML));
+								string strOutputFile = "";
+								strOutputFile = folderPath + "/" + fullName + ".doc";
+								while (System.IO.File.Exists(strOutputFile))//filename already exists
 								{
-									strDestFilePath = string.Empty;
+									strOutputFile = string.Empty;
 									fullName = fullName + "_" + iCurrentMsgCount.ToString();
-									strDestFilePath = folderPath + "/" + fullName + ".doc";
+									strOutputFile = folderPath + "/" + fullName + ".doc";
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += ".doc";
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".doc";
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + ".doc";
+											iSuffix++;
 										}
 									}
-									System.IO.File.Create(strDestFilePath).Close();
+									System.IO.File.Create(strOutputFile).Close();
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.097");
 								}
-								if (System.IO.File.Exists(strDestFilePath))
+								if (System.IO.File.Exists(strOutputFile))
 								{
-									System.IO.File.Delete(strDestFilePath);
+									System.IO.File.Delete(strOutputFile);
 								}
 								else
 								{
-									strDestFilePath = folderPath + "/" + iCurrentMsgCount.ToString() + ".doc";
+									strOutputFile = folderPath + "/" + iCurrentMsgCount.ToString() + ".doc";
 								}
 								try
 								{
 									System.IO.MemoryStream stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(strPrintInfoHTML));
-									System.IO.StreamWriter objStreaWriter = new System.IO.StreamWriter(stream);
+									System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(stream);
 									// The MemoryStream already holds the page bytes from its
 									// constructor. Aspose.Words reads it as UTF-8 HTML and saves
 									// it in the legacy DOC format.
-									objStreaWriter.Write(strPrintInfoHTML);
-									objStreaWriter.Flush();
+									objStreamWriter.Write(strPrintInfoHTML);
+									objStreamWriter.Flush();
 									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
 									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
-									doc.Save(strDestFilePath, Aspose.Words.SaveFormat.Doc);
+									doc.Save(strOutputFile, Aspose.Words.SaveFormat.Doc);
 								}
 								catch (Exception ex)
 								{
@@ -1718,9 +1718,9 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (System.IO.File.Exists(strFiledirN))
+									if (System.IO.File.Exists(strHtmlFile))
 									{
-										System.IO.File.Delete(strFiledirN);
+										System.IO.File.Delete(strHtmlFile);
 									}
 									// After each mail the temp HTML is deleted and the Attachments
 									// folder emptied, so the next mail's attachments start in an
@@ -1803,18 +1803,18 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += ".html";
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".html";
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + ".html";
+											iSuffix++;
 										}
 									}
 									System.IO.File.Create(strFiledir).Close();
@@ -1832,18 +1832,18 @@ namespace MacMBoxExport
 								{
 									strFiledir = folderPath + "/" + iCurrentMsgCount.ToString() + ".html";
 								}
-								string strFiledirN = strFiledir;
+								string strHtmlFile = strFiledir;
 								try
 								{
 									aMailMessage.BodyEncoding = Encoding.UTF8;
-									aMailMessage.Save(strFiledirN, Aspose.Email.SaveOptions.DefaultHtml);
+									aMailMessage.Save(strHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
-								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
+								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strHtmlFile);
 								string stremlHtml = string.Empty;
 								try
 								{
@@ -1858,7 +1858,7 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.086");
 								}
-								string emailCC11q = string.Empty;
+								string emailCC = string.Empty;
 								try
 								{
 									if (aMailMessage.CC.Count > 0)
@@ -1871,14 +1871,14 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.087");
 								}
-								string strX = string.Empty;
+								string strAttachmentNames = string.Empty;
 								try
 								{
-									Aspose.Email.Mapi.MapiMessage appendmsg11 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-									int n8 = 0;
-									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in appendmsg11.Attachments)
+									Aspose.Email.Mapi.MapiMessage aMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+									int iAttachmentNo = 0;
+									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in aMapiMessage.Attachments)
 									{
-										n8 = n8 + 1;
+										iAttachmentNo = iAttachmentNo + 1;
 										try
 										{
 											string fName = string.Empty;
@@ -1896,14 +1896,14 @@ namespace MacMBoxExport
 											}
 											if (fName.Length > 0)
 											{
-												strX += fName;
-												strX += ";";
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											else
 											{
-												fName = "TalsaTix_" + n8.ToString();
-												strX += fName;
-												strX += ";";
+												fName = "TalsaTix_" + iAttachmentNo.ToString();
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											fName.Trim();
 											fName = fName.Replace(':', '_');
@@ -2052,68 +2052,68 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.096");
 								}
-								if (strX.Length > 0)
+								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strX.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								strPrintInfoHTML = strPrintInfoHTML + Encoding.UTF8.GetString(byteDataemlHTML);
 								strPrintInfoHTML = strPrintInfoHTML + "</body>" + "</html>";
-								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
-								string strDestFilePath = "";
+								System.IO.File.WriteAllBytes(strHtmlFile, Encoding.UTF8.GetBytes(strPrintInfoHTML));
+								string strOutputFile = "";
 								string strDocExt = iSavingType == 13 ? ".pdf" : ".docx";
-								strDestFilePath = folderPath + "/" + fullName + strDocExt;
-								while (System.IO.File.Exists(strDestFilePath))//filename already exists
+								strOutputFile = folderPath + "/" + fullName + strDocExt;
+								while (System.IO.File.Exists(strOutputFile))//filename already exists
 								{
-									strDestFilePath = string.Empty;
+									strOutputFile = string.Empty;
 									fullName = fullName + "_" + iCurrentMsgCount.ToString();
-									strDestFilePath = folderPath + "/" + fullName + strDocExt;
+									strOutputFile = folderPath + "/" + fullName + strDocExt;
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += strDocExt;
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + strDocExt;
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + strDocExt;
+											iSuffix++;
 										}
 									}
-									System.IO.File.Create(strDestFilePath).Close();
+									System.IO.File.Create(strOutputFile).Close();
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.097");
 								}
-								if (System.IO.File.Exists(strDestFilePath))
+								if (System.IO.File.Exists(strOutputFile))
 								{
-									System.IO.File.Delete(strDestFilePath);
+									System.IO.File.Delete(strOutputFile);
 								}
 								else
 								{
-									strDestFilePath = folderPath + "/" + iCurrentMsgCount.ToString() + strDocExt;
+									strOutputFile = folderPath + "/" + iCurrentMsgCount.ToString() + strDocExt;
 								}
 								try
 								{
 									System.IO.MemoryStream stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(strPrintInfoHTML));
-									System.IO.StreamWriter objStreaWriter = new System.IO.StreamWriter(stream);
-									objStreaWriter.Write(strPrintInfoHTML);
-									objStreaWriter.Flush();
+									System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(stream);
+									objStreamWriter.Write(strPrintInfoHTML);
+									objStreamWriter.Flush();
 									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
 									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
 									// Same pipeline as the DOC branch; only the output format here
 									// is DOCX, or PDF for type 13, which the demo edition stamps.
-									doc.Save(strDestFilePath, iSavingType == 13 ? Aspose.Words.SaveFormat.Pdf : Aspose.Words.SaveFormat.Docx);
+									doc.Save(strOutputFile, iSavingType == 13 ? Aspose.Words.SaveFormat.Pdf : Aspose.Words.SaveFormat.Docx);
 									if (iSavingType == 13 && strProductType == "1")
 									{
-										WaterMarkPdf(strDestFilePath);
+										WaterMarkPdf(strOutputFile);
 									}
 								}
 								catch (Exception ex)
@@ -2135,9 +2135,9 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (System.IO.File.Exists(strFiledirN))
+									if (System.IO.File.Exists(strHtmlFile))
 									{
-										System.IO.File.Delete(strFiledirN);
+										System.IO.File.Delete(strHtmlFile);
 									}
 									// A PDF's attachments stay beside it when "PDF attachments" is on,
 									// and an output folder standing in for the subfolder is not emptied.
@@ -2218,18 +2218,18 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += ".html";
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".html";
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + ".html";
+											iSuffix++;
 										}
 									}
 									System.IO.File.Create(strFiledir).Close();
@@ -2247,18 +2247,18 @@ namespace MacMBoxExport
 								{
 									strFiledir = folderPath + "/" + iCurrentMsgCount.ToString() + ".html";
 								}
-								string strFiledirN = strFiledir;
+								string strHtmlFile = strFiledir;
 								try
 								{
 									aMailMessage.BodyEncoding = Encoding.UTF8;
-									aMailMessage.Save(strFiledirN, Aspose.Email.SaveOptions.DefaultHtml);
+									aMailMessage.Save(strHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.085");throw;
 								}
-								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strFiledirN);
+								byte[] byteDataemlHTML = System.IO.File.ReadAllBytes(strHtmlFile);
 								string stremlHtml = string.Empty;
 								try
 								{
@@ -2273,7 +2273,7 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.086");
 								}
-								string emailCC11q = string.Empty;
+								string emailCC = string.Empty;
 								try
 								{
 									if (aMailMessage.CC.Count > 0)
@@ -2286,14 +2286,14 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.087");
 								}
-								string strX = string.Empty;
+								string strAttachmentNames = string.Empty;
 								try
 								{
-									Aspose.Email.Mapi.MapiMessage appendmsg11 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
-									int n8 = 0;
-									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in appendmsg11.Attachments)
+									Aspose.Email.Mapi.MapiMessage aMapiMessage = Aspose.Email.Mapi.MapiMessage.FromMailMessage(aMailMessage, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+									int iAttachmentNo = 0;
+									foreach (Aspose.Email.Mapi.MapiAttachment objAttachment in aMapiMessage.Attachments)
 									{
-										n8 = n8 + 1;
+										iAttachmentNo = iAttachmentNo + 1;
 										try
 										{
 											string fName = string.Empty;
@@ -2311,14 +2311,14 @@ namespace MacMBoxExport
 											}
 											if (fName.Length > 0)
 											{
-												strX += fName;
-												strX += ";";
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											else
 											{
-												fName = "TalsaTix_" + n8.ToString();
-												strX += fName;
-												strX += ";";
+												fName = "TalsaTix_" + iAttachmentNo.ToString();
+												strAttachmentNames += fName;
+												strAttachmentNames += ";";
 											}
 											fName.Trim();
 											fName = fName.Replace(':', '_');
@@ -2467,64 +2467,64 @@ namespace MacMBoxExport
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.096");
 								}
-								if (strX.Length > 0)
+								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strX.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								strPrintInfoHTML = strPrintInfoHTML + Encoding.UTF8.GetString(byteDataemlHTML);
 								strPrintInfoHTML = strPrintInfoHTML + "</body>" + "</html>";
-								System.IO.File.WriteAllBytes(strFiledirN, Encoding.UTF8.GetBytes(strPrintInfoHTML));
-								string strDestFilePath = "";
-								strDestFilePath = folderPath + "/" + fullName + ".txt";
-								while (System.IO.File.Exists(strDestFilePath))//filename already exists
+								System.IO.File.WriteAllBytes(strHtmlFile, Encoding.UTF8.GetBytes(strPrintInfoHTML));
+								string strOutputFile = "";
+								strOutputFile = folderPath + "/" + fullName + ".txt";
+								while (System.IO.File.Exists(strOutputFile))//filename already exists
 								{
-									strDestFilePath = string.Empty;
+									strOutputFile = string.Empty;
 									fullName = fullName + "_" + iCurrentMsgCount.ToString();
-									strDestFilePath = folderPath + "/" + fullName + ".txt";
+									strOutputFile = folderPath + "/" + fullName + ".txt";
 								}
 								try
 								{
-									int n8 = 0;
+									int iSuffix = 0;
 									if (strFiledir.Length > 250)
 									{
-										string temp8 = "";
-										temp8 = strFiledir.Remove(250, strFiledir.Length - 250);
-										strFiledir = temp8;
+										string strTruncated = "";
+										strTruncated = strFiledir.Remove(250, strFiledir.Length - 250);
+										strFiledir = strTruncated;
 										strFiledir += ".txt";
-										n8 = 0;
+										iSuffix = 0;
 										while (System.IO.File.Exists(strFiledir))
 										{
-											strFiledir = temp8 + "_" + n8.ToString() + ".txt";
-											n8++;
+											strFiledir = strTruncated + "_" + iSuffix.ToString() + ".txt";
+											iSuffix++;
 										}
 									}
-									System.IO.File.Create(strDestFilePath).Close();
+									System.IO.File.Create(strOutputFile).Close();
 								}
 								catch(Exception ex)
 								{
 									string strErrMsg = string.Format("{0} exception caught", ex);
 									Log.WriteErrorLog(" " + strErrMsg+" RFS.097");
 								}
-								if (System.IO.File.Exists(strDestFilePath))
+								if (System.IO.File.Exists(strOutputFile))
 								{
-									System.IO.File.Delete(strDestFilePath);
+									System.IO.File.Delete(strOutputFile);
 								}
 								else
 								{
-									strDestFilePath = folderPath + "/" + iCurrentMsgCount.ToString() + ".txt";
+									strOutputFile = folderPath + "/" + iCurrentMsgCount.ToString() + ".txt";
 								}
 								try
 								{
 									System.IO.MemoryStream stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(strPrintInfoHTML));
-									System.IO.StreamWriter objStreaWriter = new System.IO.StreamWriter(stream);
-									objStreaWriter.Write(strPrintInfoHTML);
-									objStreaWriter.Flush();
+									System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(stream);
+									objStreamWriter.Write(strPrintInfoHTML);
+									objStreamWriter.Flush();
 									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
 									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
 									// Same pipeline again, saved as plain text through
 									// Aspose.Words.
-									doc.Save(strDestFilePath, Aspose.Words.SaveFormat.Text);
+									doc.Save(strOutputFile, Aspose.Words.SaveFormat.Text);
 								}
 								catch (Exception ex)
 								{
@@ -2545,9 +2545,9 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (System.IO.File.Exists(strFiledirN))
+									if (System.IO.File.Exists(strHtmlFile))
 									{
-										System.IO.File.Delete(strFiledirN);
+										System.IO.File.Delete(strHtmlFile);
 									}
 									if (strAttachmentsFolder == folderPath + "/Attachments")
 									{
