@@ -72,8 +72,7 @@ namespace MacMBoxExport
 					try
 					{
 						fs = new System.IO.FileStream(strTreePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-						Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-						mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, opts);
+						mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, new Aspose.Email.Storage.Mbox.MboxLoadOptions());
 					}
 					catch(Exception ex)
 					{
@@ -137,8 +136,7 @@ namespace MacMBoxExport
 									try
 									{
 										fs = new System.IO.FileStream(strTreePath, FileMode.Open, FileAccess.Read);
-										Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-										mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, opts);						
+										mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(fs, new Aspose.Email.Storage.Mbox.MboxLoadOptions());						
 										// Read the first message from the file
 										msg_n = mbox_reader.ReadNextMessage();
 									}
@@ -204,8 +202,7 @@ namespace MacMBoxExport
 											message += "\r\n";
 											// Loading message using property.
 											objFileStreameml = new System.IO.FileStream(TempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-											Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-											mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, opts);
+											mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, new Aspose.Email.Storage.Mbox.MboxLoadOptions());
 											// Read the first eml message from the file
 											msg_n = mbox_reader.ReadNextMessage();
 											if (msg_n != null)
@@ -242,8 +239,7 @@ namespace MacMBoxExport
 								System.IO.File.WriteAllBytes(TempFilePath, Encoding.UTF8.GetBytes(message));
 								// Loading message using property.
 								objFileStreameml = new System.IO.FileStream(TempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-								Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-								mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, opts);                          
+								mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, new Aspose.Email.Storage.Mbox.MboxLoadOptions());                          
 								// Read the first eml message from the file
 								msg_n = mbox_reader.ReadNextMessage();
 								if (msg_n != null)
@@ -317,8 +313,7 @@ namespace MacMBoxExport
 							{
 								try
 								{
-									byte[] byteData = System.IO.File.ReadAllBytes(tempFileVcf);
-									string strFileText = System.Text.Encoding.UTF8.GetString(byteData);
+									string strFileText = System.Text.Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(tempFileVcf));
 									bool blRead = true;
 									// Stops on the user's stop flag, on the 25-contact limit for
 									// product type "1", or when no complete BEGIN:VCARD …
@@ -705,7 +700,6 @@ namespace MacMBoxExport
 												mc.Save(tempFileMsg, Aspose.Email.Mapi.ContactSaveFormat.Msg);
 												Aspose.Email.MailMessage aMailMessage = Aspose.Email.MailMessage.Load(tempFileMsg);
 												Aspose.Email.Mapi.MapiMessage aMapiMessage = Aspose.Email.Mapi.MapiMessage.Load(tempFileMsg);
-												Aspose.Email.MailMessage aMM = aMailMessage;
 												var htmlText = new StringBuilder();
 												htmlText.Append("<style type=\"text/css\"> table.gridtable { font-family: verdana,arial,sans-serif; font-size:14px; color:#333333; border-width: 1px; border-color: #666666; border-collapse: collapse; } </style>");
 												htmlText.Append("<table width=\"100%\" border=\"0\" class=\"gridtable\">");
@@ -801,7 +795,7 @@ namespace MacMBoxExport
 												htmlText.Append("</table>");
 												try
 												{
-													aMM.HtmlBody = htmlText.ToString();
+													aMailMessage.HtmlBody = htmlText.ToString();
 												}
 												catch(Exception ex)
 												{
@@ -812,13 +806,13 @@ namespace MacMBoxExport
 												{
 													if (objContact.Email != null && objContact.Email.Length > 0)
 													{
-														aMM.To = objContact.Email;
+														aMailMessage.To = objContact.Email;
 													}
 													else
 													{
 														// An empty To is set to a single space rather than
 														// left blank.
-														aMM.To = " ";
+														aMailMessage.To = " ";
 													}
 												}
 												catch(Exception ex)
@@ -828,7 +822,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													aMM.Date = DateTime.Today;
+													aMailMessage.Date = DateTime.Today;
 												}
 												catch(Exception ex)
 												{
@@ -836,7 +830,7 @@ namespace MacMBoxExport
 													Log.WriteErrorLog(" " + strErrMsg+" RFS.028");
 												}
 												// Mode 0 stores the original MapiContact in the data
-												// file. The HTML-bodied aMM built above is not used
+												// file. The HTML-bodied aMailMessage built above is not used
 												// by this branch.
 												if (iSavingType == 0)
 												{
@@ -961,8 +955,7 @@ namespace MacMBoxExport
 								try
 								{
 									Aspose.Email.Mapi.MapiCalendar mapiCalendar = null;
-									byte[] byteData = System.IO.File.ReadAllBytes(strIcsFile);
-									string strFileText = System.Text.Encoding.UTF8.GetString(byteData);
+									string strFileText = System.Text.Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(strIcsFile));
 									bool blRead = true;
 									while (blRead)
 									{
@@ -1093,8 +1086,7 @@ namespace MacMBoxExport
 															mapiCalendar.Save(strCalendarFile, Aspose.Email.Calendar.AppointmentSaveFormat.Ics);
 															try
 															{
-																byte[] byteDataNew = System.IO.File.ReadAllBytes(strCalendarFile);
-																string strCalendarText = System.Text.Encoding.UTF8.GetString(byteDataNew);
+																string strCalendarText = System.Text.Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(strCalendarFile));
 																if (System.IO.File.Exists(strAllCalendarsFile))
 																{
 																	System.IO.File.AppendAllText(strAllCalendarsFile, "\r\n");
@@ -1253,8 +1245,7 @@ namespace MacMBoxExport
 												// throws surfaces here, in the retry catch. The
 												// counters below move only after a send that did not
 												// throw.
-												var t = Task.Run(() => CreateMessageMSGraph(aMailMessage, blMailRead, parentFol));
-												t.GetAwaiter().GetResult();
+												Task.Run(() => CreateMessageMSGraph(aMailMessage, blMailRead, parentFol)).GetAwaiter().GetResult();
 												iTotMailConverted++;
 												TotConvertedEmailCountList[iCurrentFileNo] = iTotMailConverted;
 												Tab4ItemStatusUpdateStr = "Email - " + aMailMessage.Subject;
@@ -1695,8 +1686,7 @@ namespace MacMBoxExport
 									// it in the legacy DOC format.
 									objStreamWriter.Write(strPrintInfoHTML);
 									objStreamWriter.Flush();
-									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
-									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
+									Aspose.Words.Document doc = new Aspose.Words.Document(stream, new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 });
 									doc.Save(strOutputFile, Aspose.Words.SaveFormat.Doc);
 								}
 								catch (Exception ex)
@@ -2106,8 +2096,7 @@ namespace MacMBoxExport
 									System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(stream);
 									objStreamWriter.Write(strPrintInfoHTML);
 									objStreamWriter.Flush();
-									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
-									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
+									Aspose.Words.Document doc = new Aspose.Words.Document(stream, new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 });
 									// Same pipeline as the DOC branch; only the output format here
 									// is DOCX, or PDF for type 13, which the demo edition stamps.
 									doc.Save(strOutputFile, iSavingType == 13 ? Aspose.Words.SaveFormat.Pdf : Aspose.Words.SaveFormat.Docx);
@@ -2520,8 +2509,7 @@ namespace MacMBoxExport
 									System.IO.StreamWriter objStreamWriter = new System.IO.StreamWriter(stream);
 									objStreamWriter.Write(strPrintInfoHTML);
 									objStreamWriter.Flush();
-									Aspose.Words.Loading.HtmlLoadOptions docLoadOptions = new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 };
-									Aspose.Words.Document doc = new Aspose.Words.Document(stream, docLoadOptions);
+									Aspose.Words.Document doc = new Aspose.Words.Document(stream, new Aspose.Words.Loading.HtmlLoadOptions { Encoding = Encoding.UTF8 });
 									// Same pipeline again, saved as plain text through
 									// Aspose.Words.
 									doc.Save(strOutputFile, Aspose.Words.SaveFormat.Text);
@@ -2742,8 +2730,7 @@ namespace MacMBoxExport
 											message = strLine;
 											message += "\r\n";
 											objFileStreameml = new System.IO.FileStream(TempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-											Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-											mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, opts);
+											mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, new Aspose.Email.Storage.Mbox.MboxLoadOptions());
 											msg_n = mbox_reader.ReadNextMessage();
 											// The chunk is tried first as a one-message mbox. If
 											// that yields nothing, it is tried as a plain EML
@@ -2807,8 +2794,7 @@ namespace MacMBoxExport
 								System.IO.File.WriteAllBytes(TempFilePath, Encoding.UTF8.GetBytes(message));
 								message = string.Empty;
 								objFileStreameml = new System.IO.FileStream(TempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-								Aspose.Email.Storage.Mbox.MboxLoadOptions opts = new Aspose.Email.Storage.Mbox.MboxLoadOptions();
-								mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, opts);
+								mbox_reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(objFileStreameml, new Aspose.Email.Storage.Mbox.MboxLoadOptions());
 								// Read the first eml message from the file
 								msg_n = mbox_reader.ReadNextMessage();
 								if (msg_n != null)
