@@ -373,7 +373,7 @@ namespace MacMBoxExport
 												{
 													if (mc.ElectronicAddresses.Email1 != null)
 													{
-														strEmail1 = Convert.ToString(mc.ElectronicAddresses.Email1.EmailAddress);
+														strEmail1 = mc.ElectronicAddresses.Email1.EmailAddress;
 													}
 													else
 													{
@@ -389,7 +389,7 @@ namespace MacMBoxExport
 												{
 													if (mc.ElectronicAddresses.Email2 != null)
 													{
-														strEmail2 = Convert.ToString(mc.ElectronicAddresses.Email2.EmailAddress);
+														strEmail2 = mc.ElectronicAddresses.Email2.EmailAddress;
 													}
 													else
 													{
@@ -405,7 +405,7 @@ namespace MacMBoxExport
 												{
 													if (mc.ElectronicAddresses.Email3 != null)
 													{
-														strEmail3 = Convert.ToString(mc.ElectronicAddresses.Email3.EmailAddress);
+														strEmail3 = mc.ElectronicAddresses.Email3.EmailAddress;
 													}
 													else
 													{
@@ -435,31 +435,31 @@ namespace MacMBoxExport
 												// , c".
 												if ((strEmail1 != string.Empty) && (strEmail2 != string.Empty) && (strEmail3 != string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email1.EmailAddress) + "  , " + Convert.ToString(mc.ElectronicAddresses.Email2.EmailAddress) + " ,  " + Convert.ToString(mc.ElectronicAddresses.Email3.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email1.EmailAddress + "  , " + mc.ElectronicAddresses.Email2.EmailAddress + " ,  " + mc.ElectronicAddresses.Email3.EmailAddress;
 												}
 												else if ((strEmail1 != string.Empty) && (strEmail2 != string.Empty) && (strEmail3 == string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email1.EmailAddress) + "  , " + Convert.ToString(mc.ElectronicAddresses.Email2.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email1.EmailAddress + "  , " + mc.ElectronicAddresses.Email2.EmailAddress;
 												}
 												else if ((strEmail1 != string.Empty) && (strEmail2 == string.Empty) && (strEmail3 != string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email1.EmailAddress) + "  , " + Convert.ToString(mc.ElectronicAddresses.Email3.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email1.EmailAddress + "  , " + mc.ElectronicAddresses.Email3.EmailAddress;
 												}
 												else if ((strEmail1 == string.Empty) && (strEmail2 != string.Empty) && (strEmail3 != string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email2.EmailAddress) + "  , " + Convert.ToString(mc.ElectronicAddresses.Email3.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email2.EmailAddress + "  , " + mc.ElectronicAddresses.Email3.EmailAddress;
 												}
 												else if ((strEmail1 != string.Empty) && (strEmail2 == string.Empty) && (strEmail3 == string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email1.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email1.EmailAddress;
 												}
 												else if ((strEmail1 == string.Empty) && (strEmail2 != string.Empty) && (strEmail3 == string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email2.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email2.EmailAddress;
 												}
 												else if ((strEmail1 == string.Empty) && (strEmail2 == string.Empty) && (strEmail3 != string.Empty))
 												{
-													strEmail = Convert.ToString(mc.ElectronicAddresses.Email3.EmailAddress);
+													strEmail = mc.ElectronicAddresses.Email3.EmailAddress;
 												}
 												else if ((strEmail1 == string.Empty) && (strEmail2 == string.Empty) && (strEmail3 == string.Empty))
 												{
@@ -498,7 +498,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													strWPhone = Convert.ToString(mc.Telephones.BusinessTelephoneNumber);
+													strWPhone = mc.Telephones.BusinessTelephoneNumber;
 												}
 												catch(Exception ex)
 												{
@@ -507,7 +507,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													str2Phone = Convert.ToString(mc.Telephones.Business2TelephoneNumber);
+													str2Phone = mc.Telephones.Business2TelephoneNumber;
 												}
 												catch(Exception ex)
 												{
@@ -528,15 +528,15 @@ namespace MacMBoxExport
 												// string.
 												if ((strWPhone != string.Empty) && (str2Phone != string.Empty))
 												{
-													strBusinessPhones = Convert.ToString(mc.Telephones.BusinessTelephoneNumber) + " , " + mc.Telephones.Business2TelephoneNumber;
+													strBusinessPhones = mc.Telephones.BusinessTelephoneNumber + " , " + mc.Telephones.Business2TelephoneNumber;
 												}
 												else if ((strWPhone == string.Empty) && (str2Phone != string.Empty))
 												{
-													strBusinessPhones = Convert.ToString(mc.Telephones.Business2TelephoneNumber);
+													strBusinessPhones = mc.Telephones.Business2TelephoneNumber;
 												}
 												if ((strWPhone != string.Empty) && (str2Phone == string.Empty))
 												{
-													strBusinessPhones = Convert.ToString(mc.Telephones.BusinessTelephoneNumber);
+													strBusinessPhones = mc.Telephones.BusinessTelephoneNumber;
 												}
 												string strHomePhone = string.Empty;
 												string strHomePhone2 = string.Empty;
@@ -569,15 +569,15 @@ namespace MacMBoxExport
 												string strHomePhones = string.Empty;
 												if ((strHomePhone != string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strHomePhones = Convert.ToString(mc.Telephones.HomeTelephoneNumber) + " , " + Convert.ToString(mc.Telephones.Home2TelephoneNumber);
+													strHomePhones = mc.Telephones.HomeTelephoneNumber + " , " + mc.Telephones.Home2TelephoneNumber;
 												}
 												else if ((strHomePhone != string.Empty) && (strHomePhone2 == string.Empty))
 												{
-													strHomePhones = Convert.ToString(mc.Telephones.HomeTelephoneNumber);
+													strHomePhones = mc.Telephones.HomeTelephoneNumber;
 												}
 												else if ((strHomePhone == string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strHomePhones = Convert.ToString(mc.Telephones.Home2TelephoneNumber);
+													strHomePhones = mc.Telephones.Home2TelephoneNumber;
 												}
 												string strbfax = string.Empty;
 												string strMob = string.Empty;
@@ -1605,10 +1605,10 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (aMailMessage.Subject.ToString().Length > 0)
+									if (aMailMessage.Subject.Length > 0)
 									{
-										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject.ToString() + "</b>" + "<br />";
-										string strSubject = aMailMessage.Subject.ToString();
+										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject + "</b>" + "<br />";
+										string strSubject = aMailMessage.Subject;
 										strSubject.Trim();
 										strSubject = strSubject.Replace(':', '_');
 										strSubject = strSubject.Replace('*', '_');
@@ -1630,7 +1630,7 @@ namespace MacMBoxExport
 								}
 								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								// The rendered mail follows the header inside one body. The whole
@@ -2019,10 +2019,10 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (aMailMessage.Subject.ToString().Length > 0)
+									if (aMailMessage.Subject.Length > 0)
 									{
-										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject.ToString() + "</b>" + "<br />";
-										string strSubject = aMailMessage.Subject.ToString();
+										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject + "</b>" + "<br />";
+										string strSubject = aMailMessage.Subject;
 										strSubject.Trim();
 										strSubject = strSubject.Replace(':', '_');
 										strSubject = strSubject.Replace('*', '_');
@@ -2044,7 +2044,7 @@ namespace MacMBoxExport
 								}
 								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								strPrintInfoHTML = strPrintInfoHTML + Encoding.UTF8.GetString(byteDataemlHTML);
@@ -2433,10 +2433,10 @@ namespace MacMBoxExport
 								}
 								try
 								{
-									if (aMailMessage.Subject.ToString().Length > 0)
+									if (aMailMessage.Subject.Length > 0)
 									{
-										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject.ToString() + "</b>" + "<br />";
-										string strSubject = aMailMessage.Subject.ToString();
+										strPrintInfoHTML = strPrintInfoHTML + "<b>Subject : " + aMailMessage.Subject + "</b>" + "<br />";
+										string strSubject = aMailMessage.Subject;
 										strSubject.Trim();
 										strSubject = strSubject.Replace(':', '_');
 										strSubject = strSubject.Replace('*', '_');
@@ -2458,7 +2458,7 @@ namespace MacMBoxExport
 								}
 								if (strAttachmentNames.Length > 0)
 								{
-									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames.ToString() + "</b>" + "<br />";
+									strPrintInfoHTML = strPrintInfoHTML + "<b>Attachment : " + strAttachmentNames + "</b>" + "<br />";
 								}
 								strPrintInfoHTML = strPrintInfoHTML + "\r\n";
 								strPrintInfoHTML = strPrintInfoHTML + Encoding.UTF8.GetString(byteDataemlHTML);
