@@ -467,8 +467,8 @@ namespace MacMBoxExport
 												}
 												// For Job Title
 												string strTitle = string.Empty, strWPage = string.Empty, strBusinessAdd = string.Empty;
-												string strWPhone = string.Empty;
-												string str2Phone = string.Empty;
+												string strBusinessPhone = string.Empty;
+												string strBusinessPhone2 = string.Empty;
 												try
 												{
 													strTitle = mc.ProfessionalInfo.Title;
@@ -498,7 +498,7 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													strWPhone = mc.Telephones.BusinessTelephoneNumber;
+													strBusinessPhone = mc.Telephones.BusinessTelephoneNumber;
 												}
 												catch(Exception ex)
 												{
@@ -507,36 +507,36 @@ namespace MacMBoxExport
 												}
 												try
 												{
-													str2Phone = mc.Telephones.Business2TelephoneNumber;
+													strBusinessPhone2 = mc.Telephones.Business2TelephoneNumber;
 												}
 												catch(Exception ex)
 												{
 													string strErrMsg = string.Format("{0} exception caught", ex);
 													Log.WriteErrorLog(" " + strErrMsg+" RFS.018");
 												}
-												string strBusinessPhones = string.Empty;
-												if (strWPhone == null)
+												string strBusinessPhoneNo = string.Empty;
+												if (strBusinessPhone == null)
 												{
-													strWPhone = string.Empty;
+													strBusinessPhone = string.Empty;
 												}
-												if (str2Phone == null)
+												if (strBusinessPhone2 == null)
 												{
-													str2Phone = string.Empty;
+													strBusinessPhone2 = string.Empty;
 												}
 												// Business phones are joined the same way. Either
 												// one alone is used as is, and none leaves an empty
 												// string.
-												if ((strWPhone != string.Empty) && (str2Phone != string.Empty))
+												if ((strBusinessPhone != string.Empty) && (strBusinessPhone2 != string.Empty))
 												{
-													strBusinessPhones = mc.Telephones.BusinessTelephoneNumber + " , " + mc.Telephones.Business2TelephoneNumber;
+													strBusinessPhoneNo = mc.Telephones.BusinessTelephoneNumber + " , " + mc.Telephones.Business2TelephoneNumber;
 												}
-												else if ((strWPhone == string.Empty) && (str2Phone != string.Empty))
+												else if ((strBusinessPhone == string.Empty) && (strBusinessPhone2 != string.Empty))
 												{
-													strBusinessPhones = mc.Telephones.Business2TelephoneNumber;
+													strBusinessPhoneNo = mc.Telephones.Business2TelephoneNumber;
 												}
-												if ((strWPhone != string.Empty) && (str2Phone == string.Empty))
+												if ((strBusinessPhone != string.Empty) && (strBusinessPhone2 == string.Empty))
 												{
-													strBusinessPhones = mc.Telephones.BusinessTelephoneNumber;
+													strBusinessPhoneNo = mc.Telephones.BusinessTelephoneNumber;
 												}
 												string strHomePhone = string.Empty;
 												string strHomePhone2 = string.Empty;
@@ -566,18 +566,18 @@ namespace MacMBoxExport
 												{
 													strHomePhone2 = string.Empty;
 												}
-												string strHomePhones = string.Empty;
+												string strHomePhoneNo = string.Empty;
 												if ((strHomePhone != string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strHomePhones = mc.Telephones.HomeTelephoneNumber + " , " + mc.Telephones.Home2TelephoneNumber;
+													strHomePhoneNo = mc.Telephones.HomeTelephoneNumber + " , " + mc.Telephones.Home2TelephoneNumber;
 												}
 												else if ((strHomePhone != string.Empty) && (strHomePhone2 == string.Empty))
 												{
-													strHomePhones = mc.Telephones.HomeTelephoneNumber;
+													strHomePhoneNo = mc.Telephones.HomeTelephoneNumber;
 												}
 												else if ((strHomePhone == string.Empty) && (strHomePhone2 != string.Empty))
 												{
-													strHomePhones = mc.Telephones.Home2TelephoneNumber;
+													strHomePhoneNo = mc.Telephones.Home2TelephoneNumber;
 												}
 												string strbfax = string.Empty;
 												string strMob = string.Empty;
@@ -650,17 +650,17 @@ namespace MacMBoxExport
 												{
 													strBusinessAdd = "";
 												}
-												if ((strBusinessPhones == null) || (strBusinessPhones.Trim() == string.Empty))
+												if ((strBusinessPhoneNo == null) || (strBusinessPhoneNo.Trim() == string.Empty))
 												{
-													strBusinessPhones = "";
+													strBusinessPhoneNo = "";
 												}
 												if ((strWPage == null) || (strWPage.Trim() == string.Empty))
 												{
 													strWPage = "";
 												}
-												if ((strHomePhones == null) || (strHomePhones.Trim() == string.Empty))
+												if ((strHomePhoneNo == null) || (strHomePhoneNo.Trim() == string.Empty))
 												{
-													strHomePhones = "";
+													strHomePhoneNo = "";
 												}
 												if ((strbfax == null) || (strbfax.Trim() == string.Empty))
 												{
@@ -681,8 +681,8 @@ namespace MacMBoxExport
 												objContact.JobTitle = strTitle;
 												objContact.WebPageAddress = strWPage;
 												objContact.BusinessAddress = strBusinessAdd;
-												objContact.BusinessPhoneNo = strBusinessPhones;
-												objContact.HomePhoneNo = strHomePhones;
+												objContact.BusinessPhoneNo = strBusinessPhoneNo;
+												objContact.HomePhoneNo = strHomePhoneNo;
 												objContact.BusinessFaxNo = strbfax;
 												objContact.BusinessFaxNo = strbfax;
 												objContact.MobilePhoneNo = strMob;
