@@ -86,7 +86,7 @@ namespace MacMBoxExport
             }
         }
 
-        public string GetRefreshAccessTokenAsync()
+        public string GetRefreshAccessToken()
         {
             // Needs an earlier successful sign-in; a null resultTar throws here.
             IAccount account = Constants.resultTar.Account;

@@ -156,7 +156,7 @@ namespace MacMBoxExport
 		/// written, so a missing NameInfo or address still leaves later columns in place. Adding or
 		/// removing a comma anywhere moves every following column.
 		/// </summary>
-		string GetCSVString(MapiContact mapiContactItem)
+		string GetContactCSVString(MapiContact mapiContactItem)
 		{
 			string strCSVData = string.Empty;
 			try
@@ -619,7 +619,7 @@ namespace MacMBoxExport
 		/// Counts calendars by occurrences of BEGIN:VCALENDAR, ignoring case. The whole file is
 		/// loaded into memory.
 		/// </summary>
-		void GetTotCalendarCount()
+		void GetTotalCalendarCount()
 		{
 			byte[] data = File.ReadAllBytes(inputListFin[iFileCount]);
 			string documentText = System.Text.Encoding.UTF8.GetString(data);

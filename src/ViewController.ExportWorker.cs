@@ -37,7 +37,7 @@ namespace MacMBoxExport
                     // AppKit views may only be touched on the main thread, so every UI call from
                     // this worker is posted with BeginInvokeOnMainThread.
                     base.BeginInvokeOnMainThread(() => { DisableLongFile(); });
-                    ThreadInitializaion(); 
+                    ThreadInitialization(); 
                 } catch (System.Exception excep) {
                     string strLOG = string.Format("{0} exception caught", excep);
                     Log.WriteErrorLog(" " + strLOG + " in VC.Thread02");
@@ -58,7 +58,7 @@ namespace MacMBoxExport
                     var totfilecount = inputListFin.Count;
 
                     //If pst is out put type, then create a pst file 
-                    if (iExportType == 0 && bSelectedChcekBox1Val != true) {  //PST type
+                    if (iExportType == 0 && bSelectedCheckBox1Val != true) {  //PST type
                         // One of the formatted date strings, picked by index, is used as the base
                         // name of the store and of the remote folder.
                         string PersonalStoreName = strDateArray[15];
@@ -412,7 +412,7 @@ namespace MacMBoxExport
                                 string srcFilePath = inputListFin[i].Remove(inputListFin[i].Length - srcFileName.Length - 1, (srcFileName.Length) + 1);
                                 DisplayFileList.Insert(fileFolderCounter, srcFilePath);
                                 ExportedStatusList.Insert(fileFolderCounter, "in progress");
-                                iFileCountForDispalyVirtual += 1;
+                                iFileCountForDisplayVirtual += 1;
                                 iTotMailConverted = 0;
                                 iTotContactConverted = 0;
                                 iTotCalendarConverted = 0;
@@ -452,7 +452,7 @@ namespace MacMBoxExport
                             // Every plain file gets its own row, inserted at the current row
                             // index.
                             DisplayFileList.Insert(fileFolderCounter, inputListFin[i]);
-                            iFileCountForDispalyVirtual += 1;
+                            iFileCountForDisplayVirtual += 1;
                             iTotMailConverted = 0;
                             iTotContactConverted = 0;
                             iTotCalendarConverted = 0;
@@ -464,7 +464,7 @@ namespace MacMBoxExport
                         // steps below move them into subfolders.
                         strDestFilePath = SuperRootPath;
                         pasteFolder = rootPasteFolder;
-                        iFileCountForDispaly += 1;
+                        iFileCountForDisplay += 1;
                         FileInfo fi = new FileInfo(inputListFin[i]);
                         strFileName = fi.Name;
                         strFileExtension = fi.Extension;
@@ -473,7 +473,7 @@ namespace MacMBoxExport
                         strActualSrcFilePath = inputListFin[i].Remove(inputListFin[i].Length - strFileName.Length - 1, (strFileName.Length) + 1);
                         
                         try {
-                            Tab4FilesCountStatusUpdateStr = iFileCountForDispaly.ToString();
+                            Tab4FilesCountStatusUpdateStr = iFileCountForDisplay.ToString();
                             Tab4FilesCountStatusUpdateStr += "/";
                             Tab4FilesCountStatusUpdateStr += inputListFin.Count.ToString();
                             Tab4FileStatusUpdateStr = inputListFin[i];
@@ -519,7 +519,7 @@ namespace MacMBoxExport
                             try {
                                 // Per-source mode: each source gets its own directory, made unique
                                 // with _n, holding a store named after the file.
-                                if (bSelectedChcekBox1Val) {
+                                if (bSelectedCheckBox1Val) {
                                     var IncrName = "";
                                     IncrName = exportPath + "/" + strFilePath;
                                     int iFileIncr = 1;
@@ -720,7 +720,7 @@ namespace MacMBoxExport
                                     this.CreateIMAPFolder(ref strImapFolderName, imapClient);
                                 }
                                 // exportPath carries the remote folder name into
-                                // ReadFolderStructureEWS.
+                                // ReadFolderStructure.
                                 exportPath = strImapFolderName; //variable is getting used in later code
                             } catch (System.Exception excep) {
                                 string strLOG = string.Format("{0} exception caught", excep);
@@ -893,11 +893,11 @@ namespace MacMBoxExport
                                 fileCountofImport = fileI + 1;
                             }
                             if (bFileRead == 0) {
-                                ReadFolderStructureEWS(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport, "");
+                                ReadFolderStructure(fileFolderCounter, iExportType, pasteFolder, exportPath, inputListFin[i], "", fileCountofImport, "");
                             }
                             // Progress grows by one share per source, for example the 3rd of 4
                             // sources gives 75.0.
-                            FileProgress = ProgressValue * iFileCountForDispaly;
+                            FileProgress = ProgressValue * iFileCountForDisplay;
                         } catch (System.Exception excep) {
                             string strLOG = string.Format("{0} exception caught", excep);
                             Log.WriteErrorLog(" " + strLOG + " in VC.Thread11");

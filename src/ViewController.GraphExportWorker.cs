@@ -21,7 +21,7 @@ namespace MacMBoxExport
         /// Background worker body for the export run. Only export types 9 and 11 get past the
         /// sign-in step. Every other type resets the UI and returns without touching any input.
         /// </summary>
-        void bkThreadTab4Next_DoWorkEWS(object sender, DoWorkEventArgs eArgs)
+        void bkThreadTab4Next_DoWorkGraph(object sender, DoWorkEventArgs eArgs)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace MacMBoxExport
                     {
                         BeginInvokeOnMainThread(() => { DisableLongFile(); });
                         
-                        ThreadInitializaion();
+                        ThreadInitialization();
                     }
                     catch (Exception ex)
                     {
@@ -78,7 +78,7 @@ namespace MacMBoxExport
                                     // Sign-in runs on a pool thread. This worker polls the shared
                                     // flag that the sign-in code sets, rather than awaiting,
                                     // because DoWork is synchronous.
-                                    Task<int> loginTask = Task.Run(Tab2EWS_Login);
+                                    Task<int> loginTask = Task.Run(Tab2Graph_Login);
                                     // Constants.iAsyncThreadRet must be set to non-zero by the
                                     // sign-in path, or this loop never ends. It is cleared just
                                     // above so a value from an earlier run can't end the wait
@@ -239,7 +239,7 @@ namespace MacMBoxExport
                                     string messageFolderPath = file.Remove(file.Length - messageFileName.Length - 1, messageFileName.Length + 1);
                                     DisplayFileList.Insert(statusIndex, messageFolderPath);
                                     ExportedStatusList.Insert(statusIndex, "in progress");
-                                    iFileCountForDispalyVirtual++;
+                                    iFileCountForDisplayVirtual++;
 
                                     iTotMailConverted = 0;
                                     iTotContactConverted = 0;
@@ -283,7 +283,7 @@ namespace MacMBoxExport
                                     folderEmailCount = 0;
                                 }
                                 DisplayFileList.Insert(statusIndex, file);
-                                iFileCountForDispalyVirtual++;
+                                iFileCountForDisplayVirtual++;
                                 iTotMailConverted = 0;
                                 iTotContactConverted = 0;
                                 iTotCalendarConverted = 0;
@@ -293,7 +293,7 @@ namespace MacMBoxExport
 
                             strDestFilePath = strRootDestFilePath;
                             pasteFolder = rootPasteFolder;
-                            iFileCountForDispaly++;
+                            iFileCountForDisplay++;
                             FileInfo fileInfo = new FileInfo(file);
                             string strFileName = fileInfo.Name;
                             string strFileExtension = fileInfo.Extension;
@@ -304,7 +304,7 @@ namespace MacMBoxExport
                             {
                                 // Shows the text "n/total" of inputs handled so far. For example,
                                 // "3/10".
-                                Tab4FilesCountStatusUpdateStr = iFileCountForDispaly.ToString();
+                                Tab4FilesCountStatusUpdateStr = iFileCountForDisplay.ToString();
                                 Tab4FilesCountStatusUpdateStr += "/";
                                 Tab4FilesCountStatusUpdateStr += inputListFin.Count.ToString();
 
@@ -343,7 +343,7 @@ namespace MacMBoxExport
 
                             strEmailFolder = filePath;
 
-                            string newFolderPathEWS = string.Empty;
+                            string newFolderIdGraph = string.Empty;
                             try
                             {
                                 string strTemp = "";
@@ -368,11 +368,11 @@ namespace MacMBoxExport
                                     strTemp = localPath + "/" + strEmailFolder;
                                 
                                 localPath = strTemp;
-                                // newFolderPathEWS is set only for mail. On the non-mail path it
-                                // stays empty when passed to ReadFolderStructureEWS.
+                                // newFolderIdGraph is set only for mail. On the non-mail path it
+                                // stays empty when passed to ReadFolderStructure.
                                 if(NonMailFlag == false)
                                 {
-                                    newFolderPathEWS = CreateFolderOut(localPath);
+                                    newFolderIdGraph = CreateFolderOut(localPath);
                                 }
                                 else
                                 {
@@ -434,12 +434,12 @@ namespace MacMBoxExport
                                     fileCountInFolder = 0;
                                 }
                                 // bFileRead is never set to 1 in this method, so every input
-                                // reaches ReadFolderStructureEWS.
+                                // reaches ReadFolderStructure.
                                 if (bFileRead == 0)
                                 {
-                                    ReadFolderStructureEWS(statusIndex, iExportType, pasteFolder, localPath, file, "", fileCountInFolder, newFolderPathEWS);
+                                    ReadFolderStructure(statusIndex, iExportType, pasteFolder, localPath, file, "", fileCountInFolder, newFolderIdGraph);
                                 }
-                                FileProgress = ProgressValue * iFileCountForDispaly;
+                                FileProgress = ProgressValue * iFileCountForDisplay;
                             }
                             catch (Exception ex)
                             {

@@ -18,7 +18,7 @@ namespace MacMBoxExport
 		}
 
 		//*****************************************************************************
-		public async Task<int> Tab2EWS_Login()
+		public async Task<int> Tab2Graph_Login()
         {
             // The delay keeps the method truly asynchronous, so callers awaiting it still yield
             // once.
@@ -823,7 +823,7 @@ namespace MacMBoxExport
                 parameters.ClientSecret = Constants.TC;
                 parameters.UserId = "";                                 // do not delete
 
-                var task = Constants.tokenProviderTar.GetRefreshAccessTokenAsync();
+                var task = Constants.tokenProviderTar.GetRefreshAccessToken();
             }
             catch (Exception ex)
             {

@@ -169,9 +169,9 @@ namespace MacMBoxExport {
 				iFileCountVirtual = 0;
 				iExportType = 0;
 				SelectedNamingCon = 0;
-				bSelectedChcekBox1Val = false;
-				iFileCountForDispaly = 0;
-				iFileCountForDispalyVirtual = 0;
+				bSelectedCheckBox1Val = false;
+				iFileCountForDisplay = 0;
+				iFileCountForDisplayVirtual = 0;
 				IntermediateProgress = 0;
 
 				Tab4DestPathField.StringValue = Environment.GetFolderPath (Environment.SpecialFolder.Desktop);
@@ -357,10 +357,10 @@ namespace MacMBoxExport {
 		void bkThreadTab1Next_DoWork (object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
 			// Runs on a background worker, so every UI change below is queued with
-			// BeginInvokeOnMainThread. FillDataforTab3 returns 0 on success, 1 on an error and 2
+			// BeginInvokeOnMainThread. FillDataForTab3 returns 0 on success, 1 on an error and 2
 			// when no valid file was found.
 			try {
-				int ret = FillDataforTab3 ();
+				int ret = FillDataForTab3 ();
 				if(ret == 1) {
 					//Display Alert
 					BeginInvokeOnMainThread (delegate {
@@ -372,7 +372,7 @@ namespace MacMBoxExport {
 					});
 					//Update below 44 status post error
 					BeginInvokeOnMainThread (delegate {
-						Tab2UIStatusUpdatePostOLMScan ();
+						Tab2UIStatusUpdatePostScan ();
 					});
 				}else if(ret == 2) {
 					//Display Alert
@@ -385,7 +385,7 @@ namespace MacMBoxExport {
 					});
 					//Update below 44 status post error
 					BeginInvokeOnMainThread (delegate {
-						Tab2UIStatusUpdatePostOLMScan ();
+						Tab2UIStatusUpdatePostScan ();
 					});
 				}else {
 					//Stop in progress cursor
@@ -398,7 +398,7 @@ namespace MacMBoxExport {
 					});
 					//Update below 44 status on UI thread
 					BeginInvokeOnMainThread (delegate {
-						Tab2UIStatusUpdatePostOLMScan ();
+						Tab2UIStatusUpdatePostScan ();
 					});
 				}
 			} catch (Exception ex) {
@@ -408,7 +408,7 @@ namespace MacMBoxExport {
 				});
 				//Update below 44 status post exception on UI thread
 				BeginInvokeOnMainThread (delegate {
-					Tab2UIStatusUpdatePostOLMScan ();
+					Tab2UIStatusUpdatePostScan ();
 				});
 				string str = string.Format ("{0} exception caught", ex);
 				Log.WriteErrorLog (" " + str + " in VC.bkThreadTab1Next_DoWork func");
@@ -429,7 +429,7 @@ namespace MacMBoxExport {
 		}
 
 		//Function to fill data for tab3
-		public int FillDataforTab3 ()
+		public int FillDataForTab3 ()
 		{
 			// Return codes: 0 means the tree was built, 1 means an error or a stop in the middle
 			// of building, and 2 means the scan finished with no usable file.

@@ -558,7 +558,7 @@ namespace MacMBoxExport
                         }
                         IMAPEmail = Tab4Box4EditEmail.StringValue.Trim();
                         // Outlook.com and Office365 ask for no password, and an empty one is
-                        // stored. These two targets run on the EWS worker below rather than the
+                        // stored. These two targets run on the Graph worker below rather than the
                         // IMAP one.
                         IMAPPass = "";
                         IMAPHost = Tab4Box4EditHost.StringValue.Trim();
@@ -699,11 +699,11 @@ namespace MacMBoxExport
                     HideXButton();
                     
                     BackgroundWorker xThread = new BackgroundWorker();
-                    // Outlook.com and Office365 use the EWS worker. Every other target, file or
+                    // Outlook.com and Office365 use the Graph worker. Every other target, file or
                     // IMAP, uses the general export worker.
                     if (Tab4PopupExportType.SelectedItem.Title == "Outlook.com" || Tab4PopupExportType.SelectedItem.Title == "Office365")
                     {
-                        xThread.DoWork += new DoWorkEventHandler(bkThreadTab4Next_DoWorkEWS);
+                        xThread.DoWork += new DoWorkEventHandler(bkThreadTab4Next_DoWorkGraph);
                     }
                     else
                     {

@@ -22,7 +22,7 @@ namespace MacMBoxExport
 		/// and ICS files are turned into contact and calendar items. Every error is logged under
 		/// its own RFS or VC code and processing goes on wherever the code allows.
 		/// </summary>
-		public void ReadFolderStructureEWS(int iCurrentFileNo, int iSavingType, Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder, int fileCountInFolder, string parentFol)
+		public void ReadFolderStructure(int iCurrentFileNo, int iSavingType, Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder, int fileCountInFolder, string parentFol)
 		{
 			try
 			{
@@ -946,7 +946,7 @@ namespace MacMBoxExport
 							try{
 								// Calendar totals are counted on a separate thread while items are
 								// converted.
-								System.Threading.Thread threadics = new System.Threading.Thread(this.GetTotCalendarCount);             
+								System.Threading.Thread threadics = new System.Threading.Thread(this.GetTotalCalendarCount);             
 								threadics.Start();}catch(Exception ex) {string strErrMsg = string.Format("{0} exception caught", ex);Log.WriteErrorLog(" " + strErrMsg+" RFS.036");}
 							int iCountCalendar = 0;
 							string strIcsFile = strTreePath;

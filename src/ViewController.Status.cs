@@ -9,8 +9,8 @@ namespace MacMBoxExport
 {
     public partial class ViewController : NSViewController
     {
-        #region ViewController - v2 : 5
-        public void Tab2UIStatusUpdatePostOLMScan()
+        #region ViewController
+        public void Tab2UIStatusUpdatePostScan()
         {
             try
             {
@@ -356,7 +356,7 @@ namespace MacMBoxExport
         }
         #endregion
 
-        #region Tab5 : 6
+        #region Tab5
         /// <summary>
         /// Rebuilds the result table from scratch. A row is added only when every per-file list
         /// already has an entry at that index, which skips files whose counts are not filled in
@@ -367,7 +367,7 @@ namespace MacMBoxExport
             try
             {
                 Tab5DataSourceObj.Tab5TableUList.Clear();
-                for (int i = 0; i < iFileCountForDispalyVirtual; i++)
+                for (int i = 0; i < iFileCountForDisplayVirtual; i++)
                 {
                     if (DisplayFileList.Count >= (i + 1) && TotConvertedEmailCountList.Count >= (i + 1) && TotConvertedContactCountList.Count >= (i + 1) && TotConvertedCalendarCountList.Count >= (i + 1) && TotOtherCountList.Count >= (i + 1) && ExportedStatusList.Count >= (i + 1))
                         Tab5DataSourceObj.Tab5TableUList.Add(new Tab5TableU(DisplayFileList[i], (TotConvertedEmailCountList[i]).ToString(), (TotConvertedContactCountList[i]).ToString(), (TotConvertedCalendarCountList[i]).ToString(), (TotOtherCountList[i]).ToString(), ExportedStatusList[i]));
@@ -376,7 +376,7 @@ namespace MacMBoxExport
                 Tab5TableU.Delegate = new Tab5TableUDelegate(Tab5DataSourceObj);
                 Tab5TableU.ReloadData();
                 // With no rows, this passes -1.
-                Tab5TableU.ScrollRowToVisible((nint)(iFileCountForDispalyVirtual - 1));
+                Tab5TableU.ScrollRowToVisible((nint)(iFileCountForDisplayVirtual - 1));
                 Tab5FileCount.DoubleValue = (double)iFileCountVirtual;
             }
             catch (System.Exception Ex)
@@ -579,7 +579,7 @@ namespace MacMBoxExport
         }
         #endregion
 
-        #region Tab4 : 3
+        #region Tab4
         /// <summary>
         /// Maps an export type number to its menu title. Its codes must match GetSelectedExportType
         /// exactly. When Tab1NextFlag is 2, only PST (0) or ICS exist, and any nonzero value means
@@ -743,7 +743,7 @@ namespace MacMBoxExport
             
         }
         #endregion
-        #region Tab4 : 17
+        #region Tab4
         public void Tab2ShowBusyCursor()//Scanning progress bar
         {
             Tab3WaitCursor.Hidden = false;
@@ -769,16 +769,16 @@ namespace MacMBoxExport
         }
         #endregion
 
-        #region Thread: 3
+        #region Thread
         /// <summary>
         /// Resets all counters and per-file lists before a run. The lists must be emptied together,
         /// because UpdateExportStatus reads them by shared index.
         /// </summary>
-        public void ThreadInitializaion()
+        public void ThreadInitialization()
         {
             iFileCount = 0;
             iFileCountVirtual = 0;
-            iFileCountForDispaly = 0;
+            iFileCountForDisplay = 0;
             TotConvertedEmailCountList.Clear();
             TotConvertedContactCountList.Clear();
             TotConvertedCalendarCountList.Clear();
@@ -789,7 +789,7 @@ namespace MacMBoxExport
             Tab4FilesCountStatusUpdateStr = "";
             Tab4FileStatusUpdateStr = "";
             folderFlag = 0;
-            iFileCountForDispalyVirtual = 0;
+            iFileCountForDisplayVirtual = 0;
             DisplayFileList.Clear();
         }
 
@@ -917,7 +917,7 @@ namespace MacMBoxExport
             StopButton.Enabled = false;
         }
         #endregion
-        #region Thread: 18
+        #region Thread
         /// <summary>
         /// Creates each level of a delimiter-separated IMAP path in turn, parent before child,
         /// since a child folder is created under a parent that must already exist. For example,

@@ -43,9 +43,9 @@ namespace MacMBoxExport
         int iFileCountVirtual = 0;
         int iExportType = 0;
         int SelectedNamingCon = 0;
-        bool bSelectedChcekBox1Val = false;
-        int iFileCountForDispaly = 0;
-        int iFileCountForDispalyVirtual = 0;
+        bool bSelectedCheckBox1Val = false;
+        int iFileCountForDisplay = 0;
+        int iFileCountForDisplayVirtual = 0;
         string strProductType = "";
         string strDestFilePathTab3 = "";
         string strConfigBasePath = "";
