@@ -766,9 +766,9 @@ namespace MacMBoxExport
                 // Characters that are not allowed in file names, along with tab and newline,
                 // become "_". A missing subject or sender leaves that part empty. The error is
                 // logged and the name is still built.
-                if (mailMessage.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.Length > 0)
                 {
-                    strSubject = mailMessage.Subject.ToString();
+                    strSubject = mailMessage.Subject;
                     strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');

@@ -376,8 +376,8 @@ namespace MacMBoxExport
                 Tab5TableU.Delegate = new Tab5TableUDelegate(Tab5DataSourceObj);
                 Tab5TableU.ReloadData();
                 // With no rows, this passes -1.
-                Tab5TableU.ScrollRowToVisible((nint)(iFileCountForDisplayVirtual - 1));
-                Tab5FileCount.DoubleValue = (double)iFileCountVirtual;
+                Tab5TableU.ScrollRowToVisible(iFileCountForDisplayVirtual - 1);
+                Tab5FileCount.DoubleValue = iFileCountVirtual;
             }
             catch (System.Exception Ex)
             {
