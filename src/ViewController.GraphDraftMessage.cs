@@ -710,12 +710,12 @@ namespace MacMBoxExport
         }
 
         /// <summary>
-        /// Shows the size held in iLongFileSize next to the status text. The labels must already be
-        /// visible, via EnableLongFile, to be seen.
+        /// Shows the line count held in iLongFileLineCount next to the status text. The labels must
+        /// already be visible, via EnableLongFile, to be seen.
         /// </summary>
         public void DisplayLongFile() {
             Tab5LongFileStatus.StringValue = "Reading long file contents...";
-            Tab5LogFileStatus1.StringValue = "" + iLongFileSize;
+            Tab5LogFileStatus1.StringValue = "" + iLongFileLineCount;
         }
         public void DisableLongFile() {
             Tab5LongFileStatus.Hidden = true;

@@ -2698,10 +2698,10 @@ namespace MacMBoxExport
 									break;
 								}
 								n++;
-								iLongFileSize = n;
+								iLongFileLineCount = n;
 								// Past 10000 lines the UI switches into its long-file display. It
 								// is enabled once, and then refreshed for every following line.
-								// iLongFileSize carries the running line count for that display.
+								// iLongFileLineCount carries the running line count for that display.
 								if ((n > 10000) && (!blLongFile))
 								{
 									blLongFile = true;

@@ -96,7 +96,7 @@ namespace MacMBoxExport
         Aspose.Email.Clients.Imap.ImapClient imapClient;
         int IMAPAppendAlertReturnFlag = 0;
         bool SkipFile = false;
-        int iLongFileSize = 0;
+        int iLongFileLineCount = 0;
         int iBKMode = 0;
         bool NonMailFlag = false;
         Microsoft.Identity.Client.IPublicClientApplication publicClientAppBkpSource;
